@@ -1,0 +1,13 @@
+namespace Gardezo.Platform.Plots
+{
+    /// <summary>
+    /// Kinds of plot limit line.
+    /// </summary>
+    public enum LimitType
+    {
+        Maximum,
+        Minimum,
+        Tolerance,
+        Bandwidth,
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using GalaSoft.MvvmLight;
+
+namespace Gardezo.UnifyShared.ViewModels
+{
+    /// <summary>
+    /// A test on one instrument.
+    /// </summary>
+    public class ModeViewModel : ViewModelBase, IDisposable
+    {
+        public string Title { get; protected set; }
+
+        public void Dispose()
+        {
+        }
+    }
+}
