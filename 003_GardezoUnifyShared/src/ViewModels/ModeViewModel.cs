@@ -1,17 +1,175 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using Gardezo.CaaCore;
+using Gardezo.UnifyShared.Enums;
+using Gardezo.UnifyShared.Models;
 
 namespace Gardezo.UnifyShared.ViewModels
 {
     /// <summary>
-    /// A test on one instrument.
+    /// A test on one instrument: sweeps it into the channel while running, and asks the page for
+    /// the configuration dialogs.
     /// </summary>
     public class ModeViewModel : ViewModelBase, IDisposable
     {
-        public string Title { get; protected set; }
+        private bool m_isRunning;
+        private bool m_isDisposed;
+        private Task m_loop;
 
+        public ModeViewModel(InstrumentConnection instrument, InstrumentType testType)
+        {
+            Instrument = instrument;
+            TestType = testType;
+
+            string measurement = Strings.T("Measurement_" + testType);
+            Title = $"{measurement} - {instrument.Name}";
+
+            var model = new ChannelModel { Title = Title, YAxisTitle = measurement + " (dB)" };
+            var band = TemplateBand();
+            if (band != null)
+            {
+                model.StartHz = band.StartHz;
+                model.StopHz = band.StopHz;
+            }
+
+            SelectedChannel = new ChannelViewModel(model);
+            TagsViewModel = new TestTagsViewModel();
+
+            ChannelsConfigurationCommand = new RelayCommand(() => ChannelsConfigurationRequest?.Invoke(this, EventArgs.Empty));
+            TracesConfigurationCommand = new RelayCommand(() => TracesConfigurationRequest?.Invoke(this, EventArgs.Empty));
+            ExperimentalSettingsCommand = new RelayCommand(() => ExperimentalSettingsRequest?.Invoke(this, EventArgs.Empty));
+            TraceHoldConfigurationCommand = new RelayCommand(() => TraceHoldConfigurationRequest?.Invoke(this, EventArgs.Empty));
+            MarkersConfigurationCommand = new RelayCommand(() => MarkersConfigurationRequest?.Invoke(this, EventArgs.Empty));
+            LimitsConfigurationCommand = new RelayCommand(() => LimitsConfigurationRequest?.Invoke(this, EventArgs.Empty));
+            RunCommand = new RelayCommand(() => IsRunning = !IsRunning);
+        }
+
+        public string Title { get; }
+
+        public InstrumentConnection Instrument { get; }
+
+        public InstrumentType TestType { get; }
+
+        public ChannelViewModel SelectedChannel { get; }
+
+        public TestTagsViewModel TagsViewModel { get; }
+
+        public event EventHandler ChannelsConfigurationRequest;
+
+        public event EventHandler TracesConfigurationRequest;
+
+        public event EventHandler ExperimentalSettingsRequest;
+
+        public event EventHandler TraceHoldConfigurationRequest;
+
+        public event EventHandler MarkersConfigurationRequest;
+
+        public event EventHandler LimitsConfigurationRequest;
+
+        public RelayCommand ChannelsConfigurationCommand { get; }
+
+        public RelayCommand TracesConfigurationCommand { get; }
+
+        public RelayCommand ExperimentalSettingsCommand { get; }
+
+        public RelayCommand TraceHoldConfigurationCommand { get; }
+
+        public RelayCommand MarkersConfigurationCommand { get; }
+
+        public RelayCommand LimitsConfigurationCommand { get; }
+
+        /// <summary>
+        /// Starts and stops sweeping.
+        /// </summary>
+        public RelayCommand RunCommand { get; }
+
+        /// <summary>
+        /// True while the test sweeps again and again.
+        /// </summary>
+        public bool IsRunning
+        {
+            get => m_isRunning;
+            set
+            {
+                if (Set(ref m_isRunning, value && !m_isDisposed) && m_isRunning && (m_loop == null || m_loop.IsCompleted))
+                {
+                    m_loop = Run();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sweeps the instrument once over the channel's range and hands the levels to the channel.
+        /// </summary>
+        public async Task Sweep()
+        {
+            var channel = SelectedChannel;
+            var appState = AppResources.ConfigurationManager?.AppState;
+            double start = channel.StartFrequency;
+            double stop = channel.StopFrequency;
+            int points = appState?.IsHighResolutionSweepEnabled == true ? channel.Points * 2 - 1 : channel.Points;
+
+            IList<double> levels = await Instrument.Sweep(start, stop, points);
+            if (appState?.IsTraceSmoothingEnabled == true)
+            {
+                levels = levels.Select((v, i) => levels.Skip(Math.Max(0, i - 1)).Take(i == 0 ? 2 : 3).Average()).ToList();
+            }
+
+            channel.AddSweep(start, stop, levels);
+        }
+
+        public void RefreshAxes()
+        {
+            SelectedChannel.RefreshAxes();
+        }
+
+        /// <summary>
+        /// Stops sweeping and disconnects the instrument.
+        /// </summary>
         public void Dispose()
         {
+            m_isDisposed = true;
+            IsRunning = false;
+            Instrument.Disconnect();
+        }
+
+        private async Task Run()
+        {
+            while (IsRunning)
+            {
+                try
+                {
+                    await Sweep();
+                }
+                catch (Exception ex)
+                {
+                    IsRunning = false;
+                    if (!m_isDisposed)
+                    {
+                        AppResources.NotificationManager?.AddSystemExceptonNotification(ex);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The band of the IPA template the current state was made from, if any.
+        /// </summary>
+        private static UnifyShared.Instrument.Band TemplateBand()
+        {
+            var state = AppResources.ConfigurationManager?.UserState;
+            if (state?.InstrumentModel == null)
+            {
+                return null;
+            }
+
+            string model = state.InstrumentModel;
+            string bandName = state.BandName;
+            return UnifyShared.Instrument.IPACatalogue.FirstOrDefault(i => i.Model == model)?.Bands.FirstOrDefault(b => b.Name == bandName);
         }
     }
 }

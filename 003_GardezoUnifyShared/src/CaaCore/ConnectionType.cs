@@ -1,0 +1,10 @@
+namespace Gardezo.CaaCore
+{
+    /// <summary>
+    /// How an instrument is reached.
+    /// </summary>
+    public enum ConnectionType
+    {
+        Bluetooth,
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Gardezo.UnifyShared
+{
+    /// <summary>
+    /// Helpers for view models: run a command's task reporting its failure, and change bound
+    /// collections on the main thread.
+    /// </summary>
+    internal static class UiTasks
+    {
+        /// <summary>
+        /// Awaits the task; a failure becomes a notification.
+        /// </summary>
+        public static async void Report(this Task task)
+        {
+            try
+            {
+                await task;
+            }
+            catch (Exception ex)
+            {
+                AppResources.NotificationManager?.AddSystemExceptonNotification(ex);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action on the main thread (here when there is no dispatcher or this is it).
+        /// </summary>
+        public static Task OnMainThread(Action action)
+        {
+            var dispatcher = AppResources.MainThreadDispatcher;
+            if (dispatcher == null || dispatcher.IsOnMainThread)
+            {
+                action();
+                return Task.CompletedTask;
+            }
+
+            return dispatcher.Invoke(action);
+        }
+    }
+}

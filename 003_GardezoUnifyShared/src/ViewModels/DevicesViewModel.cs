@@ -1,0 +1,95 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using Gardezo.CaaCore;
+
+namespace Gardezo.UnifyShared.ViewModels
+{
+    /// <summary>
+    /// The reachable instruments with their identity and connection state.
+    /// </summary>
+    public class DevicesViewModel : ViewModelBase
+    {
+        private Task m_refresh;
+        private bool m_isRefreshing;
+
+        public DevicesViewModel()
+        {
+            RefreshCommand = new RelayCommand(() => Refresh().Report());
+            ConnectCommand = new RelayCommand<InstrumentConnection>(i => i.Connect().Report(), i => i != null);
+            DisconnectCommand = new RelayCommand<InstrumentConnection>(i => i.Disconnect(), i => i != null);
+
+            Refresh().Report();
+        }
+
+        public ObservableCollection<InstrumentConnection> Instruments { get; } = new ObservableCollection<InstrumentConnection>();
+
+        public bool IsRefreshing
+        {
+            get => m_isRefreshing;
+            private set => Set(ref m_isRefreshing, value);
+        }
+
+        public RelayCommand RefreshCommand { get; }
+
+        public RelayCommand<InstrumentConnection> ConnectCommand { get; }
+
+        public RelayCommand<InstrumentConnection> DisconnectCommand { get; }
+
+        /// <summary>
+        /// Lists the reachable instruments, asking each new one for its identity; while a refresh
+        /// runs, gives that one.
+        /// </summary>
+        public Task Refresh()
+        {
+            lock (Instruments)
+            {
+                if (m_refresh == null || m_refresh.IsCompleted)
+                {
+                    m_refresh = RefreshInstruments();
+                }
+
+                return m_refresh;
+            }
+        }
+
+        private async Task RefreshInstruments()
+        {
+            IsRefreshing = true;
+            try
+            {
+                var found = await Task.Run(() => CaaManager.FindInstruments());
+                foreach (var instrument in found.Where(i => i.Model == null))
+                {
+                    try
+                    {
+                        await instrument.ReadIdentity();
+                    }
+                    catch (System.Exception ex)
+                    {
+                        AppResources.NotificationManager?.AddSystemExceptonNotification(ex);
+                    }
+                }
+
+                await UiTasks.OnMainThread(() =>
+                {
+                    foreach (var gone in Instruments.Except(found).ToList())
+                    {
+                        Instruments.Remove(gone);
+                    }
+
+                    foreach (var instrument in found.Except(Instruments).ToList())
+                    {
+                        Instruments.Add(instrument);
+                    }
+                });
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
+        }
+    }
+}
