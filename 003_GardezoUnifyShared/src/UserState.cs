@@ -8,14 +8,15 @@ namespace Gardezo.UnifyShared
     /// One user state: a SQLite .ivs file holding the tags, the report and the template it was
     /// created from.
     /// </summary>
-    public class UserState
+    public partial class UserState
     {
         public UserState(string path)
         {
             Path = path;
 
             Execute(@"CREATE TABLE IF NOT EXISTS Tags (Name TEXT PRIMARY KEY);
-                      CREATE TABLE IF NOT EXISTS Properties (Key TEXT PRIMARY KEY, Value TEXT);");
+                      CREATE TABLE IF NOT EXISTS Properties (Key TEXT PRIMARY KEY, Value TEXT);
+                      CREATE TABLE IF NOT EXISTS ReportItems (Id INTEGER PRIMARY KEY AUTOINCREMENT, Position INTEGER, Data TEXT);");
 
             Tagset = new ObservableCollection<string>();
             using (var connection = Open())

@@ -44,7 +44,7 @@ namespace GardezoUnify.Tests
     [Collection("Model")]
     public class MeasurementTests
     {
-        private static async Task<(ModeViewModel Mode, SimulatedInstrument Device)> StartTest(string name)
+        internal static async Task<(ModeViewModel Mode, SimulatedInstrument Device)> StartTest(string name)
         {
             var factory = new SimulatorFactory(name);
             CaaManager.AddStreamFactory(factory);

@@ -46,6 +46,7 @@ namespace Gardezo.UnifyShared.ViewModels
             MarkersConfigurationCommand = new RelayCommand(() => MarkersConfigurationRequest?.Invoke(this, EventArgs.Empty));
             LimitsConfigurationCommand = new RelayCommand(() => LimitsConfigurationRequest?.Invoke(this, EventArgs.Empty));
             RunCommand = new RelayCommand(() => IsRunning = !IsRunning);
+            AddToReportCommand = new RelayCommand(() => AddToReport().Report());
         }
 
         public string Title { get; }
@@ -87,6 +88,8 @@ namespace Gardezo.UnifyShared.ViewModels
         /// </summary>
         public RelayCommand RunCommand { get; }
 
+        public RelayCommand AddToReportCommand { get; }
+
         /// <summary>
         /// True while the test sweeps again and again.
         /// </summary>
@@ -120,6 +123,29 @@ namespace Gardezo.UnifyShared.ViewModels
             }
 
             channel.AddSweep(start, stop, levels);
+        }
+
+        /// <summary>
+        /// Stores a snapshot of the selected channel, with the test's tags and where and when it
+        /// was taken, as an item of the current state's report.
+        /// </summary>
+        public async Task AddToReport()
+        {
+            var location = AppResources.Locator == null ? null : await AppResources.Locator.GetLastKnownLocation();
+            var channel = SelectedChannel;
+            var item = new ReportItemModel
+            {
+                Title = channel.Title,
+                Subtitle = channel.Markers.Count == 0 ? null : string.Join("; ", channel.Markers.Select(m => m.FullText)),
+                Measurer = $"{Instrument.Model} {Instrument.Serial}",
+                Time = DateTime.Now,
+                Tags = TagsViewModel.Tags.ToList(),
+                Latitude = location?.Latitude,
+                Longitude = location?.Longitude,
+                Channel = channel.Model,
+            };
+
+            AppResources.ConfigurationManager.UserState.AddReportItem(item.Serialize());
         }
 
         public void RefreshAxes()

@@ -60,6 +60,7 @@ namespace Gardezo.UnifyShared.ViewModels
             if (updateReports && setIndex >= 0)
             {
                 tagset[setIndex] = newTag;
+                AppResources.ConfigurationManager.UserState.RenameReportTag(oldTag, newTag);
             }
             else if (!tagset.Contains(newTag))
             {
