@@ -42,6 +42,7 @@ namespace Gardezo.UnifyMobile
             // can read ThemeBackgroundColor and ThemeTextColor from Resources; moving this after
             // line 40 would make those lookups fail.
             OnAppStatePropertyChanged(null, new PropertyChangedEventArgs(null));
+            AppResources.ConfigurationManager.AppState.PropertyChanged += OnAppStatePropertyChanged;
             MainPage = new MainWindow();
         }
 

@@ -87,6 +87,7 @@ namespace Gardezo.UnifyMobile
             IsPresentedChanged += OnIsPresentedChanged;
             // Applies the current theme colours to the bars and pages built above.
             OnAppStatePropertyChanged(null, new PropertyChangedEventArgs(null));
+            AppResources.ConfigurationManager.AppState.PropertyChanged += OnAppStatePropertyChanged;
 
             // What's New in Current Release
             // --------------------------------------------------

@@ -3,7 +3,6 @@ using System.Linq;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyColor = OxyPlot.OxyColor;
-using ColorConverter = Xamarin.Forms.ColorConverter;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -48,9 +47,12 @@ namespace Gardezo.UnifyMobile.Views
             // A context that is not a ChannelViewModel leaves m_vm null, and the width from
             // OnSizeAllocated is not passed on until a matching one arrives.
             m_vm = BindingContext as ChannelViewModel;
+            AppResources.ConfigurationManager.AppState.PropertyChanged -= AppState_PropertyChanged;
 
             if (m_vm == null || m_vm.Model == null || m_vm.Model.Plot == null)
                 return;
+
+            AppResources.ConfigurationManager.AppState.PropertyChanged += AppState_PropertyChanged;
 
             // An empty property name counts as "everything changed", so theme colours are applied
             // once now, before any real theme change event.
@@ -81,7 +83,7 @@ namespace Gardezo.UnifyMobile.Views
                 }
 
                 axis.MajorGridlineStyle = LineStyle.Solid;
-                axis.MinorGridlineStyle = LineStyle.Hair;
+                axis.MinorGridlineStyle = LineStyle.Dot;
                 axis.TickStyle = TickStyle.None;
                 // Zero padding keeps the data range touching the plot edges, with no extra margin
                 // above or below the series.

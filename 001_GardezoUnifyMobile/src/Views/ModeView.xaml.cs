@@ -9,7 +9,7 @@ using Gardezo.UnifyMobile.Views.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Gardezo.UnifyMobile.Views.Dialogs;
-using Gardezo.UnifyShared.AppResources;
+using static Gardezo.UnifyShared.AppResources;
 using Gardezo.UnifyShared.Generic.ViewModels;
 using Gardezo.UnifyShared.ViewModels;
 

@@ -1,6 +1,6 @@
 using Gardezo.Platform;
 using Gardezo.UnifyMobile.Views.Controls;
-using Gardezo.UnifyShared.AppResources;
+using static Gardezo.UnifyShared.AppResources;
 using Gardezo.UnifyShared.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -19,7 +19,7 @@ namespace Gardezo.UnifyMobile.Views
             this.InitializeComponent();
 
             // Uses the app-wide navigation view model, so every menu instance shares one state.
-            m_vm = App.NavigationViewModel;
+            m_vm = Gardezo.UnifyShared.AppResources.NavigationViewModel;
 
             BindingContext = m_vm;
         }

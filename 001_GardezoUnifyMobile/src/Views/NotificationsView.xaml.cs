@@ -1,6 +1,6 @@
 using Gardezo.Platform;
 using Gardezo.UnifyMobile.Views.Controls;
-using Gardezo.UnifyShared.AppResources;
+using static Gardezo.UnifyShared.AppResources;
 using Gardezo.UnifyShared.ViewModels;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;

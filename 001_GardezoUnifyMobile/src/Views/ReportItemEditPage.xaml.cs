@@ -14,7 +14,7 @@ using Gardezo.Platform;
 using Gardezo.Report;
 
 using Gardezo.UnifyShared;
-using Gardezo.UnifyShared.AppResources;
+using static Gardezo.UnifyShared.AppResources;
 using Gardezo.UnifyShared.ViewModels;
 
 using Gardezo.UnifyMobile.Views.Controls;
@@ -23,7 +23,6 @@ using Gardezo.UnifyMobile.Views.Dialogs;
 
 namespace Gardezo.UnifyMobile.Views
 {
-    [XamlFilePath("Views\\ReportItemEditPage.xaml")]
     [Preserve(AllMembers = true)]
     public partial class ReportItemEditPage : ContentPage
     {
@@ -182,7 +181,7 @@ namespace Gardezo.UnifyMobile.Views
             m_editTagDialog.Validate = () =>
             {
                 bool hasError = string.IsNullOrWhiteSpace(m_editTagDialog.Value);
-                hasError |= m_editTagDialog.Value != e.Notification && ConfigurationManager.UserState.Tagset.Any(s => s.Equals(m_editTagDialog.Value));
+                hasError |= m_editTagDialog.Value != e.Notification && AppResources.ConfigurationManager.UserState.Tagset.Any(s => s.Equals(m_editTagDialog.Value));
                 return !hasError;
             };
 
@@ -213,7 +212,7 @@ namespace Gardezo.UnifyMobile.Views
                 case nameof(ReportItemEditViewModel.EditingPlot):
                     // View-model changes may arrive off the UI thread, so UI updates are
                     // marshalled through the dispatcher.
-                    MainThreadDispatcher.Invoke(
+                    AppResources.MainThreadDispatcher.Invoke(
                         () =>
                         {
                             m_channelView.BindingContext = ViewModel.Channel;
@@ -223,7 +222,7 @@ namespace Gardezo.UnifyMobile.Views
                     break;
 
                 case nameof(ReportItemEditViewModel.IsLoading):
-                    MainThreadDispatcher.Invoke(
+                    AppResources.MainThreadDispatcher.Invoke(
                         () =>
                         {
                             // IsBusy disables both Save and Close while the plot loads.
@@ -233,7 +232,7 @@ namespace Gardezo.UnifyMobile.Views
                     break;
 
                 case nameof(ReportItemEditViewModel.IsModified):
-                    MainThreadDispatcher.Invoke(() => SaveCommand.RaiseCanExecuteChanged());
+                    AppResources.MainThreadDispatcher.Invoke(() => SaveCommand.RaiseCanExecuteChanged());
                     break;
             }
         }

@@ -6,7 +6,6 @@ using Gardezo.UnifyMobile.Views.Controls;
 
 namespace Gardezo.UnifyMobile.Views
 {
-    [XamlFilePath("Views\\ReportItemView.xaml")]
     [Preserve(AllMembers = true)]
     public partial class ReportItemView : AdvancedViewCell
     {

@@ -13,12 +13,11 @@ using GalaSoft.MvvmLight.Command;
 using Gardezo.Platform;
 using Gardezo.UnifyMobile.Views.Controls;
 using Gardezo.UnifyShared;
-using Gardezo.UnifyShared.AppResources;
+using static Gardezo.UnifyShared.AppResources;
 using Gardezo.UnifyShared.ViewModels;
 
 namespace Gardezo.UnifyMobile.Views
 {
-    [XamlFilePath("Views\\ReportView.xaml")]
     [Preserve(AllMembers = true)]
     public partial class ReportView : PageView
     {
@@ -154,7 +153,7 @@ namespace Gardezo.UnifyMobile.Views
                         // Reordering is allowed only when navigation is pinned or hidden, and
                         // never while the report is loading.
                         return m_vm == null ? 
-                           NavigationViewModel.NavPinned || !NavigationViewModel.NavVisible : !m_vm.IsLoading && (NavigationViewModel.NavPinned || !NavigationViewModel.NavVisible);
+                           AppResources.NavigationViewModel.NavPinned || !AppResources.NavigationViewModel.NavVisible : !m_vm.IsLoading && (AppResources.NavigationViewModel.NavPinned || !AppResources.NavigationViewModel.NavVisible);
                     }));
             }
         }

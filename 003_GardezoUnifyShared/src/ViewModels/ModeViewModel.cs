@@ -6,7 +6,7 @@ namespace Gardezo.UnifyShared.ViewModels
     /// <summary>
     /// A test on one instrument.
     /// </summary>
-    public class ModeViewModel : ViewModelBase, IDisposable
+    public partial class ModeViewModel : ViewModelBase, IDisposable
     {
         public string Title { get; protected set; }
 

@@ -1,0 +1,183 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Linq;
+using Gardezo.Platform;
+using Gardezo.UnifyMobile.Views.Controls;
+using Xamarin.Forms;
+
+namespace Gardezo.UnifyMobile.Views.Dialogs
+{
+    /// <summary>
+    /// A dialog shown in a DialogLayout: a title, a message, its body and OK/Cancel. Its editors
+    /// bind the view model directly; Cancel puts the named settings back as they were when shown.
+    /// </summary>
+    [Preserve(AllMembers = true)]
+    public class Dialog : ContentView
+    {
+        private readonly DialogLayout m_layout;
+        private readonly string[] m_settings;
+        private readonly Label m_title = new Label { FontAttributes = FontAttributes.Bold };
+        private readonly Label m_message = new Label();
+        private readonly ContentView m_body = new ContentView();
+        private object[] m_shownValues;
+
+        public Dialog(DialogLayout layout, object viewModel = null, params string[] settings)
+        {
+            m_layout = layout;
+            m_settings = settings;
+            BindingContext = viewModel;
+            SetDynamicResource(BackgroundColorProperty, "ThemeTranslucentOverlayColor");
+
+            OkButton = new Button { Text = Strings.T("Ok") };
+            OkButton.Clicked += (s, e) => Dismiss(true);
+            CancelButton = new Button { Text = Strings.T("Cancel") };
+            CancelButton.Clicked += (s, e) => Dismiss(false);
+
+            var frame = new Frame
+            {
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center,
+                Content = new StackLayout
+                {
+                    Children = { m_title, m_message, m_body, new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.End, Children = { CancelButton, OkButton } } },
+                },
+            };
+            frame.SetDynamicResource(Frame.BackgroundColorProperty, "ThemeBackgroundColor");
+            Content = frame;
+        }
+
+        public string Title
+        {
+            get => m_title.Text;
+            set => m_title.Text = value;
+        }
+
+        /// <summary>
+        /// A note under the title, e.g. why OK was refused.
+        /// </summary>
+        public string Message
+        {
+            get => m_message.Text;
+            set => m_message.Text = value;
+        }
+
+        public Button OkButton { get; }
+
+        public Button CancelButton { get; }
+
+        /// <summary>
+        /// OK closes the dialog only while this returns true.
+        /// </summary>
+        public Func<bool> Validate { get; set; }
+
+        /// <summary>
+        /// Called as the dialog closes, with whether it was confirmed.
+        /// </summary>
+        public Action<object, bool> Closing { get; set; }
+
+        protected View Body
+        {
+            set => m_body.Content = value;
+        }
+
+        internal void Opened()
+        {
+            m_shownValues = m_settings.Select(name => BindingContext.GetType().GetProperty(name).GetValue(BindingContext)).ToArray();
+        }
+
+        internal void Dismiss(bool confirmed)
+        {
+            if (confirmed && Validate != null && !Validate())
+            {
+                return;
+            }
+
+            if (confirmed)
+            {
+                OnConfirmed();
+            }
+            else
+            {
+                for (int i = 0; i < m_settings.Length; i++)
+                {
+                    BindingContext.GetType().GetProperty(m_settings[i]).SetValue(BindingContext, m_shownValues[i]);
+                }
+            }
+
+            m_layout.Remove(this);
+            Closing?.Invoke(this, confirmed);
+        }
+
+        protected virtual void OnConfirmed()
+        {
+        }
+
+        /// <summary>
+        /// A labelled row.
+        /// </summary>
+        protected static View Row(string key, View editor)
+        {
+            editor.HorizontalOptions = LayoutOptions.FillAndExpand;
+            return new StackLayout { Orientation = StackOrientation.Horizontal, Children = { new Label { Text = Strings.T(key), VerticalOptions = LayoutOptions.Center }, editor } };
+        }
+
+        protected static View Check(string key, string path)
+        {
+            var box = new Checkbox { Text = Strings.T(key) };
+            box.SetBinding(Checkbox.IsCheckedProperty, path, BindingMode.TwoWay);
+            return box;
+        }
+
+        protected static View Number(string key, string path, bool isInteger = false)
+        {
+            var entry = new NumericEntryView { IsInteger = isInteger };
+            entry.SetBinding(NumericEntryView.ValueProperty, path, BindingMode.TwoWay);
+            return Row(key, entry);
+        }
+
+        protected static View Choice(string key, string itemsPath, string selectedPath)
+        {
+            var picker = new CompoundPicker();
+            picker.SetBinding(CompoundPicker.ItemsSourceProperty, itemsPath);
+            picker.SetBinding(CompoundPicker.SelectedItemProperty, selectedPath, BindingMode.TwoWay);
+            return Row(key, picker);
+        }
+
+        protected static Button CommandButton(string key, string path)
+        {
+            var button = new Button { Text = Strings.T(key) };
+            button.SetBinding(Button.CommandProperty, path);
+            return button;
+        }
+
+        /// <summary>
+        /// One row per item, each from the template the selector picks for it; the rows are
+        /// built again when the items or a template change.
+        /// </summary>
+        protected static View Rows(IEnumerable items, IDataTemplateSelector selector)
+        {
+            var rows = new StackLayout();
+
+            void Fill()
+            {
+                rows.Children.Clear();
+                foreach (var item in items ?? new object[0])
+                {
+                    var row = (View)selector.SelectTemplate(item)?.CreateContent() ?? new Label { Text = item.ToString() };
+                    row.BindingContext = item;
+                    rows.Children.Add(row);
+                }
+            }
+
+            selector.TemplateChanged += (s, e) => Fill();
+            if (items is INotifyCollectionChanged collection)
+            {
+                collection.CollectionChanged += (s, e) => Fill();
+            }
+
+            Fill();
+            return rows;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using Gardezo.Platform;
+using Gardezo.UnifyMobile.Selectors;
+using Gardezo.UnifyMobile.Views.Controls;
+using Gardezo.UnifyShared.ViewModels;
+using Xamarin.Forms;
+
+namespace Gardezo.UnifyMobile.Views.Dialogs
+{
+    /// <summary>
+    /// The limits of a channel, one row each by its type; a tolerance limit has its tolerance.
+    /// </summary>
+    [Preserve(AllMembers = true)]
+    public class LimitsConfigurationDialog : Dialog
+    {
+        public LimitsConfigurationDialog(ChannelViewModel vm, DialogLayout layout) : base(layout, vm)
+        {
+            Title = Strings.T("Limits");
+            var selector = new LimitTemplateSelector
+            {
+                MaximumLimitTemplate = new DataTemplate(() => LimitRow(false)),
+                MinimumLimitTemplate = new DataTemplate(() => LimitRow(false)),
+                ToleranceLimitTemplate = new DataTemplate(() => LimitRow(true)),
+                RippleLimitTemplate = new DataTemplate(() => LimitRow(false)),
+            };
+            Body = new StackLayout { Children = { Rows(vm.Limits, selector), CommandButton("Add", nameof(ChannelViewModel.AddLimitCommand)) } };
+        }
+
+        private static View LimitRow(bool hasTolerance)
+        {
+            var type = new Label();
+            type.SetBinding(Label.TextProperty, nameof(LimitViewModel.Type));
+            var row = new StackLayout { Children = { type, Number("Value", nameof(LimitViewModel.Value)) } };
+            if (hasTolerance)
+            {
+                row.Children.Add(Number("Tolerance", nameof(LimitViewModel.Tolerance)));
+            }
+
+            row.Children.Add(CommandButton("Remove", nameof(LimitViewModel.RemoveCommand)));
+            return row;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using Gardezo.Platform;
+using Gardezo.UnifyMobile.Selectors;
+using Gardezo.UnifyMobile.Views.Controls;
+using Gardezo.UnifyShared.ViewModels;
+using Xamarin.Forms;
+
+namespace Gardezo.UnifyMobile.Views.Dialogs
+{
+    /// <summary>
+    /// The markers of a channel, one row each by its type; a value marker has its frequency.
+    /// </summary>
+    [Preserve(AllMembers = true)]
+    public class MarkersConfigurationDialog : Dialog
+    {
+        public MarkersConfigurationDialog(ChannelViewModel vm, DialogLayout layout) : base(layout, vm)
+        {
+            Title = Strings.T("Markers");
+            var selector = new MarkerConfigurationSelector
+            {
+                ValueMarkerTemplate = new DataTemplate(() => MarkerRow(true)),
+                MaxMarkerTemplate = new DataTemplate(() => MarkerRow(false)),
+                MinMarkerTemplate = new DataTemplate(() => MarkerRow(false)),
+                AbsMarkerTemplate = new DataTemplate(() => MarkerRow(false)),
+            };
+            Body = new StackLayout { Children = { Rows(vm.Markers, selector), CommandButton("Add", nameof(ChannelViewModel.AddMarkerCommand)) } };
+        }
+
+        private static View MarkerRow(bool hasFrequency)
+        {
+            var text = new Label();
+            text.SetBinding(Label.TextProperty, nameof(MarkerViewModel.FullText));
+            var row = new StackLayout { Children = { text } };
+            if (hasFrequency)
+            {
+                row.Children.Add(Number("Frequency", "Model.Frequency"));
+            }
+
+            row.Children.Add(CommandButton("Remove", nameof(MarkerViewModel.RemoveCommand)));
+            return row;
+        }
+    }
+}
