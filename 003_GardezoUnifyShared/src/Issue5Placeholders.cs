@@ -5,9 +5,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Gardezo.CaaCommon;
 using Gardezo.Platform.Plots;
+using Gardezo.UnifyShared.Models;
 using Gardezo.UnifyShared.Models.Calibration;
 
 namespace Gardezo.Report.Version2
@@ -17,9 +19,37 @@ namespace Gardezo.Report.Version2
     }
 }
 
+namespace Gardezo.UnifyShared.Models
+{
+    public enum TraceKind
+    {
+        Live,
+        MaxHold,
+        MinHold,
+    }
+
+    public class TraceModel : ObservableObject
+    {
+        public TraceKind Kind { get; set; }
+        public string Title { get; set; }
+        public bool IsVisible { get; set; }
+    }
+
+    public class MarkerModel : ObservableObject
+    {
+        public MarkerType Type { get; set; }
+        public double FrequencyHz { get; set; }
+    }
+
+    public class ChannelModel
+    {
+        public OxyPlot.PlotModel Plot { get; set; }
+    }
+}
+
 namespace Gardezo.UnifyShared.Models.Calibration
 {
-    public class CalCollection
+    public class CalCollection : ObservableObject
     {
         public string Name { get; set; }
         public CalStatus Status { get; set; }
@@ -31,7 +61,8 @@ namespace Gardezo.UnifyShared.ViewModels.Calibration
     public class CalibrationViewModel : ViewModelBase
     {
         public ObservableCollection<CalCollection> Collections { get; set; }
-        public ICommand IdentifyCommand { get; set; }
+        public RelayCommand RefreshCommand { get; set; }
+        public RelayCommand<CalCollection> IdentifyCommand { get; set; }
     }
 }
 
@@ -39,17 +70,25 @@ namespace Gardezo.UnifyShared.Generic.ViewModels
 {
     public class ExperimentalSettingsViewModel : ViewModelBase
     {
-        public int SweepPoints { get; set; }
+        public bool IsTraceSmoothingEnabled { get; set; }
+        public bool IsHighResolutionSweepEnabled { get; set; }
     }
 }
 
 namespace Gardezo.UnifyShared.ViewModels
 {
-    public class TagsViewModel<T>
+    public class TestTagsViewModel : ViewModelBase
     {
-        public event EventHandler<NotificationMessageAction<T>> EditTagRequest;
-        public IList Tags { get; set; }
-        public ICommand AddTagCommand { get; set; }
+        public ObservableCollection<string> Tags { get; set; }
+        public event EventHandler<NotificationMessageAction<Tuple<string, bool>>> EditTagRequest;
+        public RelayCommand AddTagCommand { get; set; }
+    }
+
+    public class ReportTagsViewModel : ViewModelBase
+    {
+        public ObservableCollection<string> Tags { get; set; }
+        public event EventHandler<NotificationMessageAction<string>> EditTagRequest;
+        public RelayCommand AddTagCommand { get; set; }
     }
 
     public partial class ModeViewModel
@@ -60,52 +99,43 @@ namespace Gardezo.UnifyShared.ViewModels
         public event EventHandler TraceHoldConfigurationRequest;
         public event EventHandler MarkersConfigurationRequest;
         public event EventHandler LimitsConfigurationRequest;
-        public TagsViewModel<Tuple<string, bool>> TagsViewModel { get; set; }
-        public IList<ChannelViewModel> Channels { get; set; }
         public ChannelViewModel SelectedChannel { get; set; }
-        public ICommand ChannelsConfigCommand { get; set; }
-        public ICommand TracesConfigCommand { get; set; }
-        public ICommand TraceHoldConfigCommand { get; set; }
-        public ICommand MarkersConfigCommand { get; set; }
-        public ICommand LimitsConfigCommand { get; set; }
-        public ICommand ExperimentalSettingsCommand { get; set; }
-        public ICommand AddToReportCommand { get; set; }
+        public TestTagsViewModel TagsViewModel { get; set; }
+        public RelayCommand ChannelsConfigurationCommand { get; set; }
+        public RelayCommand TracesConfigurationCommand { get; set; }
+        public RelayCommand ExperimentalSettingsCommand { get; set; }
+        public RelayCommand TraceHoldConfigurationCommand { get; set; }
+        public RelayCommand MarkersConfigurationCommand { get; set; }
+        public RelayCommand LimitsConfigurationCommand { get; set; }
+        public RelayCommand RunCommand { get; set; }
         public void RefreshAxes() { }
-    }
-
-    public class ChannelModel
-    {
-        public OxyPlot.PlotModel Plot { get; set; }
     }
 
     public class ChannelViewModel : ViewModelBase
     {
-        public string Title { get; set; }
         public ChannelModel Model { get; set; }
+        public string Title { get; set; }
+        public IList<TraceModel> Traces { get; set; }
+        public ObservableCollection<MarkerViewModel> Markers { get; set; }
+        public ObservableCollection<LimitViewModel> Limits { get; set; }
+        public double StartFrequency { get; set; }
+        public double StopFrequency { get; set; }
+        public int Points { get; set; }
+        public bool IsLogY { get; set; }
         public double TraceSelectorTotalWidth { get; set; }
         public double TraceSelectorDefaultColumnWidth { get; set; }
-        public ICommand TogglePolarityCommand { get; set; }
-        public bool IsLiveTraceVisible { get; set; }
-        public bool IsLogY { get; set; }
-        public bool IsMaxHoldEnabled { get; set; }
-        public bool IsMinHoldEnabled { get; set; }
-        public ObservableCollection<MarkerViewModel> Markers { get; set; }
-        public ICommand AddMarkerCommand { get; set; }
-        public ObservableCollection<LimitViewModel> Limits { get; set; }
-        public ICommand AddLimitCommand { get; set; }
-    }
-
-    public class MarkerModel : ObservableObject
-    {
-        public MarkerType Type { get; set; }
-        public double Frequency { get; set; }
+        public RelayCommand TogglePolarityCommand { get; set; }
+        public RelayCommand ResetHoldCommand { get; set; }
+        public RelayCommand AddMarkerCommand { get; set; }
+        public RelayCommand<MarkerViewModel> RemoveMarkerCommand { get; set; }
+        public RelayCommand AddLimitCommand { get; set; }
+        public RelayCommand<LimitViewModel> RemoveLimitCommand { get; set; }
     }
 
     public class MarkerViewModel : ViewModelBase
     {
         public MarkerModel Model { get; set; }
         public string FullText { get; set; }
-        public ICommand RemoveCommand { get; set; }
     }
 
     public class LimitViewModel : ViewModelBase
@@ -113,7 +143,6 @@ namespace Gardezo.UnifyShared.ViewModels
         public LimitType Type { get; set; }
         public double Value { get; set; }
         public double Tolerance { get; set; }
-        public ICommand RemoveCommand { get; set; }
     }
 
     public class AddTestViewModel : ViewModelBase
@@ -122,12 +151,17 @@ namespace Gardezo.UnifyShared.ViewModels
         public object SelectedInstrument { get; set; }
         public IList TestTypes { get; set; }
         public object SelectedTestType { get; set; }
-        public ICommand AddCommand { get; set; }
+        public RelayCommand RefreshCommand { get; set; }
+        public RelayCommand AddCommand { get; set; }
     }
 
     public class DevicesViewModel : ViewModelBase
     {
-        public IList Devices { get; set; }
+        public IList Instruments { get; set; }
+        public bool IsRefreshing { get; set; }
+        public RelayCommand RefreshCommand { get; set; }
+        public ICommand ConnectCommand { get; set; }
+        public ICommand DisconnectCommand { get; set; }
     }
 
     public class ReportViewModel : ViewModelBase
@@ -153,7 +187,7 @@ namespace Gardezo.UnifyShared.ViewModels
         public event EventHandler TracesConfigurationRequest;
         public event EventHandler LimitsConfigurationRequest;
         public event EventHandler CloseRequest;
-        public TagsViewModel<string> TagsViewModel { get; set; }
+        public ReportTagsViewModel TagsViewModel { get; set; }
         public ICommand SaveCommand { get; set; }
         public bool IsModified { get; set; }
         public bool IsLoading { get; set; }

@@ -13,8 +13,9 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
     {
         private readonly AddTestViewModel m_vm;
 
-        public AddTestDialog(AddTestViewModel vm, DialogLayout layout) : base(layout, vm, nameof(AddTestViewModel.SelectedInstrument), nameof(AddTestViewModel.SelectedTestType))
+        public AddTestDialog(AddTestViewModel vm, DialogLayout layout) : base(layout, vm)
         {
+            Keep(vm, nameof(AddTestViewModel.SelectedInstrument), nameof(AddTestViewModel.SelectedTestType));
             m_vm = vm;
             Title = Strings.T("AddTest");
             Body = new StackLayout

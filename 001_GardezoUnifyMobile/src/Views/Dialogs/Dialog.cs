@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Reflection;
 using Gardezo.Platform;
 using Gardezo.UnifyMobile.Views.Controls;
 using Xamarin.Forms;
@@ -10,22 +12,21 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
 {
     /// <summary>
     /// A dialog shown in a DialogLayout: a title, a message, its body and OK/Cancel. Its editors
-    /// bind the view model directly; Cancel puts the named settings back as they were when shown.
+    /// bind the view model directly; Cancel puts the kept settings back as they were when shown.
     /// </summary>
     [Preserve(AllMembers = true)]
     public class Dialog : ContentView
     {
         private readonly DialogLayout m_layout;
-        private readonly string[] m_settings;
+        private readonly List<Tuple<object, PropertyInfo>> m_settings = new List<Tuple<object, PropertyInfo>>();
         private readonly Label m_title = new Label { FontAttributes = FontAttributes.Bold };
         private readonly Label m_message = new Label();
         private readonly ContentView m_body = new ContentView();
         private object[] m_shownValues;
 
-        public Dialog(DialogLayout layout, object viewModel = null, params string[] settings)
+        public Dialog(DialogLayout layout, object viewModel = null)
         {
             m_layout = layout;
-            m_settings = settings;
             BindingContext = viewModel;
             SetDynamicResource(BackgroundColorProperty, "ThemeTranslucentOverlayColor");
 
@@ -83,7 +84,7 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
 
         internal void Opened()
         {
-            m_shownValues = m_settings.Select(name => BindingContext.GetType().GetProperty(name).GetValue(BindingContext)).ToArray();
+            m_shownValues = m_settings.Select(setting => setting.Item2.GetValue(setting.Item1)).ToArray();
         }
 
         internal void Dismiss(bool confirmed)
@@ -99,9 +100,9 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
             }
             else
             {
-                for (int i = 0; i < m_settings.Length; i++)
+                for (int i = 0; i < m_settings.Count; i++)
                 {
-                    BindingContext.GetType().GetProperty(m_settings[i]).SetValue(BindingContext, m_shownValues[i]);
+                    m_settings[i].Item2.SetValue(m_settings[i].Item1, m_shownValues[i]);
                 }
             }
 
@@ -114,6 +115,14 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
         }
 
         /// <summary>
+        /// Settings of target that Cancel puts back.
+        /// </summary>
+        protected void Keep(object target, params string[] names)
+        {
+            m_settings.AddRange(names.Select(name => Tuple.Create(target, target.GetType().GetProperty(name))));
+        }
+
+        /// <summary>
         /// A labelled row.
         /// </summary>
         protected static View Row(string key, View editor)
@@ -122,10 +131,10 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
             return new StackLayout { Orientation = StackOrientation.Horizontal, Children = { new Label { Text = Strings.T(key), VerticalOptions = LayoutOptions.Center }, editor } };
         }
 
-        protected static View Check(string key, string path)
+        protected static View Check(string text, string path, object source = null)
         {
-            var box = new Checkbox { Text = Strings.T(key) };
-            box.SetBinding(Checkbox.IsCheckedProperty, path, BindingMode.TwoWay);
+            var box = new Checkbox { Text = Strings.T(text) };
+            box.SetBinding(Checkbox.IsCheckedProperty, new Binding(path, BindingMode.TwoWay, source: source));
             return box;
         }
 
@@ -144,10 +153,14 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
             return Row(key, picker);
         }
 
-        protected static Button CommandButton(string key, string path)
+        /// <summary>
+        /// A button running the command at path of source (else of its context) with its context.
+        /// </summary>
+        protected static Button CommandButton(string key, string path, object source = null)
         {
             var button = new Button { Text = Strings.T(key) };
-            button.SetBinding(Button.CommandProperty, path);
+            button.SetBinding(Button.CommandProperty, new Binding(path, source: source));
+            button.SetBinding(Button.CommandParameterProperty, ".");
             return button;
         }
 

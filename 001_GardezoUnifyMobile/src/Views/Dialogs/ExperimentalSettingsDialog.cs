@@ -1,6 +1,7 @@
 using Gardezo.Platform;
 using Gardezo.UnifyMobile.Views.Controls;
 using Gardezo.UnifyShared.Generic.ViewModels;
+using Xamarin.Forms;
 
 namespace Gardezo.UnifyMobile.Views.Dialogs
 {
@@ -10,10 +11,18 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
     [Preserve(AllMembers = true)]
     public class ExperimentalSettingsDialog : Dialog
     {
-        public ExperimentalSettingsDialog(ExperimentalSettingsViewModel vm, DialogLayout layout) : base(layout, vm, nameof(ExperimentalSettingsViewModel.SweepPoints))
+        public ExperimentalSettingsDialog(ExperimentalSettingsViewModel vm, DialogLayout layout) : base(layout, vm)
         {
             Title = Strings.T("Experimental");
-            Body = Number("SweepPoints", nameof(ExperimentalSettingsViewModel.SweepPoints), true);
+            Keep(vm, nameof(ExperimentalSettingsViewModel.IsTraceSmoothingEnabled), nameof(ExperimentalSettingsViewModel.IsHighResolutionSweepEnabled));
+            Body = new StackLayout
+            {
+                Children =
+                {
+                    Check("TraceSmoothing", nameof(ExperimentalSettingsViewModel.IsTraceSmoothingEnabled)),
+                    Check("HighResolutionSweep", nameof(ExperimentalSettingsViewModel.IsHighResolutionSweepEnabled)),
+                },
+            };
         }
     }
 }

@@ -17,15 +17,15 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
             Title = Strings.T("Limits");
             var selector = new LimitTemplateSelector
             {
-                MaximumLimitTemplate = new DataTemplate(() => LimitRow(false)),
-                MinimumLimitTemplate = new DataTemplate(() => LimitRow(false)),
-                ToleranceLimitTemplate = new DataTemplate(() => LimitRow(true)),
-                RippleLimitTemplate = new DataTemplate(() => LimitRow(false)),
+                MaximumLimitTemplate = new DataTemplate(() => LimitRow(vm, false)),
+                MinimumLimitTemplate = new DataTemplate(() => LimitRow(vm, false)),
+                ToleranceLimitTemplate = new DataTemplate(() => LimitRow(vm, true)),
+                RippleLimitTemplate = new DataTemplate(() => LimitRow(vm, false)),
             };
             Body = new StackLayout { Children = { Rows(vm.Limits, selector), CommandButton("Add", nameof(ChannelViewModel.AddLimitCommand)) } };
         }
 
-        private static View LimitRow(bool hasTolerance)
+        private static View LimitRow(ChannelViewModel vm, bool hasTolerance)
         {
             var type = new Label();
             type.SetBinding(Label.TextProperty, nameof(LimitViewModel.Type));
@@ -35,7 +35,7 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
                 row.Children.Add(Number("Tolerance", nameof(LimitViewModel.Tolerance)));
             }
 
-            row.Children.Add(CommandButton("Remove", nameof(LimitViewModel.RemoveCommand)));
+            row.Children.Add(CommandButton("Remove", nameof(ChannelViewModel.RemoveLimitCommand), vm));
             return row;
         }
     }

@@ -17,25 +17,25 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
             Title = Strings.T("Markers");
             var selector = new MarkerConfigurationSelector
             {
-                ValueMarkerTemplate = new DataTemplate(() => MarkerRow(true)),
-                MaxMarkerTemplate = new DataTemplate(() => MarkerRow(false)),
-                MinMarkerTemplate = new DataTemplate(() => MarkerRow(false)),
-                AbsMarkerTemplate = new DataTemplate(() => MarkerRow(false)),
+                ValueMarkerTemplate = new DataTemplate(() => MarkerRow(vm, true)),
+                MaxMarkerTemplate = new DataTemplate(() => MarkerRow(vm, false)),
+                MinMarkerTemplate = new DataTemplate(() => MarkerRow(vm, false)),
+                AbsMarkerTemplate = new DataTemplate(() => MarkerRow(vm, false)),
             };
             Body = new StackLayout { Children = { Rows(vm.Markers, selector), CommandButton("Add", nameof(ChannelViewModel.AddMarkerCommand)) } };
         }
 
-        private static View MarkerRow(bool hasFrequency)
+        private static View MarkerRow(ChannelViewModel vm, bool hasFrequency)
         {
             var text = new Label();
             text.SetBinding(Label.TextProperty, nameof(MarkerViewModel.FullText));
             var row = new StackLayout { Children = { text } };
             if (hasFrequency)
             {
-                row.Children.Add(Number("Frequency", "Model.Frequency"));
+                row.Children.Add(Number("Frequency", "Model.FrequencyHz"));
             }
 
-            row.Children.Add(CommandButton("Remove", nameof(MarkerViewModel.RemoveCommand)));
+            row.Children.Add(CommandButton("Remove", nameof(ChannelViewModel.RemoveMarkerCommand), vm));
             return row;
         }
     }

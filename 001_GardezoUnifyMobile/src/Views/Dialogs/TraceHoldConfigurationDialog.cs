@@ -1,20 +1,30 @@
+using System.Linq;
 using Gardezo.Platform;
 using Gardezo.UnifyMobile.Views.Controls;
+using Gardezo.UnifyShared.Models;
 using Gardezo.UnifyShared.ViewModels;
 using Xamarin.Forms;
 
 namespace Gardezo.UnifyMobile.Views.Dialogs
 {
     /// <summary>
-    /// The max hold and min hold traces of a channel.
+    /// The max hold and min hold traces of a channel, and their reset.
     /// </summary>
     [Preserve(AllMembers = true)]
     public class TraceHoldConfigurationDialog : Dialog
     {
-        public TraceHoldConfigurationDialog(ChannelViewModel vm, DialogLayout layout) : base(layout, vm, nameof(ChannelViewModel.IsMaxHoldEnabled), nameof(ChannelViewModel.IsMinHoldEnabled))
+        public TraceHoldConfigurationDialog(ChannelViewModel vm, DialogLayout layout) : base(layout, vm)
         {
             Title = Strings.T("TraceHold");
-            Body = new StackLayout { Children = { Check("MaxHold", nameof(ChannelViewModel.IsMaxHoldEnabled)), Check("MinHold", nameof(ChannelViewModel.IsMinHoldEnabled)) } };
+            var body = new StackLayout();
+            foreach (var trace in vm.Traces.Where(t => t.Kind != TraceKind.Live))
+            {
+                Keep(trace, nameof(TraceModel.IsVisible));
+                body.Children.Add(Check(trace.Title, nameof(TraceModel.IsVisible), trace));
+            }
+
+            body.Children.Add(CommandButton("ResetHold", nameof(ChannelViewModel.ResetHoldCommand)));
+            Body = body;
         }
     }
 }

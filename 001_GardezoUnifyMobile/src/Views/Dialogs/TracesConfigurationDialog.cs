@@ -1,5 +1,7 @@
+using System.Linq;
 using Gardezo.Platform;
 using Gardezo.UnifyMobile.Views.Controls;
+using Gardezo.UnifyShared.Models;
 using Gardezo.UnifyShared.ViewModels;
 using Xamarin.Forms;
 
@@ -11,10 +13,19 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
     [Preserve(AllMembers = true)]
     public class TracesConfigurationDialog : Dialog
     {
-        public TracesConfigurationDialog(ChannelViewModel vm, DialogLayout layout) : base(layout, vm, nameof(ChannelViewModel.IsLiveTraceVisible), nameof(ChannelViewModel.IsLogY))
+        public TracesConfigurationDialog(ChannelViewModel vm, DialogLayout layout) : base(layout, vm)
         {
             Title = Strings.T("Traces");
-            Body = new StackLayout { Children = { Check("LiveTrace", nameof(ChannelViewModel.IsLiveTraceVisible)), Check("LogY", nameof(ChannelViewModel.IsLogY)) } };
+            var body = new StackLayout();
+            foreach (var trace in vm.Traces.Where(t => t.Kind == TraceKind.Live))
+            {
+                Keep(trace, nameof(TraceModel.IsVisible));
+                body.Children.Add(Check(trace.Title, nameof(TraceModel.IsVisible), trace));
+            }
+
+            Keep(vm, nameof(ChannelViewModel.IsLogY));
+            body.Children.Add(Check("LogY", nameof(ChannelViewModel.IsLogY)));
+            Body = body;
         }
     }
 }
