@@ -1,0 +1,306 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Android.Runtime;
+using GalaSoft.MvvmLight.Command;
+using Gardezo.UnifyMobile;
+using Gardezo.UnifyMobile.Converters;
+using Gardezo.UnifyMobile.Views;
+using Gardezo.UnifyMobile.Views.Controls;
+using Gardezo.UnifyMobile.Views.Dialogs;
+using Gardezo.UnifyShared;
+using Gardezo.UnifyShared.Notifications;
+using Gardezo.UnifyShared.ViewModels;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace GardezoUnify.Tests
+{
+    /// <summary>
+    /// The Forms UI run headless on the stand-in main looper, through the real views.
+    /// </summary>
+    [Collection("Model")]
+    public class FormsUiTests
+    {
+        public FormsUiTests(ModelFixture model)
+        {
+            Forms.Init(Android.App.Application.Context, null);
+            StandIn.RunOnMain(() =>
+            {
+                AppResources.MainThreadDispatcher ??= new MainThreadDispatcher(Environment.CurrentManagedThreadId);
+                AppResources.Popupper ??= new Popupper();
+            });
+        }
+
+        private static MainWindow Start(bool seenWhatsNew = true)
+        {
+            if (seenWhatsNew)
+            {
+                AppResources.WhatsNewManager.WhatsNewAndUnseen.MarkSeen();
+            }
+
+            var window = StandIn.RunOnMain(() => (MainWindow)new App().MainPage);
+            Until(() => AppResources.NavigationViewModel.DisplayedPage == null || Shown<PageView>(window) != null);
+            return window;
+        }
+
+        private static void Until(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!StandIn.RunOnMain(condition))
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "timed out");
+                Thread.Sleep(10);
+            }
+        }
+
+        private static ContentPage Shell(MainWindow window) => (ContentPage)((NavigationPage)window.Detail).CurrentPage;
+
+        private static T Shown<T>(MainWindow window) where T : PageView
+        {
+            return ((DialogLayout)Shell(window).Content).ContentLayout.Children.OfType<T>().SingleOrDefault(view => view.IsVisible);
+        }
+
+        private static void Show(NavigationViewModel.PageType type)
+        {
+            StandIn.RunOnMain(() => AppResources.NavigationViewModel.DisplayedPage = AppResources.NavigationViewModel.PageShortcuts.First(s => s.Type == type));
+        }
+
+        [Fact]
+        public void StartBuildsTheWindowWithItsMenuAndFollowsTheTheme()
+        {
+            var window = Start();
+            var appState = AppResources.ConfigurationManager.AppState;
+
+            StandIn.RunOnMain(() =>
+            {
+                var menu = Assert.IsType<NavigationMenu>(window.Master);
+                var list = (ListView)((StackLayout)menu.Content).Children[0];
+                Assert.Equal(AppResources.NavigationViewModel.PageShortcuts, list.ItemsSource);
+                Assert.Equal("Menu", menu.Title);
+
+                appState.IsLightTheme = false;
+                Assert.Equal(Color.FromHex("222"), App.Current.Resources["ThemeBackgroundColor"]);
+                appState.IsLightTheme = true;
+                Assert.Equal(Color.FromHex("EFEFF4"), App.Current.Resources["ThemeBackgroundColor"]);
+                Assert.Equal(Color.FromHex("EFEFF4"), ((NavigationPage)window.Detail).BarBackgroundColor);
+                Assert.Equal(Color.FromHex("222"), ((NavigationPage)window.Detail).BarTextColor);
+            });
+        }
+
+        [Fact]
+        public void WhatsNewShowsUnseenImagesOnce()
+        {
+            AppResources.ConfigurationManager.AppState.SeenWhatsNewImages.Clear();
+            var window = Start(false);
+            var modals = window.Detail.Navigation.ModalStack;
+            var slider = Assert.IsType<ImageSlider>(((NavigationPage)Assert.Single(modals)).CurrentPage);
+            Assert.Equal("What's New in This Release", slider.Title);
+
+            StandIn.RunOnMain(() => ((ImageSliderViewModel)slider.BindingContext).CloseCommand.Execute(null));
+            Until(() => modals.Count == 0);
+
+            Assert.Empty(AppResources.WhatsNewManager.WhatsNewAndUnseen.GetImages());
+            Assert.Empty(Start(false).Detail.Navigation.ModalStack);
+        }
+
+        [Fact]
+        public void SelectingAFixedPageShowsItsViewTitleAndToolbar()
+        {
+            var window = Start();
+            var expected = new[]
+            {
+                (NavigationViewModel.PageType.Devices, typeof(DevicesView)),
+                (NavigationViewModel.PageType.Calibration, typeof(CalibrationView)),
+                (NavigationViewModel.PageType.Report, typeof(ReportView)),
+                (NavigationViewModel.PageType.Notifications, typeof(NotificationsView)),
+            };
+
+            foreach (var (type, viewType) in expected)
+            {
+                Show(type);
+                Until(() => Shown<PageView>(window)?.GetType() == viewType);
+                StandIn.RunOnMain(() =>
+                {
+                    Assert.Equal(AppResources.NavigationViewModel.DisplayedPage.Title, Shell(window).Title);
+                    Assert.Equal(Shown<PageView>(window).ToolbarItems.Where(item => item.IsVisible), Shell(window).ToolbarItems);
+                });
+            }
+
+            StandIn.RunOnMain(() =>
+            {
+                Assert.False(window.IsPresented);
+                var clear = Assert.Single(Shell(window).ToolbarItems);
+                ((DynamicToolbarItem)clear).IsVisible = false;
+                Assert.Empty(Shell(window).ToolbarItems);
+                ((DynamicToolbarItem)clear).IsVisible = true;
+            });
+        }
+
+        [Fact]
+        public void NotificationsAlertAndAreListedNewestFirst()
+        {
+            var window = Start();
+            var popupper = (Popupper)AppResources.Popupper;
+            Dialog Alert(string title) => popupper.DialogContainer.Children.OfType<Dialog>().LastOrDefault(d => d.Title == title);
+
+            StandIn.RunOnMain(() => AppResources.NotificationManager.Add(new Notification { Title = "Error {0}", TitleParameters = new object[] { 7 }, Summary = "UnsavedChanges", SummaryParameters = new object[0] }));
+            StandIn.RunOnMain(() => Assert.Equal("Unsaved Changes", Alert("Error 7").Message));
+
+            var away = new Notification { Title = "Away", Summary = "Loading" };
+            AppResources.NotificationManager.Notifications.Add(away);
+            StandIn.RunOnMain(() =>
+            {
+                ((IPageController)window).SendDisappearing();
+                ((IPageController)window).SendAppearing();
+            });
+            StandIn.RunOnMain(() => Assert.Equal("Loading", Alert("Away").Message));
+            Assert.False(away.IsPending);
+
+            Show(NavigationViewModel.PageType.Notifications);
+            Until(() => Shown<NotificationsView>(window) != null);
+            StandIn.RunOnMain(() =>
+            {
+                var list = ((Grid)Shown<NotificationsView>(window).Content).Children.OfType<ListView>().Single();
+                var first = ((System.Collections.IEnumerable)list.ItemsSource).Cast<NotificationsViewModel.Item>().First();
+                Assert.Equal("Away", first.Title);
+            });
+        }
+
+        [Fact]
+        public void ConvertersAndExtensionsConvertAsDocumented()
+        {
+            Start();
+            StandIn.RunOnMain(() =>
+            {
+                var palette = AppResources.TraceColors;
+                Assert.Equal(Color.FromHex(palette[1]), new TraceIndexToColorConverter().Convert(palette.Length + 1, null, null, null));
+
+                var icons = new ConfigurationStateToIconConverter();
+                Assert.Same(App.Current.Resources["iconNotifyDenied"], icons.Convert(ConfigurationState.NotLicensed, null, null, null));
+                Assert.Null(icons.Convert(ConfigurationState.NotApplicable, null, null, null));
+                Assert.Throws<ArgumentOutOfRangeException>(() => icons.Convert(ConfigurationState.Configured, null, null, null));
+
+                var panels = new SettingsCategoryShortcutConverter();
+                var general = panels.Convert(new SettingsViewModel.CategoryShortcut(SettingsPanelType.GeneralPanel), null, null, null);
+                Assert.Same(general, panels.Convert(new SettingsViewModel.CategoryShortcut(SettingsPanelType.GeneralPanel), null, null, null));
+                Assert.NotSame(general, panels.Convert(new SettingsViewModel.CategoryShortcut(SettingsPanelType.AboutPanel), null, null, null));
+
+                Assert.Equal("Edit Tag", new TranslateExtension { Text = "EditTag" }.ProvideValue(null));
+                Assert.Equal(false, InverseBooleanConverter.Default.Convert(true, null, null, null));
+            });
+        }
+
+        [Fact]
+        public void CheckboxAndPadlockToggleOnTapAndRunTheirCommand()
+        {
+            Start();
+            StandIn.RunOnMain(() =>
+            {
+                int runs = 0;
+                var command = new RelayCommand(() => runs++);
+                var checkbox = new Checkbox { Command = command };
+                var padlock = new Padlock { Command = command };
+                int painted = 0;
+                ((SKCanvasView)padlock.Content).PaintSurface += (s, e) =>
+                {
+                    using var bitmap = SKBitmap.FromImage(e.Surface.Snapshot());
+                    painted = bitmap.Pixels.Count(p => p.Alpha > 0);
+                };
+                ((View)padlock.Content).Layout(new Rectangle(0, 0, 50, 50));
+
+                ((TapGestureRecognizer)checkbox.GestureRecognizers[0]).SendTapped(checkbox);
+                ((TapGestureRecognizer)padlock.GestureRecognizers[0]).SendTapped(padlock);
+
+                Assert.True(checkbox.IsChecked);
+                Assert.True(padlock.IsChecked);
+                Assert.Equal(2, runs);
+                Assert.True(painted > 100);
+            });
+        }
+
+        [Fact]
+        public void NumericEntryFormatsCommitsAndFlipsTheSign()
+        {
+            Start();
+            StandIn.RunOnMain(() =>
+            {
+                var view = new NumericEntryView { Format = "F2", Value = 2.5 };
+                var entry = view.Children.OfType<Entry>().Single();
+                Assert.Equal(string.Format("{0:F2}", 2.5), entry.Text);
+
+                entry.Text = "3.75";
+                entry.SendCompleted();
+                Assert.Equal(3.75, view.Value);
+
+                view.Children.OfType<Button>().Single().SendClicked();
+                Assert.Equal(-3.75, view.Value);
+                Assert.Equal(string.Format("{0:F2}", -3.75), entry.Text);
+            });
+        }
+
+        [Fact]
+        public void CompoundPickerKeepsItemAndIndexInStep()
+        {
+            Start();
+            StandIn.RunOnMain(() =>
+            {
+                var picker = new CompoundPicker { ItemsSource = new[] { "a", "b", "c" }, SelectedItem = "b" };
+                Assert.Equal(1, picker.SelectedIndex);
+                picker.SelectedIndex = 2;
+                Assert.Equal("c", picker.SelectedItem);
+            });
+        }
+
+        [Fact]
+        public void WheelTurnsMovesIntoSteps()
+        {
+            Start();
+            var steps = new System.Collections.Generic.List<double>();
+            var wheel = StandIn.RunOnMain(() =>
+            {
+                var w = new Wheel { Command = new RelayCommand<double>(steps.Add) };
+                w.Layout(new Rectangle(0, 0, 50, 200));
+                w.Down(0, 100);
+                return w;
+            });
+            Thread.Sleep(30);
+            StandIn.RunOnMain(() => wheel.Up(0, 60));
+
+            Assert.True(Assert.Single(steps) > 0);
+        }
+
+        [Fact]
+        public void PlotRunsItsLongPressCommand()
+        {
+            Start();
+            int runs = 0;
+            var plot = StandIn.RunOnMain(() => new CustomPlotView { LongPressCommand = new RelayCommand(() => runs++) });
+            plot.TouchDown(10, 10);
+            Until(() => runs == 1);
+        }
+
+        [Fact]
+        public void RepeatersFollowTheirCollection()
+        {
+            Start();
+            StandIn.RunOnMain(() =>
+            {
+                var items = new ObservableCollection<string> { "a", "b" };
+                var template = new DataTemplate(() => new Label());
+                var repeater = new RepeaterView { ItemTemplate = template, ItemsSource = items };
+                var grid = new GridRepeaterView { ItemTemplate = template, ItemsSource = items };
+
+                items.Add("c");
+                items.RemoveAt(0);
+
+                Assert.Equal(new[] { "b", "c" }, repeater.Children.Select(child => child.BindingContext));
+                Assert.Equal(2, ((Grid)grid.Content).Children.Count);
+            });
+        }
+    }
+}
