@@ -1,21 +1,34 @@
-// Stand-in for Android.Content: Context with the app's folders and package name.
+// Stand-in for Android.Content (+ .Res, .PM): Context with the app's folders, services and resources; intents; service binding.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Android.OS;
 using Android.Runtime;
 
 namespace Android.Content
 {
     public class Context : Java.Lang.Object
     {
+        public const string NotificationService = "notification";
+        public const string WifiService = "wifi";
+        public const string InputMethodService = "input_method";
+        public const string LayoutInflaterService = "layout_inflater";
+        public const string BluetoothService = "bluetooth";
         private static string s_packageName;
+        private static readonly Dictionary<string, Java.Lang.Object> s_services = new Dictionary<string, Java.Lang.Object>();
 
         public virtual Context ApplicationContext => Android.App.Application.Context;
 
-        public virtual string PackageName => s_packageName ??= ReadPackageName();
+        public virtual string PackageName => s_packageName ??= StandIn.Manifest?.Root?.Attribute("package")?.Value ?? "com.gardezo.IVAApp";
 
         public Java.IO.File FilesDir => Folder(StandIn.DataDir);
 
         public Java.IO.File CacheDir => Folder(Path.Combine(StandIn.DataDir, ".cache"));
+
+        public Res.Resources Resources { get; } = new Res.Resources();
+
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
 
         private static Java.IO.File Folder(string path)
         {
@@ -23,26 +36,241 @@ namespace Android.Content
             return new Java.IO.File(path);
         }
 
-        private static string ReadPackageName()
+        public Java.Lang.Object GetSystemService(string name)
         {
-            var manifest = StandIn.AppSourceDir == null ? null : Path.Combine(StandIn.AppSourceDir, "AndroidManifest.xml");
-            if (manifest != null && File.Exists(manifest))
+            if (name == LayoutInflaterService)
             {
-                return System.Xml.Linq.XDocument.Load(manifest).Root?.Attribute("package")?.Value;
+                return Android.Views.LayoutInflater.From(this);
             }
-            return "com.gardezo.IVAApp";
+            lock (s_services)
+            {
+                if (!s_services.TryGetValue(name, out var service))
+                {
+                    service = name switch
+                    {
+                        NotificationService => new Android.App.NotificationManager(),
+                        WifiService => new Android.Net.Wifi.WifiManager(),
+                        InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
+                        _ => null,
+                    };
+                    s_services[name] = service;
+                }
+                return service;
+            }
         }
+
+        public Res.TypedArray ObtainStyledAttributes(int[] attrs) => new Res.TypedArray(attrs);
+
+        public void StartActivity(Type activityType) => StartActivity(new Intent(this, activityType));
+
+        public virtual void StartActivity(Intent intent) => StandIn.StartActivity(intent, null);
+
+        /// <summary>Binds to the app's [Service] whose [IntentFilter] has the intent's action (or the intent's class).</summary>
+        public bool BindService(Intent service, IServiceConnection conn, Bind flags) => StandIn.BindService(service, conn, flags);
+    }
+
+    public class Intent : Java.Lang.Object
+    {
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionMain = "android.intent.action.MAIN";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
+        public const string CategoryOpenable = "android.intent.category.OPENABLE";
+        public const string ExtraMimeTypes = "android.intent.extra.MIME_TYPES";
+        private readonly List<string> m_categories = new List<string>();
+
+        public Intent()
+        {
+        }
+
+        public Intent(string action, Android.Net.Uri uri = null)
+        {
+            Action = action;
+            Data = uri;
+        }
+
+        public Intent(Context packageContext, System.Type type)
+        {
+            Component = new ComponentName(packageContext.PackageName, type.FullName);
+            ComponentType = type;
+        }
+
+        public string Action { get; set; }
+        public Android.Net.Uri Data { get; set; }
+        public string Package { get; private set; }
+        public string Type { get; private set; }
+        public ComponentName Component { get; private set; }
+        public IReadOnlyList<string> Categories => m_categories;
+        public Dictionary<string, object> Extras { get; } = new Dictionary<string, object>();
+        internal System.Type ComponentType { get; }
+        internal Action<int, Intent> ResultTarget { get; set; }
+
+        public Intent SetPackage(string packageName)
+        {
+            Package = packageName;
+            return this;
+        }
+
+        public Intent AddCategory(string category)
+        {
+            m_categories.Add(category);
+            return this;
+        }
+
+        public Intent SetType(string type)
+        {
+            Type = type;
+            return this;
+        }
+
+        public Intent PutExtra(string name, string[] value) => Put(name, value);
+
+        public Intent PutExtra(string name, bool value) => Put(name, value);
+
+        public Intent PutExtra(string name, string value) => Put(name, value);
+
+        private Intent Put(string name, object value)
+        {
+            Extras[name] = value;
+            return this;
+        }
+    }
+
+    public sealed class ComponentName : Java.Lang.Object
+    {
+        public ComponentName(string pkg, string cls)
+        {
+            PackageName = pkg;
+            ClassName = cls;
+        }
+
+        public string PackageName { get; }
+        public string ClassName { get; }
+    }
+
+    public interface IServiceConnection
+    {
+        void OnServiceConnected(ComponentName name, IBinder service);
+        void OnServiceDisconnected(ComponentName name);
+    }
+
+    [Flags]
+    public enum Bind
+    {
+        None = 0,
+        AutoCreate = 1,
+    }
+
+    public enum TrimMemory
+    {
+        RunningModerate = 5,
+        RunningLow = 10,
+        RunningCritical = 15,
+        UiHidden = 20,
+        Background = 40,
+        Moderate = 60,
+        Complete = 80,
+    }
+
+    public sealed class ClipData : Java.Lang.Object
+    {
+        public string Label { get; private set; }
+        public string Text { get; private set; }
+
+        public static ClipData NewPlainText(string label, string text) => new ClipData { Label = label, Text = text };
+    }
+
+    public interface IDialogInterface
+    {
+        void Cancel();
+        void Dismiss();
+    }
+
+    public interface IDialogInterfaceOnKeyListener
+    {
+        bool OnKey(IDialogInterface dialog, Android.Views.Keycode keyCode, Android.Views.KeyEvent e);
+    }
+
+    /// <summary>Opens file:// uris, and content:// uris whose path is a local file path (a stand-in document provider).</summary>
+    public class ContentResolver : Java.Lang.Object
+    {
+        public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(uri.Scheme == "file" || uri.Scheme == "content" ? uri.Path : uri.ToString());
     }
 }
 
-namespace Android.App
+namespace Android.Content.Res
 {
-    public class Application : Android.Content.Context
+    public class TypedArray : Java.Lang.Object
     {
-        private static Application s_context;
+        private readonly int[] m_attrs;
 
-        public static Android.Content.Context Context => s_context ??= new Application();
+        internal TypedArray(int[] attrs)
+        {
+            m_attrs = attrs;
+        }
 
-        public override Android.Content.Context ApplicationContext => this;
+        /// <summary>The theme's list divider is a 2 px grey line; other attributes have no drawable.</summary>
+        public Android.Graphics.Drawables.Drawable GetDrawable(int index) => m_attrs[index] == Android.Resource.Attribute.ListDivider
+            ? new Android.Graphics.Drawables.ColorDrawable(new Android.Graphics.Color(unchecked((int)0x1F000000))) { IntrinsicHeight = 2, IntrinsicWidth = 2 }
+            : null;
+
+        public void Recycle()
+        {
+        }
+    }
+
+    /// <summary>Reads the app's values (dimens, colors, strings) from Resources/values/*.xml by the name of the Resource constant.</summary>
+    public class Resources : Java.Lang.Object
+    {
+        public float Density => 2f;
+
+        public int GetDimensionPixelSize(int id)
+        {
+            var value = StandIn.ResourceValue("dimen", StandIn.ResourceName("Dimension", id));
+            var unit = new string(value.SkipWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
+            var number = float.Parse(value.Substring(0, value.Length - unit.Length), System.Globalization.CultureInfo.InvariantCulture);
+            return (int)Math.Round(unit == "px" ? number : number * Density);
+        }
+
+        public int GetColor(int id) => Android.Graphics.Color.ParseColor(StandIn.ResourceValue("color", StandIn.ResourceName("Color", id))).ToArgb();
+
+        public string GetString(int id) => StandIn.ResourceValue("string", StandIn.ResourceName("String", id));
+    }
+}
+
+namespace Android.Content.PM
+{
+    [Flags]
+    public enum ForegroundService
+    {
+        TypeDataSync = 1,
+        TypeMediaPlayback = 2,
+        TypeLocation = 8,
+        TypeConnectedDevice = 16,
+    }
+
+    public enum Permission
+    {
+        Denied = -1,
+        Granted = 0,
+    }
+
+    [Flags]
+    public enum ConfigChanges
+    {
+        Orientation = 128,
+        ScreenLayout = 256,
+        UiMode = 512,
+        ScreenSize = 1024,
+        SmallestScreenSize = 2048,
+    }
+}
+
+namespace Android.Content
+{
+    public class ActivityNotFoundException : Exception
+    {
+        public ActivityNotFoundException(string message) : base(message)
+        {
+        }
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the Xamarin.Forms Android platform start: Forms.Init installs headless platform services on the main looper.
+// Stand-in for the Xamarin.Forms Android platform: Forms.Init (headless platform services on the main looper), FormsAppCompatActivity, renderer bases.
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -10,6 +11,12 @@ using System.Threading.Tasks;
 using Android.OS;
 using Android.Runtime;
 using Xamarin.Forms.Internals;
+using AContext = Android.Content.Context;
+using AListView = Android.Widget.ListView;
+using FApplication = Xamarin.Forms.Application;
+using AView = Android.Views.View;
+using EditText = Android.Widget.EditText;
+using ViewGroup = Android.Views.ViewGroup;
 
 namespace Xamarin.Forms
 {
@@ -32,7 +39,24 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlowDirection(FlowDirection.LeftToRight);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.HeadlessSystemResources>();
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute), typeof(ExportCellAttribute) });
             IsInitialized = true;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportRendererAttribute : HandlerAttribute
+    {
+        public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportCellAttribute : HandlerAttribute
+    {
+        public ExportCellAttribute(Type handler, Type target) : base(handler, target)
+        {
         }
     }
 }
@@ -184,5 +208,261 @@ namespace Xamarin.Forms.Platform.Android
             Add(Device.Styles.ListItemDetailTextStyleKey, 14);
             return resources;
         }
+    }
+}
+
+namespace Xamarin.Forms.Platform.Android
+{
+    /// <summary>Hosts the Forms application headless: its main page is laid out to the screen size and appears while the activity is resumed.</summary>
+    public class FormsAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
+    {
+        private FApplication m_application;
+        private bool m_started;
+
+        protected void LoadApplication(FApplication application)
+        {
+            if (!Forms.IsInitialized)
+            {
+                throw new InvalidOperationException("Call Forms.Init() before LoadApplication()");
+            }
+            m_application = application ?? throw new ArgumentNullException(nameof(application));
+            FApplication.Current = application;
+            application.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(FApplication.MainPage))
+                {
+                    ShowMainPage();
+                }
+            };
+            ShowMainPage();
+        }
+
+        private void ShowMainPage()
+        {
+            var page = m_application.MainPage;
+            page?.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+            if (IsResumed)
+            {
+                page?.SendAppearing();
+            }
+        }
+
+        private protected override void OnLifecycle(int step)
+        {
+            base.OnLifecycle(step);
+            if (m_application == null)
+            {
+                return;
+            }
+            if (step == 2 && !m_started)
+            {
+                m_started = true;
+                m_application.SendStart();
+            }
+            else if (step == 3)
+            {
+                m_application.MainPage?.SendAppearing();
+                if (m_started && m_application.MainPage != null)
+                {
+                    m_application.SendResume();
+                }
+            }
+            else if (step == -3)
+            {
+                m_application.MainPage?.SendDisappearing();
+                m_application.SendSleep();
+            }
+        }
+    }
+
+    public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
+    {
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        {
+            OldElement = oldElement;
+            NewElement = newElement;
+        }
+
+        public TElement OldElement { get; }
+        public TElement NewElement { get; }
+    }
+
+    public interface IVisualElementRenderer
+    {
+        VisualElement Element { get; }
+
+        void SetElement(VisualElement element);
+    }
+
+    /// <summary>A renderer is run by creating it with a Context and giving it its element (SetElement); it is laid out to the element's size, if it has one.</summary>
+    public class VisualElementRenderer<TElement> : ViewGroup, IVisualElementRenderer where TElement : VisualElement
+    {
+        protected VisualElementRenderer(AContext context) : base(context)
+        {
+        }
+
+        public TElement Element { get; private set; }
+
+        VisualElement IVisualElementRenderer.Element => Element;
+
+        void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((TElement)element);
+
+        public void SetElement(TElement element)
+        {
+            var old = Element;
+            if (old != null)
+            {
+                old.PropertyChanged -= OnElementPropertyChanged;
+            }
+            Element = element;
+            if (element != null)
+            {
+                element.PropertyChanged += OnElementPropertyChanged;
+            }
+            OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
+            if (element != null && element.Width > 0)
+            {
+                double scale = Device.Info.ScalingFactor;
+                Layout(0, 0, (int)(element.Width * scale), (int)(element.Height * scale));
+            }
+        }
+
+        protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
+        {
+        }
+
+        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+        }
+    }
+
+    public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : AView
+    {
+        protected ViewRenderer(AContext context) : base(context)
+        {
+        }
+
+        public TNativeView Control { get; private set; }
+
+        protected void SetNativeControl(TNativeView control)
+        {
+            if (Control != null)
+            {
+                RemoveView(Control);
+            }
+            Control = control;
+            (control.Parent as ViewGroup)?.RemoveView(control);
+            AddView(control);
+            control.Layout(0, 0, Width, Height);
+        }
+
+        protected override void OnLayout(bool changed, int left, int top, int right, int bottom) => Control?.Layout(0, 0, right - left, bottom - top);
+    }
+
+    public class EntryRenderer : ViewRenderer<Entry, EditText>
+    {
+        public EntryRenderer(AContext context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+            {
+                if (Control == null)
+                {
+                    SetNativeControl(new EditText(Context));
+                }
+                Control.Text = e.NewElement.Text ?? "";
+                Control.Hint = e.NewElement.Placeholder;
+            }
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == Entry.TextProperty.PropertyName)
+            {
+                Control.Text = Element.Text ?? "";
+            }
+        }
+    }
+
+    public class PickerRenderer : ViewRenderer<Picker, EditText>
+    {
+        public PickerRenderer(AContext context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Picker> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+            {
+                if (Control == null)
+                {
+                    SetNativeControl(new EditText(Context));
+                }
+                UpdatePicker();
+            }
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == Picker.SelectedIndexProperty.PropertyName || e.PropertyName == Picker.TitleProperty.PropertyName)
+            {
+                UpdatePicker();
+            }
+        }
+
+        private void UpdatePicker()
+        {
+            Control.Hint = Element.Title;
+            Control.Text = Element.SelectedIndex >= 0 && Element.SelectedIndex < Element.Items.Count ? Element.Items[Element.SelectedIndex] : "";
+        }
+    }
+
+    public class ScrollViewRenderer : VisualElementRenderer<ScrollView>
+    {
+        public ScrollViewRenderer(AContext context) : base(context)
+        {
+        }
+    }
+
+    public class ListViewRenderer : ViewRenderer<ListView, AListView>
+    {
+        public ListViewRenderer(AContext context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null && Control == null)
+            {
+                SetNativeControl(new AListView(Context));
+            }
+        }
+    }
+
+    public class CellRenderer : IRegisterable
+    {
+        protected Cell Cell { get; set; }
+
+        public AView GetCell(Cell item, AView convertView, ViewGroup parent, AContext context)
+        {
+            Cell = item;
+            return GetCellCore(item, convertView, parent, context);
+        }
+
+        protected virtual AView GetCellCore(Cell item, AView convertView, ViewGroup parent, AContext context) => convertView ?? new global::Android.Widget.LinearLayout(context);
+    }
+
+    /// <summary>The row of a ViewCell: a container (its Forms view lives headless).</summary>
+    public class ViewCellRenderer : CellRenderer
+    {
+        protected override AView GetCellCore(Cell item, AView convertView, ViewGroup parent, AContext context) => convertView ?? new global::Android.Widget.FrameLayout(context);
     }
 }
