@@ -14,6 +14,7 @@ namespace Android.OS
         private readonly List<(long due, Action action)> m_queue = new List<(long, Action)>();
         private readonly System.Threading.Thread m_thread = System.Threading.Thread.CurrentThread;
         private bool m_quit;
+        private bool m_busy;
 
         public static Looper MainLooper { get; private set; }
 
@@ -59,14 +60,14 @@ namespace Android.OS
             }
         }
 
-        /// <summary>True while a message is due now (the queue is not idle).</summary>
-        public bool HasDueMessages
+        /// <summary>True while no message runs and none is due now (delayed ones may wait).</summary>
+        public bool IsIdle
         {
             get
             {
                 lock (m_queue)
                 {
-                    return m_queue.Count > 0 && m_queue[0].due <= Now;
+                    return !m_busy && (m_queue.Count == 0 || m_queue[0].due > Now);
                 }
             }
         }
@@ -115,6 +116,7 @@ namespace Android.OS
                     }
                     action = m_queue[0].action;
                     m_queue.RemoveAt(0);
+                    m_busy = true;
                 }
                 try
                 {
@@ -123,6 +125,10 @@ namespace Android.OS
                 catch (Exception e)
                 {
                     Android.Runtime.StandIn.ReportUncaught(e);
+                }
+                lock (m_queue)
+                {
+                    m_busy = false;
                 }
             }
         }

@@ -159,7 +159,7 @@ namespace Android.Runtime
             {
                 RunOnMain(() => { });
             }
-            while (Looper.MainLooper.HasDueMessages);
+            while (!Looper.MainLooper.IsIdle);
         }
 
         private static readonly List<Activity> s_activities = new List<Activity>();
