@@ -21,7 +21,10 @@ namespace Gardezo.UnifyShared
 
         public static bool IsModelInitialised { get; private set; }
 
-        public static Guid ClientID => ConfigurationManager.AppState.ClientID;
+        /// <summary>
+        /// Tells this run of the app apart; there before the model is built.
+        /// </summary>
+        public static Guid ClientID { get; } = Guid.NewGuid();
 
         public static string Version { get; private set; }
 

@@ -15,8 +15,6 @@ namespace Gardezo.UnifyShared
         private bool m_isTraceSmoothingEnabled;
         private bool m_isHighResolutionSweepEnabled;
 
-        public Guid ClientID { get; set; } = Guid.NewGuid();
-
         public bool IsLightTheme
         {
             get => m_isLightTheme;
