@@ -107,13 +107,19 @@ namespace Gardezo.Report.Version2
             foreach (var item in Items)
             {
                 item.Plot.Background = light ? OxyColors.White : OxyColor.FromRgb(0x22, 0x22, 0x22);
-                item.Plot.TextColor = light ? OxyColor.FromRgb(0x22, 0x22, 0x22) : OxyColor.FromRgb(0xCC, 0xCC, 0xCC);
+                item.Plot.TextColor = item.Plot.PlotAreaBorderColor = light ? OxyColor.FromRgb(0x22, 0x22, 0x22) : OxyColor.FromRgb(0xCC, 0xCC, 0xCC);
+                foreach (var axis in item.Plot.Axes)
+                {
+                    axis.TicklineColor = item.Plot.TextColor;
+                }
+
                 double height = item.FormFactor == PlotFormFactor.Wide ? 400 : item.FormFactor == PlotFormFactor.Standard ? 600 : 800;
+                string svg = SvgExporter.ExportToString(item.Plot, 800, height, false);
 
                 html.Append("<section><h2>").Append(Encode(item.Title)).Append("</h2><p>").Append(Encode(item.Subtitle)).Append("</p><p>")
                     .Append(Encode(item.DateTimeString)).Append(item.Location == null ? "" : " &middot; " + Encode(item.Location)).Append("</p><p>")
                     .Append(string.Concat(item.Tags.Select(tag => "<span class=\"tag\">" + Encode(tag) + "</span>"))).Append("</p>")
-                    .Append(SvgExporter.ExportToString(item.Plot, 800, height, false))
+                    .Append(svg.Substring(svg.IndexOf("<svg")))
                     .Append("<table class=\"data\"><tr>").Append(string.Concat(item.ColumnNames.Select(c => "<th>" + Encode(c) + "</th>"))).Append("</tr>");
 
                 foreach (var row in Lines(item))
