@@ -11,6 +11,7 @@ using Gardezo.UnifyMobile.Views;
 using Gardezo.UnifyMobile.Views.Controls;
 using Gardezo.UnifyMobile.Views.Dialogs;
 using Gardezo.UnifyShared;
+using Gardezo.UnifyShared.Models;
 using Gardezo.UnifyShared.Notifications;
 using Gardezo.UnifyShared.ViewModels;
 using SkiaSharp;
@@ -70,6 +71,13 @@ namespace GardezoUnify.Tests
             StandIn.RunOnMain(() => AppResources.NavigationViewModel.DisplayedPage = AppResources.NavigationViewModel.PageShortcuts.First(s => s.Type == type));
         }
 
+        private static System.Collections.Generic.IEnumerable<Element> All(Element element)
+        {
+            return new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
+        }
+
+        private static Dialog Top(DialogLayout layout) => layout.Children.OfType<Dialog>().LastOrDefault();
+
         [Fact]
         public void StartBuildsTheWindowWithItsMenuAndFollowsTheTheme()
         {
@@ -83,9 +91,12 @@ namespace GardezoUnify.Tests
                 Assert.Equal(AppResources.NavigationViewModel.PageShortcuts, list.ItemsSource);
                 Assert.Equal("Menu", menu.Title);
 
+                var plot = ((ChannelViewModel)new ChannelView { BindingContext = new ChannelViewModel(new ChannelModel()) }.BindingContext).Model.Plot;
                 appState.IsLightTheme = false;
                 Assert.Equal(Color.FromHex("222"), App.Current.Resources["ThemeBackgroundColor"]);
+                Assert.Equal((OxyPlot.OxyColors.Black, OxyPlot.OxyColor.Parse("#CCC")), (plot.PlotAreaBackground, plot.TextColor));
                 appState.IsLightTheme = true;
+                Assert.Equal((OxyPlot.OxyColors.White, OxyPlot.OxyColor.Parse("#222")), (plot.PlotAreaBackground, plot.TextColor));
                 Assert.Equal(Color.FromHex("EFEFF4"), App.Current.Resources["ThemeBackgroundColor"]);
                 Assert.Equal(Color.FromHex("EFEFF4"), ((NavigationPage)window.Detail).BarBackgroundColor);
                 Assert.Equal(Color.FromHex("222"), ((NavigationPage)window.Detail).BarTextColor);
@@ -300,6 +311,89 @@ namespace GardezoUnify.Tests
 
                 Assert.Equal(new[] { "b", "c" }, repeater.Children.Select(child => child.BindingContext));
                 Assert.Equal(2, ((Grid)grid.Content).Children.Count);
+            });
+        }
+
+        [Fact]
+        public void AddedTestShowsItsModeViewWhoseButtonsOpenTheirDialogs()
+        {
+            Gardezo.CaaCore.CaaManager.AddStreamFactory(new SimulatorFactory("PM1012300201"));
+            AppResources.ConfigurationManager.ChangeUserStateDatabasePath(Guid.NewGuid().ToString("N") + ".ivs");
+            var window = Start();
+            var navigation = AppResources.NavigationViewModel;
+            var layout = StandIn.RunOnMain(() => (DialogLayout)Shell(window).Content);
+
+            StandIn.RunOnMain(() => navigation.AddTestCommand.Execute(null));
+            Until(() => Top(layout) is AddTestDialog);
+            StandIn.RunOnMain(() =>
+            {
+                var picker = All(Top(layout)).OfType<CompoundPicker>().First();
+                picker.SelectedItem = ((System.Collections.IEnumerable)picker.ItemsSource).Cast<Gardezo.CaaCore.InstrumentConnection>().Single(i => i.Name == "PM1012300201");
+                Top(layout).OkButton.SendClicked();
+            });
+            Until(() => Shown<ModeView>(window) != null);
+
+            var view = StandIn.RunOnMain(() => Shown<ModeView>(window));
+            var mode = (ModeViewModel)view.BindingContext;
+            var channel = mode.SelectedChannel;
+            var appState = AppResources.ConfigurationManager.AppState;
+            var buttons = StandIn.RunOnMain(() => All(view).OfType<MenuButton>().ToList());
+            void Click(string text) => StandIn.RunOnMain(() => ((BasicButton)buttons.Single(b => b.Text == Gardezo.UnifyShared.Strings.T(text))).Command.Execute(null));
+            void Open<T>(string text, Action<Dialog> change, Func<bool> applied) where T : Dialog
+            {
+                Click(text);
+                Until(() => Top(layout) is T);
+                StandIn.RunOnMain(() =>
+                {
+                    change(Top(layout));
+                    Top(layout).OkButton.SendClicked();
+                    Assert.True(applied(), text);
+                });
+            }
+
+            void Tap(Dialog dialog, int index) => ((TapGestureRecognizer)All(dialog).OfType<Checkbox>().ElementAt(index).GestureRecognizers[0]).SendTapped(null);
+            void Add(Dialog dialog) => All(dialog).OfType<Button>().Single(b => b.Text == "Add").SendClicked();
+
+            StandIn.RunOnMain(() =>
+            {
+                Assert.Same(navigation.DisplayedPage.Mode, mode);
+                Assert.Same(channel.Model.Plot, All(view).OfType<CustomPlotView>().Single().Model);
+            });
+            Click("...");
+            StandIn.RunOnMain(() => Assert.All(buttons.Skip(1), b => Assert.True(b.IsTextVisible)));
+
+            Open<ChannelsConfigurationDialog>("Channels", d => All(d).OfType<NumericEntryView>().First().Value = 1800e6, () => channel.StartFrequency == 1800e6);
+            Open<TracesConfigurationDialog>("Traces", d => Tap(d, 1), () => channel.IsLogY);
+            Open<TraceHoldConfigurationDialog>("TraceHold", d => Tap(d, 0), () => !channel.Traces[1].IsVisible);
+            Open<ExperimentalSettingsDialog>("Experimental", d => Tap(d, 0), () => appState.IsTraceSmoothingEnabled);
+            appState.IsTraceSmoothingEnabled = false;
+            Open<MarkersConfigurationDialog>("Markers", Add, () => channel.Markers.Count == 1);
+            Open<LimitsConfigurationDialog>("Limits", d =>
+            {
+                Add(d);
+                All(d).OfType<NumericEntryView>().Single().Value = -20;
+            }, () => channel.Limits.Single().Value == -20);
+            Open<TagEditDialog>("Tags", d => ((TagEditDialog)d).Value = "Roof", () => mode.TagsViewModel.Tags.Single() == "Roof");
+
+            Click("AddToReport");
+            Until(() => AppResources.ConfigurationManager.UserState.LoadReportItems().Count == 1);
+
+            Click("Traces");
+            StandIn.RunOnMain(() =>
+            {
+                Assert.True(view.OnBackButtonPressed());
+                Assert.Null(Top(layout));
+            });
+
+            Click("Markers");
+            Click("Experimental");
+            Until(() => Top(layout) is ExperimentalSettingsDialog);
+            StandIn.RunOnMain(() =>
+            {
+                navigation.CloseTestCommand.Execute(navigation.PageShortcuts.Single(s => s.Mode == mode));
+                Assert.DoesNotContain(view, layout.ContentLayout.Children);
+                Assert.Null(Top(layout));
+                Assert.False(mode.Instrument.IsConnected);
             });
         }
     }

@@ -78,6 +78,7 @@ namespace Gardezo.UnifyMobile.Views
         {
             m_dialogLayout.Remove(m_channelsConfigurationDialog);
             m_dialogLayout.Remove(m_tracesConfigurationDialog);
+            m_dialogLayout.Remove(m_experimentalSettingsDialog);
             m_dialogLayout.Remove(m_traceHoldConfigurationDialog);
             m_dialogLayout.Remove(m_markersConfigurationDialog);
             m_dialogLayout.Remove(m_limitsConfigurationDialog);
