@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Android.Runtime;
@@ -17,6 +18,7 @@ using Gardezo.UnifyShared.ViewModels;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace GardezoUnify.Tests
@@ -27,6 +29,17 @@ namespace GardezoUnify.Tests
     [Collection("Model")]
     public class FormsUiTests
     {
+        private class PhotoCamera : Gardezo.UnifyShared.Interfaces.ICamera
+        {
+            private readonly string m_path;
+
+            public PhotoCamera(string path) => m_path = path;
+
+            public System.Threading.Tasks.Task<string> TakePhoto() => System.Threading.Tasks.Task.FromResult(m_path);
+
+            public System.Threading.Tasks.Task<string> ChoosePhoto() => TakePhoto();
+        }
+
         public FormsUiTests(ModelFixture model)
         {
             Forms.Init(Android.App.Application.Context, null);
@@ -395,6 +408,95 @@ namespace GardezoUnify.Tests
                 Assert.Null(Top(layout));
                 Assert.False(mode.Instrument.IsConnected);
             });
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task ReportPageListsReordersSavesGeneratesAndEditsItems()
+        {
+            await ReportTests.NewStateWithItems("PM1012300202", 3);
+            var window = Start();
+            Show(NavigationViewModel.PageType.Report);
+            Until(() => Shown<ReportView>(window) != null);
+            var view = StandIn.RunOnMain(() => Shown<ReportView>(window));
+            var vm = (ReportViewModel)view.BindingContext;
+            var list = StandIn.RunOnMain(() => All(view).OfType<ListView>().Single());
+            var ids = vm.Items.Select(i => i.Model.Id).ToList();
+
+            StandIn.RunOnMain(() =>
+            {
+                Assert.Equal(vm.Items, ((ITemplatedItemsView<Cell>)list).TemplatedItems.Select(cell => cell.BindingContext));
+                window.IsPresented = false;
+                var reorder = Shell(window).ToolbarItems[0];
+                Assert.True(reorder.Command.CanExecute(null));
+                reorder.Command.Execute(null);
+                Assert.Equal("Done", reorder.Text);
+                list.NotifyRowTapped(0, null);
+                list.NotifyRowTapped(2, null);
+                Assert.Equal(new[] { ids[1], ids[2], ids[0] }, vm.Items.Select(i => i.Model.Id));
+                reorder.Command.Execute(null);
+
+                var site = All(view).OfType<Entry>().First(e => e.TabIndex == 2);
+                site.Text = "Hill 9";
+                ((IElementController)site).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                ((IElementController)site).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                Assert.Equal("Hill 9", new ReportViewModel().Details.SiteLocation);
+
+                All(view).OfType<DynamicButton>().Single(b => b.Symbol == "solid:file-arrow-down").Command.Execute(null);
+                Assert.StartsWith(AppResources.ConfigurationManager.ReportsFolder, ModelFixture.FileBrowser.Shared.Last());
+
+                list.NotifyRowTapped(1, null);
+            });
+
+            var modals = window.Detail.Navigation.ModalStack;
+            Until(() => modals.Count == 1);
+            var page = StandIn.RunOnMain(() => Assert.IsType<ReportItemEditPage>(((NavigationPage)modals[0]).CurrentPage));
+            var edit = (ReportItemEditViewModel)page.BindingContext;
+            var dialogs = StandIn.RunOnMain(() => All(page).OfType<DialogLayout>().Single());
+            foreach (var tags in new[] { new[] { " ", "Mast 3" }, new[] { "Mast 3" } })
+            {
+                StandIn.RunOnMain(() => All(page).OfType<DynamicButton>().Single(b => b.Text == Icons.TagPlus).Command.Execute(null));
+                Until(() => Top(dialogs) is EntryDialog<string>);
+                StandIn.RunOnMain(() =>
+                {
+                    var tag = (EntryDialog<string>)Top(dialogs);
+                    foreach (var text in tags)
+                    {
+                        tag.Value = text;
+                        tag.OkButton.SendClicked();
+                    }
+
+                    Assert.Equal(tags.Length == 1, Top(dialogs) == tag);
+                    tag.CancelButton.SendClicked();
+                    Assert.Equal(new[] { "Sector A", "Mast 3" }, edit.TagsViewModel.Tags);
+                });
+            }
+
+            string photo = Path.Combine(TempFolder.Create(), "photo.jpg");
+            File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            AppResources.Camera = new PhotoCamera(photo);
+            StandIn.RunOnMain(() => page.ToolbarItems.Single(t => t.Text == "Take photo").Command.Execute(null));
+            Until(() => All(page).OfType<Image>().Single().Source != null);
+            AppResources.Camera = null;
+
+            var alerts = new System.Collections.Generic.List<string>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, alert) =>
+            {
+                alerts.Add(alert.Message);
+                alert.SetResult(false);
+            });
+            StandIn.RunOnMain(() =>
+            {
+                page.IsPlatformEnabled = true;
+                page.ToolbarItems.Single(t => t.Text == "Close").Command.Execute(null);
+            });
+            Until(() => alerts.Count == 1);
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            Assert.Equal(Gardezo.UnifyShared.Strings.T("Reports_ItemUnsavedChanges_DiscardConfirmation"), alerts[0]);
+            Assert.Single(modals);
+
+            StandIn.RunOnMain(() => page.ToolbarItems.Single(t => t.Text == "Save").Command.Execute(null));
+            Until(() => modals.Count == 0);
+            Assert.Contains("Mast 3", new ReportViewModel().Items[1].TagsViewModel.Tags);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace GardezoUnify.Tests
         /// Makes a new state current and adds, from one swept test with a marker and a tag, the
         /// given number of report items.
         /// </summary>
-        private static async Task<ModeViewModel> NewStateWithItems(string device, int count)
+        internal static async Task<ModeViewModel> NewStateWithItems(string device, int count)
         {
             AppResources.ConfigurationManager.ChangeUserStateDatabasePath(Guid.NewGuid().ToString("N") + ".ivs");
             var (mode, _) = await MeasurementTests.StartTest(device);

@@ -35,6 +35,7 @@ namespace Gardezo.UnifyMobile.Views
             InitializeComponent();
 
             BindingContext = vm;
+            m_imageView.SetBinding(Image.SourceProperty, nameof(ReportItemEditViewModel.Image), converter: new Converters.Base64ToImageSourceConverter());
             // CloseCommand is created here before any loading state is known, so its CanExecute is
             // evaluated once BindingContext is set.
             CloseCommand.RaiseCanExecuteChanged();
