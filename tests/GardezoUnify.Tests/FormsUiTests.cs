@@ -13,6 +13,7 @@ using Gardezo.UnifyMobile.Views.Controls;
 using Gardezo.UnifyMobile.Views.Dialogs;
 using Gardezo.UnifyShared;
 using Gardezo.UnifyShared.Models;
+using Gardezo.UnifyShared.Models.Calibration;
 using Gardezo.UnifyShared.Notifications;
 using Gardezo.UnifyShared.ViewModels;
 using SkiaSharp;
@@ -497,6 +498,57 @@ namespace GardezoUnify.Tests
             StandIn.RunOnMain(() => page.ToolbarItems.Single(t => t.Text == "Save").Command.Execute(null));
             Until(() => modals.Count == 0);
             Assert.Contains("Mast 3", new ReportViewModel().Items[1].TagsViewModel.Tags);
+        }
+
+        [Fact]
+        public void DevicesAndCalibrationListTheInstrumentsAndEveryWatermarkPaints()
+        {
+            var factory = new SimulatorFactory("PM1012300203");
+            Gardezo.CaaCore.CaaManager.AddStreamFactory(factory);
+            var window = Start();
+            ListView List(PageView view) => All(view).OfType<ListView>().Single();
+            System.Collections.Generic.List<object> Rows(PageView view) => ((ITemplatedItemsView<Cell>)List(view)).TemplatedItems.Select(cell => cell.BindingContext).ToList();
+
+            Show(NavigationViewModel.PageType.Devices);
+            Until(() => Shown<DevicesView>(window) is DevicesView devices && Rows(devices).OfType<Gardezo.CaaCore.InstrumentConnection>().Any(i => i.Name == "PM1012300203"));
+            StandIn.RunOnMain(() =>
+            {
+                var cells = ((ITemplatedItemsView<Cell>)List(Shown<DevicesView>(window))).TemplatedItems.OfType<ViewCell>();
+                var row = cells.Single(c => ((Gardezo.CaaCore.InstrumentConnection)c.BindingContext).Name == "PM1012300203");
+                All(row.View).OfType<Button>().Single(b => b.IsVisible).SendClicked();
+            });
+
+            Show(NavigationViewModel.PageType.Calibration);
+            Until(() => Shown<CalibrationView>(window) is CalibrationView calibration && Rows(calibration).Cast<CalCollection>().Any(c => c.Instrument.Name == "PM1012300203"));
+            StandIn.RunOnMain(() =>
+            {
+                var calibration = Shown<CalibrationView>(window);
+                List(calibration).NotifyRowTapped(Rows(calibration).FindIndex(c => ((CalCollection)c).Instrument.Name == "PM1012300203"), null);
+            });
+            Until(() => factory["PM1012300203"].IdentifyCount == 1);
+
+            Show(NavigationViewModel.PageType.Report);
+            Until(() => Shown<ReportView>(window) != null);
+            Show(NavigationViewModel.PageType.Notifications);
+            Until(() => Shown<NotificationsView>(window) != null);
+            StandIn.RunOnMain(() =>
+            {
+                var views = ((DialogLayout)Shell(window).Content).ContentLayout.Children;
+                Assert.Equal(4, views.Count);
+                foreach (var view in views)
+                {
+                    int painted = 0;
+                    var canvas = All(view).OfType<SKCanvasView>().Single();
+                    canvas.PaintSurface += (s, e) =>
+                    {
+                        using var bitmap = SKBitmap.FromImage(e.Surface.Snapshot());
+                        painted = bitmap.Pixels.Count(p => p.Alpha > 0);
+                    };
+                    canvas.Layout(new Rectangle(0, 0, 230, 230));
+                    Assert.True(painted > 100, view.GetType().Name);
+                }
+            });
+            Gardezo.CaaCore.CaaManager.ConnectedInstruments.Single(i => i.Name == "PM1012300203").Disconnect();
         }
     }
 }

@@ -186,7 +186,7 @@ namespace Gardezo.UnifyShared.ViewModels
         {
             IsLoading = true;
 
-            if (m_userState != AppResources.ConfigurationManager.UserState)
+            if (m_userState != AppResources.ConfigurationManager.UserState || m_userState == null)
             {
                 if (m_userState != null)
                 {
