@@ -217,6 +217,33 @@ namespace GardezoUnify.Tests
 
                 Assert.Equal("Edit Tag", new TranslateExtension { Text = "EditTag" }.ProvideValue(null));
                 Assert.Equal(false, InverseBooleanConverter.Default.Convert(true, null, null, null));
+
+                var marker = new MarkerViewModel(new MarkerModel { Number = 2 });
+                var conversions = new (IValueConverter Converter, object Value, object Parameter, object Expected)[]
+                {
+                    (new Base64ToImageSourceConverter(), null, null, null),
+                    (new CalStatusToColorConverter(), Gardezo.CaaCommon.CalStatus.Calibrated, null, Color.FromHex("#6CB042")),
+                    (new CalStatusToColorConverter(), Gardezo.CaaCommon.CalStatus.Aborted, null, Color.FromHex("#CC0000")),
+                    (new CalStatusToColorConverter(), null, null, Color.Gray),
+                    (new EnumStringConverter(), TagScope.Group, null, "Group"),
+                    (new GreaterThanZeroConverter(), 3, null, true),
+                    (new GreaterThanZeroConverter(), null, null, false),
+                    (new HasItemsConverter(), new[] { 1 }, null, true),
+                    (new HasItemsConverter(), Enumerable.Range(0, 2), null, false),
+                    (new InstrumentTypeToLongNameConverter(), Gardezo.UnifyShared.Enums.InstrumentType.PimAnalyzer, null, "PIM Analyzer"),
+                    (new IsPassingToColorConverter(), false, null, Color.FromHex("#88FF0000")),
+                    (new MarkerToStringConverter(), marker, null, marker.FullText),
+                    (new MarkerToStringConverter(), "M1", null, ""),
+                    (new ObjectRefToBooleanConverter(), null, "Invert", true),
+                    (new ObjectRefToBooleanConverter(), null, null, false),
+                    (new StringDoubleConverter(), 2.5, null, 2.5.ToString()),
+                    (new TagScopeToColorConverter(), TagScope.Project, null, Color.FromHex("#FF008806")),
+                    (new TagScopeToColorConverter(), (TagScope)99, null, Color.Transparent),
+                };
+                Assert.All(conversions, c => Assert.Equal(c.Expected, c.Converter.Convert(c.Value, typeof(object), c.Parameter, null)));
+                Assert.IsType<StreamImageSource>(new Base64ToImageSourceConverter().Convert("/9j/2Q==", null, null, null));
+                Assert.Equal(TagScope.Scene, new EnumStringConverter().ConvertBack("Scene", typeof(TagScope), null, null));
+                Assert.Equal((2.5, "x"), (new StringDoubleConverter().ConvertBack(2.5.ToString(), null, null, null), new StringDoubleConverter().ConvertBack("x", null, null, null)));
             });
         }
 
@@ -549,6 +576,29 @@ namespace GardezoUnify.Tests
                 }
             });
             Gardezo.CaaCore.CaaManager.ConnectedInstruments.Single(i => i.Name == "PM1012300203").Disconnect();
+        }
+
+        [Fact]
+        public void ConfigurationDialogsRebuildARowWhenItsTypeChanges()
+        {
+            Start();
+            StandIn.RunOnMain(() =>
+            {
+                var channel = new ChannelViewModel(new ChannelModel());
+                channel.AddMarkerCommand.Execute(null);
+                channel.AddLimitCommand.Execute(null);
+                var layout = new DialogLayout();
+                var markers = new MarkersConfigurationDialog(channel, layout);
+                var limits = new LimitsConfigurationDialog(channel, layout);
+                Assert.Empty(All(markers).OfType<NumericEntryView>());
+                Assert.Single(All(limits).OfType<NumericEntryView>());
+
+                channel.Markers[0].Model.Type = Gardezo.Platform.Plots.MarkerType.Value;
+                channel.Limits[0].Type = Gardezo.Platform.Plots.LimitType.Tolerance;
+
+                Assert.Single(All(markers).OfType<NumericEntryView>());
+                Assert.Equal(2, All(limits).OfType<NumericEntryView>().Count());
+            });
         }
     }
 }
