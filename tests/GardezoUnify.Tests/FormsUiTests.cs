@@ -369,6 +369,8 @@ namespace GardezoUnify.Tests
             StandIn.RunOnMain(() =>
             {
                 var picker = All(Top(layout)).OfType<CompoundPicker>().First();
+                Assert.Contains("PM1012300201", picker.Items);
+                Assert.Contains("PIM Analyzer", All(Top(layout)).OfType<CompoundPicker>().Last().Items);
                 picker.SelectedItem = ((System.Collections.IEnumerable)picker.ItemsSource).Cast<Gardezo.CaaCore.InstrumentConnection>().Single(i => i.Name == "PM1012300201");
                 Top(layout).OkButton.SendClicked();
             });

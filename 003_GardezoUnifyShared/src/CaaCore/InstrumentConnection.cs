@@ -63,6 +63,11 @@ namespace Gardezo.CaaCore
         }
 
         /// <summary>
+        /// The name, as pickers show it.
+        /// </summary>
+        public override string ToString() => Name;
+
+        /// <summary>
         /// Opens the connection and reads the identity; does nothing when connected.
         /// </summary>
         public async Task Connect()

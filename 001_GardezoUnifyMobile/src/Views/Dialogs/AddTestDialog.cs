@@ -23,7 +23,7 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
                 Children =
                 {
                     Choice("Instrument", nameof(AddTestViewModel.Instruments), nameof(AddTestViewModel.SelectedInstrument)),
-                    Choice("TestType", nameof(AddTestViewModel.TestTypes), nameof(AddTestViewModel.SelectedTestType)),
+                    Choice("TestType", nameof(AddTestViewModel.TestTypes), nameof(AddTestViewModel.SelectedTestType), new Converters.InstrumentTypeToLongNameConverter()),
                 },
             };
         }

@@ -145,9 +145,9 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
             return Row(key, entry);
         }
 
-        protected static View Choice(string key, string itemsPath, string selectedPath)
+        protected static View Choice(string key, string itemsPath, string selectedPath, IValueConverter itemText = null)
         {
-            var picker = new CompoundPicker();
+            var picker = new CompoundPicker { ItemStringConverter = itemText };
             picker.SetBinding(CompoundPicker.ItemsSourceProperty, itemsPath);
             picker.SetBinding(CompoundPicker.SelectedItemProperty, selectedPath, BindingMode.TwoWay);
             return Row(key, picker);
