@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 namespace Gardezo.UnifyAndroid {
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "12.3.3.31")]
     public partial class Resource {
         
         public class Drawable {
@@ -222,7 +221,7 @@ namespace Gardezo.UnifyAndroid {
             
             public const int ic_add_black_24dp = 2131165297;
             
-            public const int ic_arrow_down_24dp = 2131165298;
+            public const int ic_arrow_back_24dp = 2131165298;
             
             public const int ic_clock_black_24dp = 2131165299;
             

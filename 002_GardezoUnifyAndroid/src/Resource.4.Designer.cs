@@ -96,13 +96,13 @@ namespace Gardezo.UnifyAndroid {
             public const int AdvancedListViewItem = 2131427357;
             
             // aapt resource value: 0x7f0b001e
-            public const int BasicButtonLayout = 2131427358;
+            public const int basic_button = 2131427358;
             
             // aapt resource value: 0x7f0b001f
-            public const int BasicPickerItemLayout = 2131427359;
+            public const int basic_picker_item = 2131427359;
             
             // aapt resource value: 0x7f0b0020
-            public const int BasicPickerLayout = 2131427360;
+            public const int basic_picker = 2131427360;
             
             // aapt resource value: 0x7f0b0021
             public const int BottomTabLayout = 2131427361;
@@ -114,7 +114,7 @@ namespace Gardezo.UnifyAndroid {
             public const int browser_actions_context_menu_row = 2131427363;
             
             // aapt resource value: 0x7f0b0024
-            public const int CreateStateLayout = 2131427364;
+            public const int CreateState_Fragment = 2131427364;
             
             // aapt resource value: 0x7f0b0025
             public const int custom_dialog = 2131427365;
@@ -186,10 +186,10 @@ namespace Gardezo.UnifyAndroid {
             public const int image_frame = 2131427387;
             
             // aapt resource value: 0x7f0b003c
-            public const int IPAPIMTestingStateOptionsLayout = 2131427388;
+            public const int IPAPIMTestingStateFragment = 2131427388;
             
             // aapt resource value: 0x7f0b003d
-            public const int LargeDialogContainerLayout = 2131427389;
+            public const int FragmentContainer = 2131427389;
             
             // aapt resource value: 0x7f0b003e
             public const int material_chip_input_combo = 2131427390;
@@ -429,13 +429,13 @@ namespace Gardezo.UnifyAndroid {
             public const int ShellContent = 2131427468;
             
             // aapt resource value: 0x7f0b008d
-            public const int StateCreationOptionLayout = 2131427469;
+            public const int CreationOption_Item = 2131427469;
             
             // aapt resource value: 0x7f0b008e
-            public const int StateListItemLayout = 2131427470;
+            public const int StateManagerListItem = 2131427470;
             
             // aapt resource value: 0x7f0b008f
-            public const int StateManagerLayout = 2131427471;
+            public const int StateManager = 2131427471;
             
             // aapt resource value: 0x7f0b0090
             public const int support_simple_spinner_dropdown_item = 2131427472;
@@ -489,7 +489,7 @@ namespace Gardezo.UnifyAndroid {
             public const int text_view_without_line_height = 2131427488;
             
             // aapt resource value: 0x7f0b00a1
-            public const int TextViewItemLayout = 2131427489;
+            public const int Choice_Item = 2131427489;
             
             // aapt resource value: 0x7f0b00a2
             public const int Toolbar = 2131427490;
@@ -505,10 +505,10 @@ namespace Gardezo.UnifyAndroid {
         public class Menu {
             
             // aapt resource value: 0x7f0c0000
-            public const int DoneToolbar = 2131492864;
+            public const int select_device_model = 2131492864;
             
             // aapt resource value: 0x7f0c0001
-            public const int StateManagerToolbar = 2131492865;
+            public const int state_manager = 2131492865;
             
             static Menu() {
                 global::Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -51,6 +51,7 @@ namespace Android.Content
                         NotificationService => new Android.App.NotificationManager(),
                         WifiService => new Android.Net.Wifi.WifiManager(),
                         InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
+                        BluetoothService => new Android.Bluetooth.BluetoothManager(),
                         _ => null,
                     };
                     s_services[name] = service;
@@ -74,6 +75,8 @@ namespace Android.Content
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
+        public const string ActionSend = "android.intent.action.SEND";
+        public const string ExtraStream = "android.intent.extra.STREAM";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraMimeTypes = "android.intent.extra.MIME_TYPES";
         private readonly List<string> m_categories = new List<string>();
@@ -127,6 +130,8 @@ namespace Android.Content
         public Intent PutExtra(string name, bool value) => Put(name, value);
 
         public Intent PutExtra(string name, string value) => Put(name, value);
+
+        public Intent PutExtra(string name, IParcelable value) => Put(name, value);
 
         private Intent Put(string name, object value)
         {
@@ -194,6 +199,44 @@ namespace Android.Content
     public class ContentResolver : Java.Lang.Object
     {
         public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(uri.Scheme == "file" || uri.Scheme == "content" ? uri.Path : uri.ToString());
+
+        /// <summary>One row with the file's display name and size (the openable columns).</summary>
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) =>
+            new Android.Database.Cursor(new[] { Android.Provider.OpenableColumns.DisplayName, Android.Provider.OpenableColumns.Size },
+                new[] { uri.LastPathSegment, File.Exists(uri.Path) ? new FileInfo(uri.Path).Length.ToString() : null });
+    }
+}
+
+namespace Android.Database
+{
+    public interface ICursor : IDisposable
+    {
+        bool MoveToFirst();
+        int GetColumnIndex(string columnName);
+        string GetString(int columnIndex);
+        void Close();
+    }
+
+    /// <summary>A one-row cursor.</summary>
+    internal sealed class Cursor : Java.Lang.Object, ICursor
+    {
+        private readonly string[] m_columns;
+        private readonly string[] m_row;
+
+        public Cursor(string[] columns, string[] row)
+        {
+            (m_columns, m_row) = (columns, row);
+        }
+
+        public bool MoveToFirst() => true;
+
+        public int GetColumnIndex(string columnName) => Array.IndexOf(m_columns, columnName);
+
+        public string GetString(int columnIndex) => m_row[columnIndex];
+
+        public void Close()
+        {
+        }
     }
 }
 

@@ -178,7 +178,7 @@ namespace Android.Graphics.Drawables
 
 namespace Android.Net
 {
-    public sealed class Uri : Java.Lang.Object
+    public sealed class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         private readonly string m_text;
 
@@ -243,6 +243,12 @@ namespace Android.Provider
     public static class Settings
     {
         public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
+    }
+
+    public static class OpenableColumns
+    {
+        public const string DisplayName = "_display_name";
+        public const string Size = "_size";
     }
 }
 

@@ -240,6 +240,10 @@ namespace Android.OS
     {
     }
 
+    public interface IParcelable
+    {
+    }
+
     public class Binder : Java.Lang.Object, IBinder
     {
         internal Handler Target { get; set; }

@@ -8,13 +8,11 @@ using Java.Lang;
 using Java.Net;
 using Gardezo.CaaCore;
 using Gardezo.Platform;
-using Gardezo.Platform.ProtoMan;
 using Gardezo.UnifyApi;
 using Gardezo.UnifyApi.Android;
 using Gardezo.Bluetooth.Android;
 using Gardezo.UnifyMobile;
 using Gardezo.UnifyShared;
-using Gardezo.UnifyShared.Api;
 using Gardezo.UnifyShared.Interfaces;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
@@ -88,7 +86,6 @@ namespace Gardezo.UnifyAndroid.Api
                 AppCenter.LogLevel = LogLevel.Verbose;
                 AppCenter.Start(SoftwareInfo.IsBetaVersion ? "<APPCENTER_ANDROID_BETA_SECRET>" : "<APPCENTER_ANDROID_SECRET>",
                     typeof(Crashes), typeof(Analytics));
-                AppCenter.SetUserId(AppResources.ClientID.ToString());
 
                 Gardezo.Report.Version2.Bundle.Context = this;
 
@@ -114,6 +111,7 @@ namespace Gardezo.UnifyAndroid.Api
                     new FileBrowser(),
                     SoftwareInfo.Version,
                     Build.Brand + " " + Build.Model);
+                AppCenter.SetUserId(AppResources.ClientID.ToString());
 
                 //enable location gathering whilst the app is in the foreground
                 ForegroundTracker.Instance.RunningInForegroundChanged += (s, e) => ((Locator)AppResources.Locator).IsEnabled = ((ForegroundTracker)s).RunningInForeground;

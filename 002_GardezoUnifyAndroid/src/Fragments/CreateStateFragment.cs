@@ -13,7 +13,7 @@ using Android.OS;
 using GalaSoft.MvvmLight;
 using Java.IO;
 using Gardezo.UnifyShared;
-using Gardezo.UnifyShared.AppResources;
+using static Gardezo.UnifyShared.AppResources;
 using Gardezo.UnifyShared.ViewModels;
 using static Gardezo.UnifyShared.ViewModels.StateManagerViewModel;
 using AView = Android.Views.View;
@@ -142,7 +142,7 @@ namespace Gardezo.UnifyAndroid.Fragments {
             // A null path means no state was created, and the active database is left as it was.
             var newStatePath = this.ViewModel.AddStateFromOptions(suggestedName);
             if (newStatePath != null) {
-                ConfigurationManager.ChangeUserStateDatabasePath(newStatePath);
+                AppResources.ConfigurationManager.ChangeUserStateDatabasePath(newStatePath);
             }
             // The temporary copy is deleted only after AddStateFromOptions returns, since that
             // call reads from ImportFilePath.
@@ -243,7 +243,7 @@ namespace Gardezo.UnifyAndroid.Fragments {
                             if (error == null) {
                                 var newStatePath = this.m_fragment.ViewModel.AddStateFromOptions();
                                 if (newStatePath != null) {
-                                    ConfigurationManager.ChangeUserStateDatabasePath(newStatePath);
+                                    AppResources.ConfigurationManager.ChangeUserStateDatabasePath(newStatePath);
                                 }
                                 ((AndroidX.Fragment.App.DialogFragment)m_fragment.ParentFragment).Dismiss();
                             } else {

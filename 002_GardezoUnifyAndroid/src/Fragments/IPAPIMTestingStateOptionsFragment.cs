@@ -6,7 +6,7 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.CoordinatorLayout.Widget;
 using AndroidX.Fragment.App;
 using Gardezo.UnifyShared;
-using Gardezo.UnifyShared.AppResources;
+using static Gardezo.UnifyShared.AppResources;
 using Gardezo.UnifyShared.ViewModels;
 using Android.OS;
 using Android.Views;
@@ -118,7 +118,7 @@ namespace Gardezo.UnifyAndroid.Fragments {
                 if (error == null) {
                     var newStatePath = this.ViewModel.AddStateFromOptions();
                     if (newStatePath != null) {
-                        ConfigurationManager.ChangeUserStateDatabasePath(newStatePath);
+                        AppResources.ConfigurationManager.ChangeUserStateDatabasePath(newStatePath);
                     }
                     ((DialogFragment)(ParentFragment)).Dismiss();
                 } else {

@@ -3,7 +3,7 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using AndroidX.Fragment.App;
-using Gardezo.UnifyShared.AppResources;
+using static Gardezo.UnifyShared.AppResources;
 using Gardezo.UnifyShared.ViewModels;
 using Java.Interop;
 using Android.Runtime;

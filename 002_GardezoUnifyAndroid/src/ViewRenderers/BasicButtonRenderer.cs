@@ -51,7 +51,7 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
         {
             base.OnElementPropertyChanged(sender,e);
 
-            if(e.PropertyName == Layout.PaddingProperty.PropertyName)
+            if(e.PropertyName == Xamarin.Forms.Layout.PaddingProperty.PropertyName)
             {
                 Control.SetPadding(Convert.ToInt32(Element.Padding.Left), Convert.ToInt32(Element.Padding.Top), Convert.ToInt32(Element.Padding.Right), Convert.ToInt32(Element.Padding.Bottom));
             }
@@ -70,7 +70,7 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
                 case MotionEventActions.Up:
                     if(m_wasDown)
                     {
-                        var rect = new Rect(RootLayout.Left, RootLayout.Top, RootLayout.Right, RootLayout.Bottom);
+                        var rect = new Android.Graphics.Rect(RootLayout.Left, RootLayout.Top, RootLayout.Right, RootLayout.Bottom);
                         // Touch coordinates are local to the view, so they are offset by its
                         // position before the bounds test.
                         if (rect.Contains(RootLayout.Left + (int)e.GetX(), v.Top + (int)e.GetY()))

@@ -66,17 +66,20 @@ namespace Gardezo.UnifyShared.ViewModels
         public IList<Instrument> IPAInstruments { get; }
 
         /// <summary>
-        /// Choosing an instrument offers its bands.
+        /// Choosing an instrument offers its bands; they are in place when the change is raised.
         /// </summary>
         public Instrument SelectedIPAInstrument
         {
             get => m_selectedIPAInstrument;
             set
             {
-                if (Set(ref m_selectedIPAInstrument, value))
+                if (m_selectedIPAInstrument != value)
                 {
-                    BandNames = value?.Bands.Select(band => band.Name).ToList();
-                    SelectedBandName = null;
+                    m_bandNames = value?.Bands.Select(band => band.Name).ToList();
+                    m_selectedBandName = null;
+                    Set(ref m_selectedIPAInstrument, value);
+                    RaisePropertyChanged(nameof(BandNames));
+                    RaisePropertyChanged(nameof(SelectedBandName));
                 }
             }
         }
