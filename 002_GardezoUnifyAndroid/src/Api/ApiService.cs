@@ -86,6 +86,7 @@ namespace Gardezo.UnifyAndroid.Api
                 AppCenter.LogLevel = LogLevel.Verbose;
                 AppCenter.Start(SoftwareInfo.IsBetaVersion ? "<APPCENTER_ANDROID_BETA_SECRET>" : "<APPCENTER_ANDROID_SECRET>",
                     typeof(Crashes), typeof(Analytics));
+                AppCenter.SetUserId(AppResources.ClientID.ToString());
 
                 Gardezo.Report.Version2.Bundle.Context = this;
 
@@ -111,7 +112,6 @@ namespace Gardezo.UnifyAndroid.Api
                     new FileBrowser(),
                     SoftwareInfo.Version,
                     Build.Brand + " " + Build.Model);
-                AppCenter.SetUserId(AppResources.ClientID.ToString());
 
                 //enable location gathering whilst the app is in the foreground
                 ForegroundTracker.Instance.RunningInForegroundChanged += (s, e) => ((Locator)AppResources.Locator).IsEnabled = ((ForegroundTracker)s).RunningInForeground;
