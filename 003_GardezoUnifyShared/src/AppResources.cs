@@ -34,12 +34,6 @@ namespace Gardezo.UnifyShared
 
         public static IMemoryManager MemoryManager { get; private set; }
 
-        public static IAuthenticator Authenticator { get; private set; }
-
-        public static IAppCenter AppCenter { get; private set; }
-
-        public static IAudio Audio { get; private set; }
-
         public static IFileBrowser FileBrowser { get; private set; }
 
         public static ConfigurationManager ConfigurationManager { get; private set; }
@@ -73,9 +67,6 @@ namespace Gardezo.UnifyShared
 
             Locator = locator;
             MemoryManager = memoryManager;
-            Authenticator = authenticator;
-            AppCenter = appCenter;
-            Audio = audio;
             FileBrowser = fileBrowser;
             Version = version;
             DeviceName = deviceName;

@@ -61,8 +61,6 @@ namespace Gardezo.UnifyShared
             private set => Set(ref m_userState, value);
         }
 
-        public string UserStateDatabasePath => UserState?.Path;
-
         public void SaveAppState()
         {
             lock (m_serializer)

@@ -72,14 +72,14 @@ namespace Gardezo.UnifyShared
             Execute("INSERT OR REPLACE INTO Properties (Key, Value) VALUES ($key, $value)", ("$key", key), ("$value", value));
         }
 
-        public SqliteConnection Open()
+        private SqliteConnection Open()
         {
             var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Path, Pooling = false }.ToString());
             connection.Open();
             return connection;
         }
 
-        public void Execute(string sql, params (string Name, object Value)[] parameters)
+        private void Execute(string sql, params (string Name, object Value)[] parameters)
         {
             using (var connection = Open())
             using (var command = new SqliteCommand(sql, connection))

@@ -7,7 +7,7 @@ namespace Gardezo.UnifyShared.ViewModels
     {
         public void ShareState()
         {
-            AppResources.FileBrowser.ShareFile(AppResources.ConfigurationManager.UserStateDatabasePath);
+            AppResources.FileBrowser.ShareFile(AppResources.ConfigurationManager.UserState.Path);
         }
     }
 }
