@@ -12,8 +12,6 @@ namespace Gardezo.UnifyShared
         private bool m_isLightTheme;
         private bool m_isNavPinned;
         private string m_userStateDatabaseFileName;
-        private bool m_isTraceSmoothingEnabled;
-        private bool m_isHighResolutionSweepEnabled;
 
         public bool IsLightTheme
         {
@@ -34,24 +32,6 @@ namespace Gardezo.UnifyShared
         {
             get => m_userStateDatabaseFileName;
             set => Set(ref m_userStateDatabaseFileName, value);
-        }
-
-        /// <summary>
-        /// Experimental: sweeps are smoothed.
-        /// </summary>
-        public bool IsTraceSmoothingEnabled
-        {
-            get => m_isTraceSmoothingEnabled;
-            set => Set(ref m_isTraceSmoothingEnabled, value);
-        }
-
-        /// <summary>
-        /// Experimental: sweeps take twice the points.
-        /// </summary>
-        public bool IsHighResolutionSweepEnabled
-        {
-            get => m_isHighResolutionSweepEnabled;
-            set => Set(ref m_isHighResolutionSweepEnabled, value);
         }
 
         /// <summary>

@@ -27,7 +27,30 @@ namespace Android.Bluetooth
 
         public bool IsEnabled => true;
 
-        public ICollection<BluetoothDevice> BondedDevices => m_bonded.ToList();
+        public ICollection<BluetoothDevice> BondedDevices
+        {
+            get
+            {
+                lock (m_bonded)
+                {
+                    return m_bonded.ToList();
+                }
+            }
+        }
+
+        /// <summary>The bonded simulated instrument of that name; pairs a new one when there is none.</summary>
+        internal SimulatedInstrument Bond(string name)
+        {
+            lock (m_bonded)
+            {
+                var device = m_bonded.FirstOrDefault(d => d.Name == name);
+                if (device == null)
+                {
+                    m_bonded.Add(device = new BluetoothDevice(new SimulatedInstrument(name)));
+                }
+                return device.Instrument;
+            }
+        }
     }
 
     public sealed class BluetoothDevice : Java.Lang.Object

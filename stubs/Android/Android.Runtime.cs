@@ -371,6 +371,9 @@ namespace Android.Runtime
             }
         }
 
+        /// <summary>The simulated instrument bonded with the phone under that name; pairs a new one when there is none.</summary>
+        public static Gardezo.Simulation.SimulatedInstrument BluetoothInstrument(string name) => Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Bond(name);
+
         internal static void ReportUncaught(Exception e)
         {
             UncaughtErrors.Enqueue(e);

@@ -63,7 +63,7 @@ namespace GardezoUnify.AndroidTests
     }
 
     [Collection("App")]
-    public class AppTests
+    public partial class AppTests
     {
         private const string Instrument = "PM1012300001";
 

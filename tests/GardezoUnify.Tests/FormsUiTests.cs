@@ -408,8 +408,6 @@ namespace GardezoUnify.Tests
             Open<ChannelsConfigurationDialog>("Channels", d => All(d).OfType<NumericEntryView>().First().Value = 1800e6, () => channel.StartFrequency == 1800e6);
             Open<TracesConfigurationDialog>("Traces", d => Tap(d, 1), () => channel.IsLogY);
             Open<TraceHoldConfigurationDialog>("TraceHold", d => Tap(d, 0), () => !channel.Traces[1].IsVisible);
-            Open<ExperimentalSettingsDialog>("Experimental", d => Tap(d, 0), () => appState.IsTraceSmoothingEnabled);
-            appState.IsTraceSmoothingEnabled = false;
             Open<MarkersConfigurationDialog>("Markers", Add, () => channel.Markers.Count == 1);
             Open<LimitsConfigurationDialog>("Limits", d =>
             {
@@ -581,25 +579,46 @@ namespace GardezoUnify.Tests
         }
 
         [Fact]
-        public void ConfigurationDialogsRebuildARowWhenItsTypeChanges()
+        public void MarkerAndLimitTypesAreChosenInTheirDialogs()
         {
             Start();
             StandIn.RunOnMain(() =>
             {
-                var channel = new ChannelViewModel(new ChannelModel());
-                channel.AddMarkerCommand.Execute(null);
-                channel.AddLimitCommand.Execute(null);
+                var channel = new ChannelViewModel(new ChannelModel { StartHz = 100e6, StopHz = 300e6, Points = 3 });
+                channel.AddSweep(100e6, 300e6, new[] { -30.0, -20, -25 });
                 var layout = new DialogLayout();
                 var markers = new MarkersConfigurationDialog(channel, layout);
                 var limits = new LimitsConfigurationDialog(channel, layout);
+                void Add(Dialog dialog) => All(dialog).OfType<Button>().Single(b => b.Text == "Add").SendClicked();
+                void Choose(Dialog dialog, int row, string type)
+                {
+                    var picker = All(dialog).OfType<CompoundPicker>().ElementAt(row);
+                    picker.SelectedIndex = picker.Items.IndexOf(type);
+                }
+                void Type(NumericEntryView view, string text)
+                {
+                    var entry = view.Children.OfType<Entry>().Single();
+                    entry.Text = text;
+                    entry.SendCompleted();
+                }
+
+                Add(markers);
+                Add(markers);
                 Assert.Empty(All(markers).OfType<NumericEntryView>());
-                Assert.Single(All(limits).OfType<NumericEntryView>());
+                Choose(markers, 0, "Value");
+                Type(All(markers).OfType<NumericEntryView>().Single(), "290000000");
+                Assert.Equal(new[] { "M1 Value: 300.000 MHz, -25.00 dB", "M2 Max: 200.000 MHz, -20.00 dB" }, channel.Markers.Select(m => m.FullText));
 
-                channel.Markers[0].Model.Type = Gardezo.Platform.Plots.MarkerType.Value;
-                channel.Limits[0].Type = Gardezo.Platform.Plots.LimitType.Tolerance;
-
-                Assert.Single(All(markers).OfType<NumericEntryView>());
-                Assert.Equal(2, All(limits).OfType<NumericEntryView>().Count());
+                Add(limits);
+                Add(limits);
+                Choose(limits, 0, "Minimum");
+                Choose(limits, 1, "Tolerance");
+                var entries = All(limits).OfType<NumericEntryView>().ToList();
+                Type(entries[0], "-25");
+                Type(entries[1], "-25");
+                Type(entries[2], "5");
+                Assert.Equal(new[] { ("Minimum", OxyPlot.OxyColors.Red), ("Tolerance", OxyPlot.OxyColors.LimeGreen), ("Tolerance", OxyPlot.OxyColors.LimeGreen) },
+                    channel.Model.Plot.Annotations.OfType<OxyPlot.Annotations.LineAnnotation>().Select(a => (a.Text, a.Color)));
             });
         }
     }

@@ -75,37 +75,6 @@ namespace GardezoUnify.Tests
         }
 
         [Fact]
-        public async Task AddTestShowsItOnTheTemplateBandAndClosingDisconnects()
-        {
-            CaaManager.AddStreamFactory(new SimulatorFactory("PM1012300002"));
-            var configuration = AppResources.ConfigurationManager;
-            configuration.ChangeUserStateDatabasePath(Guid.NewGuid() + ".ivs");
-            configuration.UserState.InstrumentModel = "PM1012";
-            configuration.UserState.BandName = "PCS 1900";
-            var navigation = AppResources.NavigationViewModel;
-
-            var vm = new AddTestViewModel();
-            Assert.Contains(InstrumentType.PimAnalyzer, vm.TestTypes);
-            vm.SelectedInstrument = vm.Instruments.Single(i => i.Name == "PM1012300002");
-            vm.SelectedTestType = InstrumentType.PimAnalyzer;
-            var mode = await vm.Add();
-
-            var shortcut = navigation.DisplayedPage;
-            Assert.Same(mode, shortcut.Mode);
-            Assert.Contains(shortcut, navigation.PageShortcuts);
-            Assert.True(mode.Instrument.IsConnected);
-            Assert.Equal((1930e6, 1990e6), (mode.SelectedChannel.StartFrequency, mode.SelectedChannel.StopFrequency));
-
-            mode.IsRunning = true;
-            navigation.CloseTestCommand.Execute(shortcut);
-
-            Assert.DoesNotContain(shortcut, navigation.PageShortcuts);
-            Assert.False(mode.IsRunning);
-            Assert.False(mode.Instrument.IsConnected);
-            configuration.ChangeUserStateDatabasePath(Guid.NewGuid() + ".ivs");
-        }
-
-        [Fact]
         public async Task SweepsFillLiveAndHoldTracesOverTheChannelRange()
         {
             var (mode, _) = await StartTest("PM1012300003");
@@ -246,31 +215,6 @@ namespace GardezoUnify.Tests
             await vm.Identify(mine[1]);
             Assert.Equal((1, CalStatus.Calibrated), (device.IdentifyCount, mine[1].Status));
             mode.Dispose();
-        }
-
-        [Fact]
-        public async Task ExperimentalSwitchesPersistAndShapeSweeps()
-        {
-            var (mode, _) = await StartTest("PM1012300007");
-            var vm = new ExperimentalSettingsViewModel();
-            try
-            {
-                vm.IsTraceSmoothingEnabled = true;
-                vm.IsHighResolutionSweepEnabled = true;
-                var saved = new ConfigurationManager(ModelFixture.FileBrowser.AppDataFolder).AppState;
-                Assert.True(saved.IsTraceSmoothingEnabled && saved.IsHighResolutionSweepEnabled);
-
-                await mode.Sweep();
-                var levels = Levels(mode.SelectedChannel, 0);
-                Assert.Equal(mode.SelectedChannel.Points * 2 - 1, levels.Count);
-                Assert.InRange(levels.Max(), -40, -25);
-            }
-            finally
-            {
-                vm.IsTraceSmoothingEnabled = false;
-                vm.IsHighResolutionSweepEnabled = false;
-                mode.Dispose();
-            }
         }
     }
 }

@@ -20,10 +20,8 @@ namespace Gardezo.UnifyShared.ViewModels
 
         public AddTestViewModel()
         {
-            RefreshCommand = new RelayCommand(Refresh);
+            RefreshCommand = new RelayCommand(() => Refresh().Report());
             AddCommand = new RelayCommand(() => Add().Report(), () => SelectedInstrument != null);
-
-            Refresh();
         }
 
         public ObservableCollection<InstrumentConnection> Instruments { get; } = new ObservableCollection<InstrumentConnection>();
@@ -55,10 +53,11 @@ namespace Gardezo.UnifyShared.ViewModels
         /// <summary>
         /// Lists the reachable instruments again.
         /// </summary>
-        public void Refresh()
+        public async Task Refresh()
         {
+            var found = await Task.Run(() => CaaManager.FindInstruments());
             Instruments.Clear();
-            foreach (var instrument in CaaManager.FindInstruments())
+            foreach (var instrument in found)
             {
                 Instruments.Add(instrument);
             }

@@ -111,18 +111,10 @@ namespace Gardezo.UnifyShared.ViewModels
         public async Task Sweep()
         {
             var channel = SelectedChannel;
-            var appState = AppResources.ConfigurationManager?.AppState;
             double start = channel.StartFrequency;
             double stop = channel.StopFrequency;
-            int points = appState?.IsHighResolutionSweepEnabled == true ? channel.Points * 2 - 1 : channel.Points;
 
-            IList<double> levels = await Instrument.Sweep(start, stop, points);
-            if (appState?.IsTraceSmoothingEnabled == true)
-            {
-                levels = levels.Select((v, i) => levels.Skip(Math.Max(0, i - 1)).Take(i == 0 ? 2 : 3).Average()).ToList();
-            }
-
-            channel.AddSweep(start, stop, levels);
+            channel.AddSweep(start, stop, await Instrument.Sweep(start, stop, channel.Points));
         }
 
         /// <summary>
@@ -154,13 +146,16 @@ namespace Gardezo.UnifyShared.ViewModels
         }
 
         /// <summary>
-        /// Stops sweeping and disconnects the instrument.
+        /// Stops sweeping and disconnects the instrument, unless another open test uses it.
         /// </summary>
         public void Dispose()
         {
             m_isDisposed = true;
             IsRunning = false;
-            Instrument.Disconnect();
+            if (!AppResources.NavigationViewModel.PageShortcuts.Any(s => s.Mode != null && s.Mode != this && s.Mode.Instrument == Instrument))
+            {
+                Instrument.Disconnect();
+            }
         }
 
         private async Task Run()

@@ -126,7 +126,6 @@ namespace Gardezo.UnifyShared.ViewModels
             }
 
             PageShortcuts.Remove(shortcut);
-            shortcut.Mode.Dispose();
         }
     }
 }

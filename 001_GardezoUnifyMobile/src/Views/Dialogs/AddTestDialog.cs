@@ -28,6 +28,14 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
             };
         }
 
+        /// <summary>
+        /// Lists the instruments reachable now.
+        /// </summary>
+        protected override void OnOpened()
+        {
+            m_vm.RefreshCommand.Execute(null);
+        }
+
         protected override void OnConfirmed()
         {
             if (m_vm.AddCommand.CanExecute(null))

@@ -85,6 +85,14 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
         internal void Opened()
         {
             m_shownValues = m_settings.Select(setting => setting.Item2.GetValue(setting.Item1)).ToArray();
+            OnOpened();
+        }
+
+        /// <summary>
+        /// Called each time the dialog is shown.
+        /// </summary>
+        protected virtual void OnOpened()
+        {
         }
 
         internal void Dismiss(bool confirmed)
@@ -145,10 +153,13 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
             return Row(key, entry);
         }
 
-        protected static View Choice(string key, string itemsPath, string selectedPath, IValueConverter itemText = null)
+        /// <summary>
+        /// A picker of the items at itemsPath of itemsSource (else of its context).
+        /// </summary>
+        protected static View Choice(string key, string itemsPath, string selectedPath, IValueConverter itemText = null, object itemsSource = null)
         {
             var picker = new CompoundPicker { ItemStringConverter = itemText };
-            picker.SetBinding(CompoundPicker.ItemsSourceProperty, itemsPath);
+            picker.SetBinding(CompoundPicker.ItemsSourceProperty, new Binding(itemsPath, source: itemsSource));
             picker.SetBinding(CompoundPicker.SelectedItemProperty, selectedPath, BindingMode.TwoWay);
             return Row(key, picker);
         }
@@ -165,25 +176,31 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
         }
 
         /// <summary>
-        /// One row per item, each from the template the selector picks for it; the rows are
-        /// built again when the items or a template change.
+        /// One row per item, each from the template that its own selector (made by newSelector)
+        /// picks for it; the rows are built again when the items or a template change.
         /// </summary>
-        protected static View Rows(IEnumerable items, IDataTemplateSelector selector)
+        protected static View Rows(IEnumerable items, Func<IDataTemplateSelector> newSelector)
         {
             var rows = new StackLayout();
+            var selectors = new Dictionary<object, IDataTemplateSelector>();
 
             void Fill()
             {
                 rows.Children.Clear();
                 foreach (var item in items ?? new object[0])
                 {
+                    if (!selectors.TryGetValue(item, out var selector))
+                    {
+                        selectors[item] = selector = newSelector();
+                        selector.TemplateChanged += (s, e) => Fill();
+                    }
+
                     var row = (View)selector.SelectTemplate(item)?.CreateContent() ?? new Label { Text = item.ToString() };
                     row.BindingContext = item;
                     rows.Children.Add(row);
                 }
             }
 
-            selector.TemplateChanged += (s, e) => Fill();
             if (items is INotifyCollectionChanged collection)
             {
                 collection.CollectionChanged += (s, e) => Fill();

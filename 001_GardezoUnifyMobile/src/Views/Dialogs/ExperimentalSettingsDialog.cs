@@ -1,7 +1,6 @@
 using Gardezo.Platform;
 using Gardezo.UnifyMobile.Views.Controls;
 using Gardezo.UnifyShared.Generic.ViewModels;
-using Xamarin.Forms;
 
 namespace Gardezo.UnifyMobile.Views.Dialogs
 {
@@ -14,15 +13,6 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
         public ExperimentalSettingsDialog(ExperimentalSettingsViewModel vm, DialogLayout layout) : base(layout, vm)
         {
             Title = Strings.T("Experimental");
-            Keep(vm, nameof(ExperimentalSettingsViewModel.IsTraceSmoothingEnabled), nameof(ExperimentalSettingsViewModel.IsHighResolutionSweepEnabled));
-            Body = new StackLayout
-            {
-                Children =
-                {
-                    Check("TraceSmoothing", nameof(ExperimentalSettingsViewModel.IsTraceSmoothingEnabled)),
-                    Check("HighResolutionSweep", nameof(ExperimentalSettingsViewModel.IsHighResolutionSweepEnabled)),
-                },
-            };
         }
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using Gardezo.Platform;
+using Gardezo.Platform.Plots;
 using Gardezo.UnifyMobile.Selectors;
 using Gardezo.UnifyMobile.Views.Controls;
 using Gardezo.UnifyShared.ViewModels;
@@ -15,20 +17,19 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
         public LimitsConfigurationDialog(ChannelViewModel vm, DialogLayout layout) : base(layout, vm)
         {
             Title = Strings.T("Limits");
-            var selector = new LimitTemplateSelector
+            IDataTemplateSelector NewSelector() => new LimitTemplateSelector
             {
                 MaximumLimitTemplate = new DataTemplate(() => LimitRow(vm, false)),
                 MinimumLimitTemplate = new DataTemplate(() => LimitRow(vm, false)),
                 ToleranceLimitTemplate = new DataTemplate(() => LimitRow(vm, true)),
                 RippleLimitTemplate = new DataTemplate(() => LimitRow(vm, false)),
             };
-            Body = new StackLayout { Children = { Rows(vm.Limits, selector), CommandButton("Add", nameof(ChannelViewModel.AddLimitCommand)) } };
+            Body = new StackLayout { Children = { Rows(vm.Limits, NewSelector), CommandButton("Add", nameof(ChannelViewModel.AddLimitCommand)) } };
         }
 
         private static View LimitRow(ChannelViewModel vm, bool hasTolerance)
         {
-            var type = new Label();
-            type.SetBinding(Label.TextProperty, nameof(LimitViewModel.Type));
+            var type = Choice("Type", ".", nameof(LimitViewModel.Type), itemsSource: Enum.GetValues(typeof(LimitType)));
             var row = new StackLayout { Children = { type, Number("Value", nameof(LimitViewModel.Value)) } };
             if (hasTolerance)
             {

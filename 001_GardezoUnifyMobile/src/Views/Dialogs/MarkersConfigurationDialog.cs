@@ -1,4 +1,6 @@
+using System;
 using Gardezo.Platform;
+using Gardezo.Platform.Plots;
 using Gardezo.UnifyMobile.Selectors;
 using Gardezo.UnifyMobile.Views.Controls;
 using Gardezo.UnifyShared.ViewModels;
@@ -15,21 +17,22 @@ namespace Gardezo.UnifyMobile.Views.Dialogs
         public MarkersConfigurationDialog(ChannelViewModel vm, DialogLayout layout) : base(layout, vm)
         {
             Title = Strings.T("Markers");
-            var selector = new MarkerConfigurationSelector
+            // A marker selector follows one marker, so each row has a selector of its own.
+            IDataTemplateSelector NewSelector() => new MarkerConfigurationSelector
             {
                 ValueMarkerTemplate = new DataTemplate(() => MarkerRow(vm, true)),
                 MaxMarkerTemplate = new DataTemplate(() => MarkerRow(vm, false)),
                 MinMarkerTemplate = new DataTemplate(() => MarkerRow(vm, false)),
                 AbsMarkerTemplate = new DataTemplate(() => MarkerRow(vm, false)),
             };
-            Body = new StackLayout { Children = { Rows(vm.Markers, selector), CommandButton("Add", nameof(ChannelViewModel.AddMarkerCommand)) } };
+            Body = new StackLayout { Children = { Rows(vm.Markers, NewSelector), CommandButton("Add", nameof(ChannelViewModel.AddMarkerCommand)) } };
         }
 
         private static View MarkerRow(ChannelViewModel vm, bool hasFrequency)
         {
             var text = new Label();
             text.SetBinding(Label.TextProperty, nameof(MarkerViewModel.FullText));
-            var row = new StackLayout { Children = { text } };
+            var row = new StackLayout { Children = { text, Choice("Type", ".", "Model.Type", itemsSource: Enum.GetValues(typeof(MarkerType))) } };
             if (hasFrequency)
             {
                 row.Children.Add(Number("Frequency", "Model.FrequencyHz"));
