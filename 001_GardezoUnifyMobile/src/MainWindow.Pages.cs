@@ -28,6 +28,9 @@ namespace Gardezo.UnifyMobile
                 case NavigationViewModel.PageType.Notifications:
                     view = new NotificationsView(m_contentPage, new NotificationsViewModel());
                     break;
+                case NavigationViewModel.PageType.Settings:
+                    view = new SettingsView(m_contentPage, new SettingsViewModel());
+                    break;
                 default:
                     view = new ModeView(m_contentPage, m_dialogLayout, shortcut.Mode);
                     break;

@@ -19,6 +19,8 @@ new Thread(() =>
     while (Console.In.ReadLine() != null)
     {
     }
+    // Quits only once the launch has run to its end (the service bound, MainActivity up).
+    StandIn.Idle();
     Quit();
 }) { IsBackground = true }.Start();
 

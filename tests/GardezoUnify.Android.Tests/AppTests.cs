@@ -358,9 +358,10 @@ namespace GardezoUnify.AndroidTests
             {
                 lock (AppResources.NotificationManager.Notifications)
                 {
-                    return AppResources.NotificationManager.Notifications.Any(n => n.Summary.Contains("lost sweep"));
+                    return AppResources.NotificationManager.Notifications.Any(n => n.Summary == "lost sweep");
                 }
             });
+            Until(() => Layout.Children.OfType<FDialog>().Any(d => d.Title == Strings.T("Notification_SystemException_Title") && d.Message == "lost sweep"));
         }
 
         private sealed class Probe : AView
@@ -504,7 +505,7 @@ namespace GardezoUnify.AndroidTests
 
                 Build.VERSION.SdkInt = BuildVersionCodes.S;
                 var change = (Task)StandIn.RunOnMain<object>(() => permitter.RequestBluetoothPermissionChange());
-                Answer("PermissionDenied_Title", true, d => Assert.Equal(Strings.T("BluetoothPermissionDenied_Message"), d.Message));
+                Answer("PermissionDenied_Title", true, d => Assert.Equal(("Permission Denied", "Open Settings"), (d.Title, d.OkButton.Text)));
                 Assert.True(change.Wait(TimeSpan.FromSeconds(10)));
                 var settings = StandIn.StartedIntents.Last();
                 Assert.Equal((Android.Provider.Settings.ActionApplicationDetailsSettings, "package:com.gardezo.IVAApp"), (settings.Action, settings.Data.ToString()));

@@ -126,8 +126,13 @@ namespace GardezoUnify.Tests
             var slider = Assert.IsType<ImageSlider>(((NavigationPage)Assert.Single(modals)).CurrentPage);
             Assert.Equal("What's New in This Release", slider.Title);
 
-            StandIn.RunOnMain(() => ((ImageSliderViewModel)slider.BindingContext).CloseCommand.Execute(null));
+            var vm = (ImageSliderViewModel)slider.BindingContext;
+            int closing = 0;
+            vm.CloseRequest += (s, e) => closing++;
+            StandIn.RunOnMain(() => vm.CloseCommand.Execute(null));
+            StandIn.RunOnMain(() => vm.CloseCommand.Execute(null));
             Until(() => modals.Count == 0);
+            Assert.Equal(1, closing);
 
             Assert.Empty(AppResources.WhatsNewManager.WhatsNewAndUnseen.GetImages());
             Assert.Empty(Start(false).Detail.Navigation.ModalStack);

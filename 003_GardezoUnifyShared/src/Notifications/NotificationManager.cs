@@ -23,12 +23,16 @@ namespace Gardezo.UnifyShared.Notifications
         public event EventHandler<EventArgs<Notification>> NotificationAdded;
 
         /// <summary>
-        /// Records an exception (a System.Exception or any other thrown object) as a pending
-        /// notification and reports it.
+        /// Records an exception (a System.Exception or any other thrown object; of an
+        /// AggregateException, the exception it wraps) as a pending notification and reports it.
         /// </summary>
         public void AddSystemExceptonNotification(object exception, bool isTerminating = false)
         {
             var error = exception as Exception ?? new Exception(exception?.ToString());
+            if (error is AggregateException aggregate && aggregate.InnerException != null)
+            {
+                error = aggregate.InnerException;
+            }
 
             var notification = new Notification
             {

@@ -11,6 +11,7 @@ namespace Gardezo.UnifyShared.ViewModels
     public class ImageSliderViewModel : ViewModelBase
     {
         private string m_title;
+        private bool m_isClosed;
 
         public ImageSliderViewModel(List<string> images)
         {
@@ -33,8 +34,17 @@ namespace Gardezo.UnifyShared.ViewModels
 
         public event EventHandler CloseRequest;
 
+        /// <summary>
+        /// Asks to close once; a later Done finds the slider closing already.
+        /// </summary>
         private void Close()
         {
+            if (m_isClosed)
+            {
+                return;
+            }
+
+            m_isClosed = true;
             AppResources.WhatsNewManager.WhatsNewAndUnseen.MarkSeen();
             CloseRequest?.Invoke(this, EventArgs.Empty);
         }

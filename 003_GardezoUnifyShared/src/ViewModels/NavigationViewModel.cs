@@ -20,6 +20,7 @@ namespace Gardezo.UnifyShared.ViewModels
             Calibration,
             Report,
             Notifications,
+            Settings,
             Mode,
         }
 
@@ -59,6 +60,7 @@ namespace Gardezo.UnifyShared.ViewModels
                 new PageShortcut(PageType.Calibration, Strings.T("Page_Calibration")),
                 new PageShortcut(PageType.Report, Strings.T("Page_Report")),
                 new PageShortcut(PageType.Notifications, Strings.T("Page_Notifications")),
+                new PageShortcut(PageType.Settings, Strings.T("Page_Settings")),
             };
 
             m_configurationManager.AppState.PropertyChanged += (s, e) =>

@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalaSoft.MvvmLight;
+
 namespace Gardezo.UnifyShared.ViewModels
 {
     public enum SettingsPanelType
@@ -20,8 +25,10 @@ namespace Gardezo.UnifyShared.ViewModels
     /// <summary>
     /// The settings pages: a category list, each opening its panel.
     /// </summary>
-    public class SettingsViewModel
+    public class SettingsViewModel : ViewModelBase
     {
+        private CategoryShortcut m_selectedCategory;
+
         public class CategoryShortcut
         {
             public CategoryShortcut(SettingsPanelType panelType)
@@ -30,6 +37,28 @@ namespace Gardezo.UnifyShared.ViewModels
             }
 
             public SettingsPanelType PanelType { get; }
+
+            public string Title => Strings.T("Settings_" + PanelType);
+        }
+
+        public SettingsViewModel()
+        {
+            Categories = Enum.GetValues(typeof(SettingsPanelType)).Cast<SettingsPanelType>().Select(type => new CategoryShortcut(type)).ToList();
+            m_selectedCategory = Categories[0];
+        }
+
+        /// <summary>
+        /// One shortcut per panel.
+        /// </summary>
+        public IList<CategoryShortcut> Categories { get; }
+
+        /// <summary>
+        /// The category whose panel is shown.
+        /// </summary>
+        public CategoryShortcut SelectedCategory
+        {
+            get => m_selectedCategory;
+            set => Set(ref m_selectedCategory, value);
         }
     }
 }

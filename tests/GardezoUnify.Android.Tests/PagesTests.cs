@@ -30,7 +30,10 @@ namespace GardezoUnify.AndroidTests
 
         private static T ShownPage<T>() where T : PageView => Layout.ContentLayout.Children.OfType<T>().SingleOrDefault(view => view.IsVisible);
 
-        private static FDialog Top => Layout.Children.OfType<FDialog>().LastOrDefault();
+        /// <summary>
+        /// The dialog of that type shown last (alerts of other jobs may stand over it).
+        /// </summary>
+        private static T Dialog<T>() where T : FDialog => Layout.Children.OfType<T>().LastOrDefault();
 
         private static IEnumerable<Element> All(Element element) => new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
 
@@ -42,11 +45,11 @@ namespace GardezoUnify.AndroidTests
         private static ModeView AddTest(string instrument)
         {
             OnMain(() => AppResources.NavigationViewModel.AddTestCommand.Execute(null));
-            var picker = Until(() => Top is AddTestDialog dialog ? All(dialog).OfType<CompoundPicker>().FirstOrDefault(p => p.Items.Contains(instrument)) : null);
+            var picker = Until(() => Dialog<AddTestDialog>() is AddTestDialog dialog ? All(dialog).OfType<CompoundPicker>().FirstOrDefault(p => p.Items.Contains(instrument)) : null);
             OnMain(() =>
             {
                 picker.SelectedIndex = picker.Items.IndexOf(instrument);
-                Top.OkButton.SendClicked();
+                Dialog<AddTestDialog>().OkButton.SendClicked();
             });
             return Until(() => ShownPage<ModeView>() is ModeView view && ((ModeViewModel)view.BindingContext).Instrument.Name == instrument ? view : null);
         }
@@ -62,7 +65,7 @@ namespace GardezoUnify.AndroidTests
             T Open<T>(string key) where T : FDialog
             {
                 Click(key);
-                return Until(() => Top as T);
+                return Until(() => Dialog<T>());
             }
 
             OnMain(() =>
@@ -89,8 +92,8 @@ namespace GardezoUnify.AndroidTests
             foreach (var dialog in new FDialog[] { Open<TracesConfigurationDialog>("Traces"), Open<TraceHoldConfigurationDialog>("TraceHold"), Open<MarkersConfigurationDialog>("Markers"), Open<LimitsConfigurationDialog>("Limits"), Open<ExperimentalSettingsDialog>("Experimental") })
             {
                 OnMain(() => dialog.CancelButton.SendClicked());
+                Until(() => !Layout.Children.Contains(dialog));
             }
-            Until(() => Top == null);
 
             foreach (var tag in new[] { "Roof", "Mast" })
             {
@@ -107,7 +110,7 @@ namespace GardezoUnify.AndroidTests
             var tags = StandIn.RunOnMain(() => All(view).OfType<RepeaterView>().Single());
             Until(() => tags.Children.Count == 2);
             OnMain(() => Tap(tags.Children[0]));
-            var rename = Until(() => Top as TagEditDialog);
+            var rename = Until(() => Dialog<TagEditDialog>());
             OnMain(() =>
             {
                 Assert.Equal("Roof", rename.Value);
@@ -139,10 +142,38 @@ namespace GardezoUnify.AndroidTests
             Assert.True(other.IsRunning);
             OnMain(() => other.RunCommand.Execute(null));
             OnMain(() => AppResources.NavigationViewModel.CloseTestCommand.Execute(AppResources.NavigationViewModel.PageShortcuts.Single(s => s.Mode == other)));
-            Until(() => !other.Instrument.IsConnected);
+            Until(() => !other.Instrument.IsConnected && ShownPage<DevicesView>() != null);
 
             StandIn.BluetoothInstrument(paired);
             Assert.Equal(paired, ((ModeViewModel)AddTest(paired).BindingContext).Instrument.Name);
+        }
+        [Fact]
+        public void SettingsPageListsItsCategoriesAndSavesTheThemeAndThePinnedMenu()
+        {
+            var appState = AppResources.ConfigurationManager.AppState;
+            bool light = appState.IsLightTheme, pinned = appState.IsNavPinned;
+            OnMain(() => AppResources.NavigationViewModel.DisplayedPage = AppResources.NavigationViewModel.PageShortcuts.Single(s => s.Title == "Settings"));
+            var view = Until(() => ShownPage<SettingsView>());
+            var channel = new ChannelViewModel(new Gardezo.UnifyShared.Models.ChannelModel());
+            OnMain(() => new ChannelView { BindingContext = channel });
+            var saved = new Func<AppState>(() => new ConfigurationManager(StandIn.DataDir).AppState);
+            OnMain(() =>
+            {
+                var categories = All(view).OfType<ListView>().Single();
+                Assert.Equal(new[] { "About", "General", "Units", "Reports" }, ((IEnumerable<SettingsViewModel.CategoryShortcut>)categories.ItemsSource).Select(c => c.Title));
+                Assert.Contains(All(view).OfType<Label>(), l => l.Text == "Version " + AppResources.Version);
+
+                categories.SelectedItem = ((IList<SettingsViewModel.CategoryShortcut>)categories.ItemsSource)[1];
+                var switches = All(view).OfType<Switch>().ToList();
+                switches[0].IsToggled = !light;
+                Assert.Equal(!light, saved().IsLightTheme);
+                Assert.Equal(light ? Color.FromHex("222") : Color.FromHex("EFEFF4"), ((NavigationPage)Window.Detail).BarBackgroundColor);
+                Assert.Equal(light ? OxyPlot.OxyColors.Black : OxyPlot.OxyColors.White, channel.Model.Plot.PlotAreaBackground);
+                switches[1].IsToggled = !pinned;
+                Assert.Equal(!pinned, saved().IsNavPinned);
+                switches[0].IsToggled = light;
+                switches[1].IsToggled = pinned;
+            });
         }
     }
 }
