@@ -7,6 +7,7 @@ using Gardezo.UnifyShared.Interfaces;
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
+using Xamarin.Essentials;
 
 namespace Gardezo.UnifyAndroid
 {
@@ -47,7 +48,8 @@ namespace Gardezo.UnifyAndroid
     }
 
     /// <summary>
-    /// The app's files folder; files are handed on to other apps with a share intent.
+    /// The app's files folder; files are handed on to other apps through the share sheet, as a
+    /// content link of Xamarin.Essentials' file provider.
     /// </summary>
     public class FileBrowser : IFileBrowser
     {
@@ -55,11 +57,7 @@ namespace Gardezo.UnifyAndroid
 
         public Task ShareFile(string path)
         {
-            var intent = new Intent(Intent.ActionSend);
-            intent.SetType("application/octet-stream");
-            intent.PutExtra(Intent.ExtraStream, Android.Net.Uri.FromFile(new Java.IO.File(path)));
-            (ActivityUtilities.GetCurrentActivity(false) ?? Application.Context).StartActivity(intent);
-            return Task.CompletedTask;
+            return Share.RequestAsync(new ShareFileRequest(new ShareFile(path)));
         }
 
         /// <summary>

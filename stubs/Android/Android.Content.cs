@@ -76,6 +76,8 @@ namespace Android.Content
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionSend = "android.intent.action.SEND";
+        public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraStream = "android.intent.extra.STREAM";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraMimeTypes = "android.intent.extra.MIME_TYPES";
@@ -104,6 +106,7 @@ namespace Android.Content
         public ComponentName Component { get; private set; }
         public IReadOnlyList<string> Categories => m_categories;
         public Dictionary<string, object> Extras { get; } = new Dictionary<string, object>();
+        public ActivityFlags Flags { get; private set; }
         internal System.Type ComponentType { get; }
         internal Action<int, Intent> ResultTarget { get; set; }
 
@@ -125,6 +128,15 @@ namespace Android.Content
             return this;
         }
 
+        public Intent SetFlags(ActivityFlags flags)
+        {
+            Flags = flags;
+            return this;
+        }
+
+        /// <summary>The system's app chooser around the target intent.</summary>
+        public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).Put(ExtraIntent, target);
+
         public Intent PutExtra(string name, string[] value) => Put(name, value);
 
         public Intent PutExtra(string name, bool value) => Put(name, value);
@@ -138,6 +150,14 @@ namespace Android.Content
             Extras[name] = value;
             return this;
         }
+    }
+
+    [Flags]
+    public enum ActivityFlags
+    {
+        GrantReadUriPermission = 0x1,
+        ClearTop = 0x4000000,
+        NewTask = 0x10000000,
     }
 
     public sealed class ComponentName : Java.Lang.Object

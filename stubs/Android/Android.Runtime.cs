@@ -371,6 +371,18 @@ namespace Android.Runtime
             }
         }
 
+        /// <summary>The runtime permissions the user has answered (true: granted); clearing it takes them all back, as the app's settings screen can.</summary>
+        public static ConcurrentDictionary<string, bool> PermissionAnswers { get; } = new ConcurrentDictionary<string, bool>();
+
+        /// <summary>How the user answers a permission request: grants it, unless GARDEZO_PERMISSIONS=denied.</summary>
+        public static bool UserGrantsPermissions { get; set; } = Environment.GetEnvironmentVariable("GARDEZO_PERMISSIONS") != "denied";
+
+        /// <summary>The device's location fix, if it has one: GARDEZO_LOCATION="lat,lon[,accuracy]".</summary>
+        public static double[] LocationFix { get; set; } = Environment.GetEnvironmentVariable("GARDEZO_LOCATION")?.Split(',').Select(p => double.Parse(p, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+
+        /// <summary>The photo files the user shoots or picks next, in turn; with none, the user cancels.</summary>
+        public static ConcurrentQueue<string> Photos { get; } = new ConcurrentQueue<string>();
+
         /// <summary>The simulated instrument bonded with the phone under that name; pairs a new one when there is none.</summary>
         public static Gardezo.Simulation.SimulatedInstrument BluetoothInstrument(string name) => Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Bond(name);
 

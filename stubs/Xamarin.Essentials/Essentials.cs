@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
+using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
@@ -49,16 +50,12 @@ namespace Xamarin.Essentials
     }
 
     /// <summary>
-    /// The device's runtime permissions: none is granted until requested; a request is answered
-    /// by UserAnswer (env GARDEZO_PERMISSIONS=denied makes the user deny). A permission the
-    /// manifest does not declare cannot be requested.
+    /// The device's runtime permissions (StandIn.PermissionAnswers): none is granted until
+    /// requested; the user answers a request as StandIn.UserGrantsPermissions says. A permission
+    /// the manifest does not declare cannot be requested.
     /// </summary>
     public static class Permissions
     {
-        private static readonly Dictionary<string, PermissionStatus> s_states = new Dictionary<string, PermissionStatus>();
-
-        public static PermissionStatus UserAnswer { get; set; } = Environment.GetEnvironmentVariable("GARDEZO_PERMISSIONS") == "denied" ? PermissionStatus.Denied : PermissionStatus.Granted;
-
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() => new TPermission().CheckStatusAsync();
 
         public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new() => new TPermission().RequestAsync();
@@ -85,21 +82,15 @@ namespace Xamarin.Essentials
             public override Task<PermissionStatus> CheckStatusAsync()
             {
                 EnsureDeclared();
-                lock (s_states)
-                {
-                    return Task.FromResult(Runtime.All(p => s_states.GetValueOrDefault(p) == PermissionStatus.Granted) ? PermissionStatus.Granted : PermissionStatus.Denied);
-                }
+                return Task.FromResult(Runtime.All(p => StandIn.PermissionAnswers.GetValueOrDefault(p)) ? PermissionStatus.Granted : PermissionStatus.Denied);
             }
 
             public override Task<PermissionStatus> RequestAsync()
             {
                 EnsureDeclared();
-                lock (s_states)
+                foreach (var permission in Runtime.Where(p => !StandIn.PermissionAnswers.GetValueOrDefault(p)))
                 {
-                    foreach (var permission in Runtime.Where(p => s_states.GetValueOrDefault(p) != PermissionStatus.Granted))
-                    {
-                        s_states[permission] = UserAnswer;
-                    }
+                    StandIn.PermissionAnswers[permission] = StandIn.UserGrantsPermissions;
                 }
                 return CheckStatusAsync();
             }
@@ -115,13 +106,7 @@ namespace Xamarin.Essentials
             }
 
             /// <summary>True once the user has denied one of the permissions.</summary>
-            public override bool ShouldShowRationale()
-            {
-                lock (s_states)
-                {
-                    return Runtime.Any(p => s_states.GetValueOrDefault(p) == PermissionStatus.Denied);
-                }
-            }
+            public override bool ShouldShowRationale() => Runtime.Any(p => StandIn.PermissionAnswers.TryGetValue(p, out bool granted) && !granted);
         }
 
         public class LocationWhenInUse : BasePlatformPermission
@@ -177,18 +162,13 @@ namespace Xamarin.Essentials
     }
 
     /// <summary>
-    /// The device's location provider: it has a fix only when one is set (Fix, or env
-    /// GARDEZO_LOCATION="lat,lon[,accuracy]"); without one a request waits its timeout and gives null.
+    /// The device's location provider: it has a fix only when the device has one
+    /// (StandIn.LocationFix); without one a request waits its timeout and gives null. Without the
+    /// location permission it gives no fix.
     /// </summary>
     public static class Geolocation
     {
-        public static Location Fix { get; set; } = ParseFix(Environment.GetEnvironmentVariable("GARDEZO_LOCATION"));
-
-        private static Location ParseFix(string text)
-        {
-            var parts = text?.Split(',').Select(p => double.Parse(p, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-            return parts == null || parts.Length < 2 ? null : new Location(parts[0], parts[1]) { Accuracy = parts.Length > 2 ? parts[2] : (double?)null };
-        }
+        private static Location Fix => StandIn.LocationFix is double[] fix && fix.Length >= 2 ? new Location(fix[0], fix[1]) { Accuracy = fix.Length > 2 ? fix[2] : (double?)null } : null;
 
         private static async Task EnsureGranted()
         {
@@ -213,7 +193,6 @@ namespace Xamarin.Essentials
                 await Task.Delay(request.Timeout);
                 return null;
             }
-            Fix.Timestamp = DateTimeOffset.UtcNow;
             return Fix;
         }
     }
@@ -232,6 +211,46 @@ namespace Xamarin.Essentials
         public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
     }
 
+    public class ShareFile : FileBase
+    {
+        public ShareFile(string fullPath) : base(fullPath)
+        {
+        }
+    }
+
+    public class ShareFileRequest
+    {
+        public ShareFileRequest(ShareFile file)
+        {
+            File = file;
+        }
+
+        public ShareFile File { get; set; }
+
+        public string Title { get; set; }
+    }
+
+    /// <summary>
+    /// The share sheet: a chooser around ACTION_SEND whose stream is a content:// link of the
+    /// app's file provider ({package}.fileProvider, the link's path being the file's), readable
+    /// by the app that takes it.
+    /// </summary>
+    public static class Share
+    {
+        public static Task RequestAsync(ShareFileRequest request)
+        {
+            var context = Application.Context;
+            var intent = new Intent(Intent.ActionSend);
+            intent.SetType("application/octet-stream");
+            intent.SetFlags(ActivityFlags.GrantReadUriPermission);
+            intent.PutExtra(Intent.ExtraStream, Android.Net.Uri.Parse("content://" + context.PackageName + ".fileProvider" + Path.GetFullPath(request.File.FullPath)));
+            var chooser = Intent.CreateChooser(intent, request.Title ?? "");
+            chooser.SetFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
+            context.StartActivity(chooser);
+            return Task.CompletedTask;
+        }
+    }
+
     public class FileResult : FileBase
     {
         public FileResult(string fullPath) : base(fullPath)
@@ -245,13 +264,11 @@ namespace Xamarin.Essentials
     }
 
     /// <summary>
-    /// The camera and the gallery: each takes the next photo file queued in Photos (as if the
-    /// user shot or picked it); with none queued the user cancels (null).
+    /// The camera and the gallery: each takes the next photo file of StandIn.Photos (as if the
+    /// user shot or picked it); with none the user cancels (null).
     /// </summary>
     public static class MediaPicker
     {
-        public static Queue<string> Photos { get; } = new Queue<string>();
-
         public static async Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null)
         {
             if (await Permissions.RequestAsync<Permissions.Camera>() != PermissionStatus.Granted)
@@ -263,13 +280,7 @@ namespace Xamarin.Essentials
 
         public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult(Next());
 
-        private static FileResult Next()
-        {
-            lock (Photos)
-            {
-                return Photos.Count > 0 ? new FileResult(Photos.Dequeue()) : null;
-            }
-        }
+        private static FileResult Next() => StandIn.Photos.TryDequeue(out string photo) ? new FileResult(photo) : null;
     }
 
     public static class FileSystem

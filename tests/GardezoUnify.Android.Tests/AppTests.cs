@@ -181,6 +181,20 @@ namespace GardezoUnify.AndroidTests
             return replies.Port.Task.WaitAsync(TimeSpan.FromSeconds(10)).Result;
         }
 
+        /// <summary>
+        /// What the last share sheet hands on: a content link, readable by the app that takes it,
+        /// read back through the content resolver.
+        /// </summary>
+        private static byte[] Shared()
+        {
+            var send = (Intent)Until(() => StandIn.StartedIntents.LastOrDefault(i => i.Action == Intent.ActionChooser)).Extras[Intent.ExtraIntent];
+            var link = (Uri)send.Extras[Intent.ExtraStream];
+            Assert.Equal((Intent.ActionSend, "content", ActivityFlags.GrantReadUriPermission), (send.Action, link.Scheme, send.Flags & ActivityFlags.GrantReadUriPermission));
+            using var stream = new MemoryStream();
+            AApplication.Context.ContentResolver.OpenInputStream(link).CopyTo(stream);
+            return stream.ToArray();
+        }
+
         [Fact]
         public async Task StartBindsTheServiceAndShowsTheWindowWithTheInstrumentReachable()
         {
@@ -269,7 +283,7 @@ namespace GardezoUnify.AndroidTests
             Until(() => manager.IsResumed && Shown<CreateStateFragment>(dialog.ChildFragmentManager) == null && RowOf("Beta") != null);
 
             Menu(Gardezo.UnifyAndroid.Resource.Id.share_state);
-            Assert.Equal(System.IO.Path.Combine(States.FullName, "Alpha 2.ivs"), ((Uri)StandIn.StartedIntents.Last(i => i.Action == Intent.ActionSend).Extras[Intent.ExtraStream]).Path);
+            Assert.Equal(File.ReadAllBytes(System.IO.Path.Combine(States.FullName, "Alpha 2.ivs")), Shared());
 
             OnMain(() => RowOf("Gamma").FindViewById<ImageButton>(Gardezo.UnifyAndroid.Resource.Id.deleteItemButton).PerformClick());
             Answer("StateManager_DeleteStatePrompt_Title", true);
@@ -412,7 +426,7 @@ namespace GardezoUnify.AndroidTests
                 Touch(plotRenderer, MotionEventActions.Down, 10, 10);
                 Touch(plotRenderer, MotionEventActions.Move, 60, 60);
             });
-            Thread.Sleep(700);
+            Until(() => longPresses == 1);
             OnMain(() =>
             {
                 Touch(buttonRenderer.Control, MotionEventActions.Up, 10, 10);
@@ -422,7 +436,7 @@ namespace GardezoUnify.AndroidTests
                 Touch(plotRenderer, MotionEventActions.Down, 10, 10);
             });
             Until(() => plotPresses == 1);
-            Assert.Equal((1, 1), (taps, longPresses));
+            Assert.Equal(1, taps);
             Assert.True(Assert.Single(steps) > 0);
 
             OnMain(() =>
@@ -493,12 +507,13 @@ namespace GardezoUnify.AndroidTests
             var permitter = AppResources.Permitter;
             try
             {
-                Permissions.UserAnswer = PermissionStatus.Denied;
+                StandIn.PermissionAnswers.Clear();
+                StandIn.UserGrantsPermissions = false;
                 Assert.False(permitter.CheckAndRequestBluetoothDiscoveryPermission().Result);
                 Assert.Equal(PermissionStatus.Denied, Permissions.CheckStatusAsync<BluetoothScanAndConnect>().Result);
 
                 Build.VERSION.SdkInt = BuildVersionCodes.R;
-                Permissions.UserAnswer = PermissionStatus.Granted;
+                StandIn.UserGrantsPermissions = true;
                 Assert.True(permitter.CheckAndRequestBluetoothDiscoveryPermission().Result);
                 Assert.Equal(PermissionStatus.Granted, Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>().Result);
                 Assert.Equal(PermissionStatus.Denied, Permissions.CheckStatusAsync<BluetoothScanAndConnect>().Result);
@@ -513,7 +528,8 @@ namespace GardezoUnify.AndroidTests
             finally
             {
                 Build.VERSION.SdkInt = BuildVersionCodes.Tiramisu;
-                Permissions.UserAnswer = PermissionStatus.Granted;
+                StandIn.UserGrantsPermissions = true;
+                StandIn.PermissionAnswers.Clear();
             }
         }
     }

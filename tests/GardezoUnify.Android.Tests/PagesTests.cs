@@ -10,7 +10,10 @@ using Gardezo.UnifyMobile.Views.Controls;
 using Gardezo.UnifyMobile.Views.Dialogs;
 using Gardezo.UnifyShared;
 using Gardezo.UnifyShared.ViewModels;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xunit;
 using FDialog = Gardezo.UnifyMobile.Views.Dialogs.Dialog;
 using Strings = Gardezo.UnifyShared.Strings;
@@ -121,6 +124,7 @@ namespace GardezoUnify.AndroidTests
             Until(() => ((Label)All(tags.Children[0]).OfType<Label>().Single()).Text == "Roof 2");
             Assert.Equal(new[] { "Roof 2", "Mast" }, mode.TagsViewModel.Tags);
             Assert.Equal(new[] { "Roof 2", "Mast" }, new ReportViewModel().Items.Single().TagsViewModel.Tags);
+            CloseTest(mode);
         }
 
         [Fact]
@@ -135,17 +139,17 @@ namespace GardezoUnify.AndroidTests
             var other = (ModeViewModel)AddTest(second).BindingContext;
             Assert.Equal((1930e6, 1990e6), (first.SelectedChannel.StartFrequency, first.SelectedChannel.StopFrequency));
 
-            OnMain(() => AppResources.NavigationViewModel.CloseTestCommand.Execute(AppResources.NavigationViewModel.PageShortcuts.Single(s => s.Mode == first)));
+            CloseTest(first);
             Assert.True(other.Instrument.IsConnected);
             OnMain(() => other.RunCommand.Execute(null));
             Until(() => other.SelectedChannel.Traces[0].Values.Count > 0);
             Assert.True(other.IsRunning);
             OnMain(() => other.RunCommand.Execute(null));
-            OnMain(() => AppResources.NavigationViewModel.CloseTestCommand.Execute(AppResources.NavigationViewModel.PageShortcuts.Single(s => s.Mode == other)));
+            CloseTest(other);
             Until(() => !other.Instrument.IsConnected && ShownPage<DevicesView>() != null);
 
             StandIn.BluetoothInstrument(paired);
-            Assert.Equal(paired, ((ModeViewModel)AddTest(paired).BindingContext).Instrument.Name);
+            CloseTest((ModeViewModel)AddTest(paired).BindingContext);
         }
         [Fact]
         public void SettingsPageListsItsCategoriesAndSavesTheThemeAndThePinnedMenu()
@@ -174,6 +178,219 @@ namespace GardezoUnify.AndroidTests
                 switches[0].IsToggled = light;
                 switches[1].IsToggled = pinned;
             });
+        }
+        private static void CloseTest(ModeViewModel mode) => OnMain(() => AppResources.NavigationViewModel.CloseTestCommand.Execute(AppResources.NavigationViewModel.PageShortcuts.Single(s => s.Mode == mode)));
+
+        private static void Show(string title) => OnMain(() => AppResources.NavigationViewModel.DisplayedPage = AppResources.NavigationViewModel.PageShortcuts.First(s => s.Title == title));
+
+        private static List<Cell> Cells(ListView list) => ((ITemplatedItemsView<Cell>)list).TemplatedItems.ToList();
+
+        /// <summary>
+        /// Pulls the list down as a user does, and waits until its spinner stops.
+        /// </summary>
+        private static void PullToRefresh(ListView list)
+        {
+            OnMain(() =>
+            {
+                ((IElementController)list).SetValueFromRenderer(ListView.IsRefreshingProperty, true);
+                ((IListViewController)list).SendRefreshing();
+            });
+            Until(() => !list.IsRefreshing);
+        }
+
+        [Fact]
+        public void FixedPagesShowTheirViewTitleToolbarAndWatermark()
+        {
+            foreach (var (title, viewType) in new[] { ("Devices", typeof(DevicesView)), ("Calibration", typeof(CalibrationView)), ("Report", typeof(ReportView)), ("Notifications", typeof(NotificationsView)), ("Settings", typeof(SettingsView)) })
+            {
+                Show(title);
+                var view = Until(() => ShownPage<PageView>()?.GetType() == viewType ? ShownPage<PageView>() : null);
+                OnMain(() =>
+                {
+                    Assert.Equal(title, Shell.Title);
+                    Assert.Equal(view.ToolbarItems.Where(item => item.IsVisible), Shell.ToolbarItems);
+                    foreach (var canvas in All(view).OfType<SKCanvasView>())
+                    {
+                        int painted = 0;
+                        canvas.PaintSurface += (s, e) =>
+                        {
+                            using var bitmap = SKBitmap.FromImage(e.Surface.Snapshot());
+                            painted = bitmap.Pixels.Count(p => p.Alpha > 0);
+                        };
+                        canvas.Layout(new Rectangle(0, 0, 230, 230));
+                        Assert.True(painted > 100, title);
+                    }
+                });
+            }
+        }
+
+        [Fact]
+        public void ListingConnectingAndLocatingAskForTheirPermissionsAndARefusalOffersTheSettings()
+        {
+            const string second = "PM1012300002";
+            StandIn.BluetoothInstrument(second);
+            NewState("Located", true);
+            try
+            {
+                StandIn.PermissionAnswers.Clear();
+                StandIn.LocationFix = new[] { 51.5, -0.12 };
+                Show("Devices");
+                var devicesView = Until(() => ShownPage<DevicesView>());
+                var list = StandIn.RunOnMain(() => All(devicesView).OfType<ListView>().Single());
+                PullToRefresh(list);
+                foreach (var name in new[] { Instrument, second })
+                {
+                    var row = Until(() => Cells(list).OfType<ViewCell>().FirstOrDefault(c => ((InstrumentConnection)c.BindingContext).Name == name));
+                    OnMain(() => All(row.View).OfType<Button>().Single(b => b.IsVisible && b.Text == "Connect").SendClicked());
+                    Until(() => ((InstrumentConnection)row.BindingContext).IsConnected);
+                }
+
+                var mode = (ModeViewModel)AddTest(second).BindingContext;
+                StandIn.RunOnMain(() => mode.AddToReport());
+                var item = new ReportViewModel().Items.Single();
+                Assert.Equal((mode.SelectedChannel.Title, "PM1012 300002", 51.5, -0.12), (item.Title, item.Details.Measurer, item.Model.Latitude, item.Model.Longitude));
+                Assert.Equal(item.Model.Time.ToString("g"), item.Details.DateTimeString);
+                Assert.Equal(mode.SelectedChannel.Model.Traces[0].Values, item.Model.Channel.Traces[0].Values);
+
+                StandIn.PermissionAnswers.Clear();
+                StandIn.UserGrantsPermissions = false;
+                int settings = StandIn.StartedIntents.Count(i => i.Action == Android.Provider.Settings.ActionApplicationDetailsSettings);
+                var devices = StandIn.RunOnMain(() => new DevicesViewModel());
+                Answer("PermissionDenied_Title", true);
+                Until(() => !devices.IsRefreshing);
+                StandIn.Idle();
+                Assert.Empty(devices.Instruments);
+                Assert.DoesNotContain(Layout.Children.OfType<FDialog>(), d => d.Title == Strings.T("PermissionDenied_Title"));
+                Assert.Equal(settings + 1, StandIn.StartedIntents.Count(i => i.Action == Android.Provider.Settings.ActionApplicationDetailsSettings));
+
+                StandIn.RunOnMain(() => mode.AddToReport());
+                Assert.Null(new ReportViewModel().Items.Last().Model.Latitude);
+                CloseTest(mode);
+            }
+            finally
+            {
+                StandIn.UserGrantsPermissions = true;
+                StandIn.PermissionAnswers.Clear();
+                StandIn.LocationFix = null;
+            }
+        }
+
+        [Fact]
+        public void CalibrationRowsNameTheirInstrumentAndATapIdentifiesIt()
+        {
+            const string second = "PM1012300002";
+            var device = StandIn.BluetoothInstrument(second);
+            device.Calibrations["Port 2"] = "Uncalibrated";
+            var instruments = CaaManager.FindInstruments().Where(i => i.Name == Instrument || i.Name == second).ToList();
+            instruments.ForEach(i => i.Connect().Wait());
+            Show("Calibration");
+            var view = Until(() => ShownPage<CalibrationView>());
+            var list = StandIn.RunOnMain(() => All(view).OfType<ListView>().Single());
+            PullToRefresh(list);
+            Until(() => Cells(list).Count(c => instruments.Contains(((Gardezo.UnifyShared.Models.Calibration.CalCollection)c.BindingContext).Instrument)) == 4);
+            OnMain(() => Assert.All(Cells(list).OfType<ViewCell>(), c => Assert.Equal(((Gardezo.UnifyShared.Models.Calibration.CalCollection)c.BindingContext).Instrument.Name, All(c.View).OfType<Label>().First().Text)));
+
+            device.Calibrations["Port 2"] = "Calibrated";
+            int identified = device.IdentifyCount;
+            OnMain(() => list.NotifyRowTapped(Cells(list).FindIndex(c => c.BindingContext is Gardezo.UnifyShared.Models.Calibration.CalCollection collection && collection.Instrument.Name == second && collection.Name == "Port 2"), null));
+            Until(() => device.IdentifyCount == identified + 1);
+            Until(() => Cells(list).Select(c => (Gardezo.UnifyShared.Models.Calibration.CalCollection)c.BindingContext).Any(c => c.Instrument.Name == second && c.Name == "Port 2" && c.Status == Gardezo.CaaCommon.CalStatus.Calibrated));
+            instruments.ForEach(i => i.Disconnect());
+        }
+
+        [Fact]
+        public void ReportPageReordersSavesSharesAndEditsItsItems()
+        {
+            NewState("Report page", true);
+            var mode = (ModeViewModel)AddTest(Instrument).BindingContext;
+            mode.TagsViewModel.Tags.Add("Sector A");
+            for (int i = 0; i < 3; i++)
+            {
+                StandIn.RunOnMain(() => mode.AddToReport());
+            }
+            Show("Report");
+            var view = Until(() => ShownPage<ReportView>());
+            var vm = (ReportViewModel)view.BindingContext;
+            OnMain(() => vm.RefreshCommand.Execute(null));
+            var list = StandIn.RunOnMain(() => All(view).OfType<ListView>().Single());
+            var ids = vm.Items.Select(i => i.Model.Id).ToList();
+
+            OnMain(() =>
+            {
+                Assert.Equal(vm.Items, Cells(list).Select(cell => cell.BindingContext));
+                var reorder = Shell.ToolbarItems[0];
+                reorder.Command.Execute(null);
+                Assert.Equal("Done", reorder.Text);
+                list.NotifyRowTapped(0, null);
+                list.NotifyRowTapped(2, null);
+                Assert.Equal(new[] { ids[1], ids[2], ids[0] }, vm.Items.Select(i => i.Model.Id));
+                reorder.Command.Execute(null);
+
+                var site = All(view).OfType<Entry>().First(e => e.TabIndex == 2);
+                site.Text = "Hill 9";
+                ((IElementController)site).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                ((IElementController)site).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                Assert.Equal("Hill 9", new ReportViewModel().Details.SiteLocation);
+            });
+
+            foreach (var output in new[] { Gardezo.Report.ReportOutputType.Html, Gardezo.Report.ReportOutputType.Csv })
+            {
+                string written = null;
+                OnMain(() =>
+                {
+                    vm.OutputType = output;
+                    written = vm.Generate();
+                });
+                Assert.Equal(File.ReadAllBytes(written), Shared());
+            }
+
+            var modals = Window.Detail.Navigation.ModalStack;
+            int shown = modals.Count;
+            OnMain(() => list.NotifyRowTapped(1, null));
+            Until(() => modals.Count == shown + 1);
+            var page = StandIn.RunOnMain(() => Assert.IsType<ReportItemEditPage>(((NavigationPage)modals.Last()).CurrentPage));
+            var edit = (ReportItemEditViewModel)page.BindingContext;
+            var dialogs = StandIn.RunOnMain(() => All(page).OfType<DialogLayout>().Single());
+            StandIn.RunOnMain(() => All(page).OfType<DynamicButton>().Single(b => b.Text == Icons.TagPlus).Command.Execute(null));
+            var tag = Until(() => dialogs.Children.OfType<EntryDialog<string>>().LastOrDefault());
+            OnMain(() =>
+            {
+                tag.Value = " ";
+                tag.OkButton.SendClicked();
+                Assert.Contains(tag, dialogs.Children);
+                tag.Value = "Mast 3";
+                tag.OkButton.SendClicked();
+                Assert.Equal(new[] { "Sector A", "Mast 3" }, edit.TagsViewModel.Tags);
+            });
+
+            string photo = System.IO.Path.Combine(Directory.CreateTempSubdirectory().FullName, "photo.jpg");
+            File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            StandIn.Photos.Enqueue(photo);
+            OnMain(() => page.ToolbarItems.Single(t => t.Text == "Take photo").Command.Execute(null));
+            Until(() => All(page).OfType<Image>().Single().Source != null);
+
+            var alerts = new List<string>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, alert) =>
+            {
+                alerts.Add(alert.Message);
+                alert.SetResult(false);
+            });
+            OnMain(() =>
+            {
+                page.IsPlatformEnabled = true;
+                page.ToolbarItems.Single(t => t.Text == "Close").Command.Execute(null);
+            });
+            Until(() => alerts.Count == 1);
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            Assert.Equal(Strings.T("Reports_ItemUnsavedChanges_DiscardConfirmation"), alerts[0]);
+            Assert.Equal(shown + 1, modals.Count);
+
+            OnMain(() => page.ToolbarItems.Single(t => t.Text == "Save").Command.Execute(null));
+            Until(() => modals.Count == shown);
+            CloseTest(mode);
+            var saved = new ReportViewModel().Items[1];
+            Assert.Contains("Mast 3", saved.TagsViewModel.Tags);
+            Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }, File.ReadAllBytes(saved.ImageSource));
         }
     }
 }

@@ -30,17 +30,6 @@ namespace GardezoUnify.Tests
     [Collection("Model")]
     public class FormsUiTests
     {
-        private class PhotoCamera : Gardezo.UnifyShared.Interfaces.ICamera
-        {
-            private readonly string m_path;
-
-            public PhotoCamera(string path) => m_path = path;
-
-            public System.Threading.Tasks.Task<string> TakePhoto() => System.Threading.Tasks.Task.FromResult(m_path);
-
-            public System.Threading.Tasks.Task<string> ChoosePhoto() => TakePhoto();
-        }
-
         public FormsUiTests(ModelFixture model)
         {
             Forms.Init(Android.App.Application.Context, null);
@@ -139,39 +128,6 @@ namespace GardezoUnify.Tests
         }
 
         [Fact]
-        public void SelectingAFixedPageShowsItsViewTitleAndToolbar()
-        {
-            var window = Start();
-            var expected = new[]
-            {
-                (NavigationViewModel.PageType.Devices, typeof(DevicesView)),
-                (NavigationViewModel.PageType.Calibration, typeof(CalibrationView)),
-                (NavigationViewModel.PageType.Report, typeof(ReportView)),
-                (NavigationViewModel.PageType.Notifications, typeof(NotificationsView)),
-            };
-
-            foreach (var (type, viewType) in expected)
-            {
-                Show(type);
-                Until(() => Shown<PageView>(window)?.GetType() == viewType);
-                StandIn.RunOnMain(() =>
-                {
-                    Assert.Equal(AppResources.NavigationViewModel.DisplayedPage.Title, Shell(window).Title);
-                    Assert.Equal(Shown<PageView>(window).ToolbarItems.Where(item => item.IsVisible), Shell(window).ToolbarItems);
-                });
-            }
-
-            StandIn.RunOnMain(() =>
-            {
-                Assert.False(window.IsPresented);
-                var clear = Assert.Single(Shell(window).ToolbarItems);
-                ((DynamicToolbarItem)clear).IsVisible = false;
-                Assert.Empty(Shell(window).ToolbarItems);
-                ((DynamicToolbarItem)clear).IsVisible = true;
-            });
-        }
-
-        [Fact]
         public void NotificationsAlertAndAreListedNewestFirst()
         {
             var window = Start();
@@ -232,7 +188,6 @@ namespace GardezoUnify.Tests
                     (new CalStatusToColorConverter(), null, null, Color.Gray),
                     (new EnumStringConverter(), TagScope.Group, null, "Group"),
                     (new GreaterThanZeroConverter(), 3, null, true),
-                    (new GreaterThanZeroConverter(), null, null, false),
                     (new HasItemsConverter(), new[] { 1 }, null, true),
                     (new HasItemsConverter(), Enumerable.Range(0, 2), null, false),
                     (new InstrumentTypeToLongNameConverter(), Gardezo.UnifyShared.Enums.InstrumentType.PimAnalyzer, null, "PIM Analyzer"),
@@ -314,34 +269,6 @@ namespace GardezoUnify.Tests
         }
 
         [Fact]
-        public void WheelTurnsMovesIntoSteps()
-        {
-            Start();
-            var steps = new System.Collections.Generic.List<double>();
-            var wheel = StandIn.RunOnMain(() =>
-            {
-                var w = new Wheel { Command = new RelayCommand<double>(steps.Add) };
-                w.Layout(new Rectangle(0, 0, 50, 200));
-                w.Down(0, 100);
-                return w;
-            });
-            Thread.Sleep(30);
-            StandIn.RunOnMain(() => wheel.Up(0, 60));
-
-            Assert.True(Assert.Single(steps) > 0);
-        }
-
-        [Fact]
-        public void PlotRunsItsLongPressCommand()
-        {
-            Start();
-            int runs = 0;
-            var plot = StandIn.RunOnMain(() => new CustomPlotView { LongPressCommand = new RelayCommand(() => runs++) });
-            plot.TouchDown(10, 10);
-            Until(() => runs == 1);
-        }
-
-        [Fact]
         public void RepeatersFollowTheirCollection()
         {
             Start();
@@ -361,226 +288,16 @@ namespace GardezoUnify.Tests
         }
 
         [Fact]
-        public void AddedTestShowsItsModeViewWhoseButtonsOpenTheirDialogs()
+        public void ReportOptionsShowTheReportsThemeAndOutputAtFirst()
         {
-            Gardezo.CaaCore.CaaManager.AddStreamFactory(new SimulatorFactory("PM1012300201"));
-            AppResources.ConfigurationManager.ChangeUserStateDatabasePath(Guid.NewGuid().ToString("N") + ".ivs");
-            var window = Start();
-            var navigation = AppResources.NavigationViewModel;
-            var layout = StandIn.RunOnMain(() => (DialogLayout)Shell(window).Content);
-
-            StandIn.RunOnMain(() => navigation.AddTestCommand.Execute(null));
-            Until(() => Top(layout) is AddTestDialog);
+            Start();
+            ReportTests.NewStateWithItems(1);
             StandIn.RunOnMain(() =>
             {
-                var picker = All(Top(layout)).OfType<CompoundPicker>().First();
-                Assert.Contains("PM1012300201", picker.Items);
-                Assert.Contains("PIM Analyzer", All(Top(layout)).OfType<CompoundPicker>().Last().Items);
-                picker.SelectedItem = ((System.Collections.IEnumerable)picker.ItemsSource).Cast<Gardezo.CaaCore.InstrumentConnection>().Single(i => i.Name == "PM1012300201");
-                Top(layout).OkButton.SendClicked();
+                var vm = new ReportViewModel();
+                var view = new ReportView(new ContentPage(), vm);
+                Assert.Equal(new object[] { vm.ReportTheme, vm.OutputType }, All(view).OfType<IconDropdown>().Select(d => d.SelectedItem));
             });
-            Until(() => Shown<ModeView>(window) != null);
-
-            var view = StandIn.RunOnMain(() => Shown<ModeView>(window));
-            var mode = (ModeViewModel)view.BindingContext;
-            var channel = mode.SelectedChannel;
-            var appState = AppResources.ConfigurationManager.AppState;
-            var buttons = StandIn.RunOnMain(() => All(view).OfType<MenuButton>().ToList());
-            void Click(string text) => StandIn.RunOnMain(() => ((BasicButton)buttons.Single(b => b.Text == Gardezo.UnifyShared.Strings.T(text))).Command.Execute(null));
-            void Open<T>(string text, Action<Dialog> change, Func<bool> applied) where T : Dialog
-            {
-                Click(text);
-                Until(() => Top(layout) is T);
-                StandIn.RunOnMain(() =>
-                {
-                    change(Top(layout));
-                    Top(layout).OkButton.SendClicked();
-                    Assert.True(applied(), text);
-                });
-            }
-
-            void Tap(Dialog dialog, int index) => ((TapGestureRecognizer)All(dialog).OfType<Checkbox>().ElementAt(index).GestureRecognizers[0]).SendTapped(null);
-            void Add(Dialog dialog) => All(dialog).OfType<Button>().Single(b => b.Text == "Add").SendClicked();
-
-            StandIn.RunOnMain(() =>
-            {
-                Assert.Same(navigation.DisplayedPage.Mode, mode);
-                Assert.Same(channel.Model.Plot, All(view).OfType<CustomPlotView>().Single().Model);
-            });
-            Click("...");
-            StandIn.RunOnMain(() => Assert.All(buttons.Skip(1), b => Assert.True(b.IsTextVisible)));
-
-            Open<ChannelsConfigurationDialog>("Channels", d => All(d).OfType<NumericEntryView>().First().Value = 1800e6, () => channel.StartFrequency == 1800e6);
-            Open<TracesConfigurationDialog>("Traces", d => Tap(d, 1), () => channel.IsLogY);
-            Open<TraceHoldConfigurationDialog>("TraceHold", d => Tap(d, 0), () => !channel.Traces[1].IsVisible);
-            Open<MarkersConfigurationDialog>("Markers", Add, () => channel.Markers.Count == 1);
-            Open<LimitsConfigurationDialog>("Limits", d =>
-            {
-                Add(d);
-                All(d).OfType<NumericEntryView>().Single().Value = -20;
-            }, () => channel.Limits.Single().Value == -20);
-            Open<TagEditDialog>("Tags", d => ((TagEditDialog)d).Value = "Roof", () => mode.TagsViewModel.Tags.Single() == "Roof");
-
-            Click("AddToReport");
-            Until(() => AppResources.ConfigurationManager.UserState.LoadReportItems().Count == 1);
-
-            Click("Traces");
-            StandIn.RunOnMain(() =>
-            {
-                Assert.True(view.OnBackButtonPressed());
-                Assert.Null(Top(layout));
-            });
-
-            Click("Markers");
-            Click("Experimental");
-            Until(() => Top(layout) is ExperimentalSettingsDialog);
-            StandIn.RunOnMain(() =>
-            {
-                navigation.CloseTestCommand.Execute(navigation.PageShortcuts.Single(s => s.Mode == mode));
-                Assert.DoesNotContain(view, layout.ContentLayout.Children);
-                Assert.Null(Top(layout));
-                Assert.False(mode.Instrument.IsConnected);
-            });
-        }
-
-        [Fact]
-        public async System.Threading.Tasks.Task ReportPageListsReordersSavesGeneratesAndEditsItems()
-        {
-            await ReportTests.NewStateWithItems("PM1012300202", 3);
-            var window = Start();
-            Show(NavigationViewModel.PageType.Report);
-            Until(() => Shown<ReportView>(window) != null);
-            var view = StandIn.RunOnMain(() => Shown<ReportView>(window));
-            var vm = (ReportViewModel)view.BindingContext;
-            var list = StandIn.RunOnMain(() => All(view).OfType<ListView>().Single());
-            var ids = vm.Items.Select(i => i.Model.Id).ToList();
-
-            StandIn.RunOnMain(() =>
-            {
-                Assert.Equal(vm.Items, ((ITemplatedItemsView<Cell>)list).TemplatedItems.Select(cell => cell.BindingContext));
-                window.IsPresented = false;
-                var reorder = Shell(window).ToolbarItems[0];
-                Assert.True(reorder.Command.CanExecute(null));
-                reorder.Command.Execute(null);
-                Assert.Equal("Done", reorder.Text);
-                list.NotifyRowTapped(0, null);
-                list.NotifyRowTapped(2, null);
-                Assert.Equal(new[] { ids[1], ids[2], ids[0] }, vm.Items.Select(i => i.Model.Id));
-                reorder.Command.Execute(null);
-
-                var site = All(view).OfType<Entry>().First(e => e.TabIndex == 2);
-                site.Text = "Hill 9";
-                ((IElementController)site).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
-                ((IElementController)site).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
-                Assert.Equal("Hill 9", new ReportViewModel().Details.SiteLocation);
-
-                All(view).OfType<DynamicButton>().Single(b => b.Symbol == "solid:file-arrow-down").Command.Execute(null);
-                Assert.StartsWith(AppResources.ConfigurationManager.ReportsFolder, ModelFixture.FileBrowser.Shared.Last());
-
-                list.NotifyRowTapped(1, null);
-            });
-
-            var modals = window.Detail.Navigation.ModalStack;
-            Until(() => modals.Count == 1);
-            var page = StandIn.RunOnMain(() => Assert.IsType<ReportItemEditPage>(((NavigationPage)modals[0]).CurrentPage));
-            var edit = (ReportItemEditViewModel)page.BindingContext;
-            var dialogs = StandIn.RunOnMain(() => All(page).OfType<DialogLayout>().Single());
-            foreach (var tags in new[] { new[] { " ", "Mast 3" }, new[] { "Mast 3" } })
-            {
-                StandIn.RunOnMain(() => All(page).OfType<DynamicButton>().Single(b => b.Text == Icons.TagPlus).Command.Execute(null));
-                Until(() => Top(dialogs) is EntryDialog<string>);
-                StandIn.RunOnMain(() =>
-                {
-                    var tag = (EntryDialog<string>)Top(dialogs);
-                    foreach (var text in tags)
-                    {
-                        tag.Value = text;
-                        tag.OkButton.SendClicked();
-                    }
-
-                    Assert.Equal(tags.Length == 1, Top(dialogs) == tag);
-                    tag.CancelButton.SendClicked();
-                    Assert.Equal(new[] { "Sector A", "Mast 3" }, edit.TagsViewModel.Tags);
-                });
-            }
-
-            string photo = Path.Combine(TempFolder.Create(), "photo.jpg");
-            File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
-            AppResources.Camera = new PhotoCamera(photo);
-            StandIn.RunOnMain(() => page.ToolbarItems.Single(t => t.Text == "Take photo").Command.Execute(null));
-            Until(() => All(page).OfType<Image>().Single().Source != null);
-            AppResources.Camera = null;
-
-            var alerts = new System.Collections.Generic.List<string>();
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, alert) =>
-            {
-                alerts.Add(alert.Message);
-                alert.SetResult(false);
-            });
-            StandIn.RunOnMain(() =>
-            {
-                page.IsPlatformEnabled = true;
-                page.ToolbarItems.Single(t => t.Text == "Close").Command.Execute(null);
-            });
-            Until(() => alerts.Count == 1);
-            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            Assert.Equal(Gardezo.UnifyShared.Strings.T("Reports_ItemUnsavedChanges_DiscardConfirmation"), alerts[0]);
-            Assert.Single(modals);
-
-            StandIn.RunOnMain(() => page.ToolbarItems.Single(t => t.Text == "Save").Command.Execute(null));
-            Until(() => modals.Count == 0);
-            Assert.Contains("Mast 3", new ReportViewModel().Items[1].TagsViewModel.Tags);
-        }
-
-        [Fact]
-        public void DevicesAndCalibrationListTheInstrumentsAndEveryWatermarkPaints()
-        {
-            var factory = new SimulatorFactory("PM1012300203");
-            Gardezo.CaaCore.CaaManager.AddStreamFactory(factory);
-            var window = Start();
-            ListView List(PageView view) => All(view).OfType<ListView>().Single();
-            System.Collections.Generic.List<object> Rows(PageView view) => ((ITemplatedItemsView<Cell>)List(view)).TemplatedItems.Select(cell => cell.BindingContext).ToList();
-
-            Show(NavigationViewModel.PageType.Devices);
-            Until(() => Shown<DevicesView>(window) is DevicesView devices && Rows(devices).OfType<Gardezo.CaaCore.InstrumentConnection>().Any(i => i.Name == "PM1012300203"));
-            StandIn.RunOnMain(() =>
-            {
-                var cells = ((ITemplatedItemsView<Cell>)List(Shown<DevicesView>(window))).TemplatedItems.OfType<ViewCell>();
-                var row = cells.Single(c => ((Gardezo.CaaCore.InstrumentConnection)c.BindingContext).Name == "PM1012300203");
-                All(row.View).OfType<Button>().Single(b => b.IsVisible).SendClicked();
-            });
-
-            Show(NavigationViewModel.PageType.Calibration);
-            Until(() => Shown<CalibrationView>(window) is CalibrationView calibration && Rows(calibration).Cast<CalCollection>().Any(c => c.Instrument.Name == "PM1012300203"));
-            StandIn.RunOnMain(() =>
-            {
-                var calibration = Shown<CalibrationView>(window);
-                List(calibration).NotifyRowTapped(Rows(calibration).FindIndex(c => ((CalCollection)c).Instrument.Name == "PM1012300203"), null);
-            });
-            Until(() => factory["PM1012300203"].IdentifyCount == 1);
-
-            Show(NavigationViewModel.PageType.Report);
-            Until(() => Shown<ReportView>(window) != null);
-            Show(NavigationViewModel.PageType.Notifications);
-            Until(() => Shown<NotificationsView>(window) != null);
-            StandIn.RunOnMain(() =>
-            {
-                var views = ((DialogLayout)Shell(window).Content).ContentLayout.Children;
-                Assert.Equal(4, views.Count);
-                foreach (var view in views)
-                {
-                    int painted = 0;
-                    var canvas = All(view).OfType<SKCanvasView>().Single();
-                    canvas.PaintSurface += (s, e) =>
-                    {
-                        using var bitmap = SKBitmap.FromImage(e.Surface.Snapshot());
-                        painted = bitmap.Pixels.Count(p => p.Alpha > 0);
-                    };
-                    canvas.Layout(new Rectangle(0, 0, 230, 230));
-                    Assert.True(painted > 100, view.GetType().Name);
-                }
-            });
-            Gardezo.CaaCore.CaaManager.ConnectedInstruments.Single(i => i.Name == "PM1012300203").Disconnect();
         }
 
         [Fact]

@@ -42,17 +42,15 @@ namespace GardezoUnify.Tests
         }
     }
 
+    /// <summary>
+    /// A files folder of its own for the model; what is shared is tested through the app's
+    /// FileBrowser (GardezoUnify.Android.Tests).
+    /// </summary>
     public class TempFileBrowser : IFileBrowser
     {
         public string AppDataFolder { get; } = TempFolder.Create();
 
-        public List<string> Shared { get; } = new List<string>();
-
-        public Task ShareFile(string path)
-        {
-            Shared.Add(path);
-            return Task.CompletedTask;
-        }
+        public Task ShareFile(string path) => Task.CompletedTask;
     }
 
     public static class TempFolder

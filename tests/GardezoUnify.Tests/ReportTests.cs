@@ -15,47 +15,27 @@ namespace GardezoUnify.Tests
     public class ReportTests
     {
         /// <summary>
-        /// Makes a new state current and adds, from one swept test with a marker and a tag, the
-        /// given number of report items.
+        /// Makes a new state current and adds, from one swept channel with a marker and a tag,
+        /// the given number of report items.
         /// </summary>
-        internal static async Task<ModeViewModel> NewStateWithItems(string device, int count)
+        internal static void NewStateWithItems(int count)
         {
             AppResources.ConfigurationManager.ChangeUserStateDatabasePath(Guid.NewGuid().ToString("N") + ".ivs");
-            var (mode, _) = await MeasurementTests.StartTest(device);
-            await mode.Sweep();
-            mode.SelectedChannel.AddMarkerCommand.Execute(null);
-            mode.TagsViewModel.Tags.Add("Sector A");
+            var channel = new ChannelViewModel(new ChannelModel { Title = "Return Loss - PM1012300101", StartHz = 1900e6, StopHz = 2000e6, Points = 21 });
+            channel.AddSweep(1900e6, 2000e6, Enumerable.Range(0, 21).Select(i => -30.0 + i % 7).ToList());
+            channel.AddMarkerCommand.Execute(null);
 
             for (int i = 0; i < count; i++)
             {
-                await mode.AddToReport();
-            }
-
-            return mode;
-        }
-
-        [Fact]
-        public async Task AddToReportStoresTheSelectedChannel()
-        {
-            AppResources.ConfigurationManager.ChangeUserStateDatabasePath(Guid.NewGuid().ToString("N") + ".ivs");
-            var shown = new ReportViewModel();
-            var mode = await NewStateWithItems("PM1012300101", 1);
-
-            foreach (var report in new[] { shown, new ReportViewModel() })
-            {
-                var item = Assert.Single(report.Items);
-                Assert.Equal(mode.SelectedChannel.Title, item.Title);
-                Assert.StartsWith("M1 Max: 1960.000 MHz", item.Subtitle);
-                Assert.Equal(DateTime.Now.ToString("g"), item.Details.DateTimeString);
-                Assert.Equal(new[] { "Sector A" }, item.TagsViewModel.Tags);
-                Assert.Equal(mode.SelectedChannel.Model.Traces[0].Values, item.Model.Channel.Traces[0].Values);
+                var item = new ReportItemModel { Title = channel.Title, Subtitle = channel.Markers[0].FullText, Measurer = "PM1012 300101", Time = DateTime.Now, Tags = new List<string> { "Sector A" }, Channel = channel.Model };
+                AppResources.ConfigurationManager.UserState.AddReportItem(item.Serialize());
             }
         }
 
         [Fact]
-        public async Task DetailsAndOptionsAreSaved()
+        public void DetailsAndOptionsAreSaved()
         {
-            await NewStateWithItems("PM1012300102", 0);
+            NewStateWithItems(0);
             var report = new ReportViewModel();
             report.Details.SiteLocation = "Hill 3";
             report.Details.Operator = "Ann";
@@ -73,9 +53,9 @@ namespace GardezoUnify.Tests
         }
 
         [Fact]
-        public async Task ItemsReorderDuplicateRemoveEditAndRefresh()
+        public void ItemsReorderDuplicateRemoveEditAndRefresh()
         {
-            await NewStateWithItems("PM1012300103", 3);
+            NewStateWithItems(3);
             var report = new ReportViewModel();
             var ids = report.Items.Select(i => i.Model.Id).ToList();
 
@@ -109,7 +89,7 @@ namespace GardezoUnify.Tests
         [Fact]
         public async Task EditedItemIsSavedBack()
         {
-            await NewStateWithItems("PM1012300104", 1);
+            NewStateWithItems(1);
             var item = new ReportViewModel().Items[0];
             var edit = new ReportItemEditViewModel(item.Model, item.FormatOptions);
             Assert.Equal(item.Model.Channel.Traces[0].Values, edit.Channel.Model.Traces[0].Values);
@@ -159,13 +139,13 @@ namespace GardezoUnify.Tests
         }
 
         [Fact]
-        public async Task GenerateWritesThemedHtmlOrCsv()
+        public void GenerateWritesThemedHtmlOrCsv()
         {
-            await NewStateWithItems("PM1012300105", 0);
+            NewStateWithItems(0);
             var empty = new ReportViewModel();
             Assert.False(empty.GenerateCommand.CanExecute(null));
 
-            await NewStateWithItems("PM1012300106", 2);
+            NewStateWithItems(2);
             var report = new ReportViewModel();
             report.Details.Operator = "Ann <Lead>";
             report.AssetKey = "A-7";
@@ -177,7 +157,6 @@ namespace GardezoUnify.Tests
             string html = report.Generate();
             string text = File.ReadAllText(html);
             Assert.Equal(AppResources.ConfigurationManager.ReportsFolder, Path.GetDirectoryName(html));
-            Assert.Equal(html, ModelFixture.FileBrowser.Shared.Last());
             Assert.Contains("background:#222", text);
             Assert.Contains("Ann &lt;Lead&gt;", text);
             Assert.Contains("A-7", text);
@@ -191,7 +170,7 @@ namespace GardezoUnify.Tests
             report.OutputType = ReportOutputType.Csv;
             var lines = File.ReadAllLines(report.Generate());
             Assert.Equal(2 * (2 + 10), lines.Length);
-            Assert.Equal("1000,", lines[2].Substring(0, 5));
+            Assert.Equal("1900,", lines[2].Substring(0, 5));
         }
     }
 }

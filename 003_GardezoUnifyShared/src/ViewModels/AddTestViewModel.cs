@@ -51,13 +51,19 @@ namespace Gardezo.UnifyShared.ViewModels
         public RelayCommand AddCommand { get; }
 
         /// <summary>
-        /// Lists the reachable instruments again.
+        /// Lists the reachable instruments again; without the discovery permission, none, and
+        /// offers the app's settings.
         /// </summary>
         public async Task Refresh()
         {
-            var found = await Task.Run(() => CaaManager.FindInstruments());
             Instruments.Clear();
-            foreach (var instrument in found)
+            if (!await AppResources.Permitter.CheckAndRequestBluetoothDiscoveryPermission())
+            {
+                await AppResources.Permitter.RequestBluetoothPermissionChange();
+                return;
+            }
+
+            foreach (var instrument in CaaManager.FindInstruments())
             {
                 Instruments.Add(instrument);
             }
@@ -69,11 +75,17 @@ namespace Gardezo.UnifyShared.ViewModels
         }
 
         /// <summary>
-        /// Connects the selected instrument, creates the test and shows its page.
+        /// Connects the selected instrument, creates the test and shows its page; without the
+        /// connection permission, adds nothing (null).
         /// </summary>
         public async Task<ModeViewModel> Add()
         {
             var instrument = SelectedInstrument;
+            if (!await AppResources.Permitter.CheckAndRequestBluetoothConnectionPermission())
+            {
+                return null;
+            }
+
             await instrument.Connect();
 
             var mode = new ModeViewModel(instrument, SelectedTestType);

@@ -18,7 +18,7 @@ namespace Gardezo.UnifyShared.ViewModels
         public DevicesViewModel()
         {
             RefreshCommand = new RelayCommand(() => Refresh().Report());
-            ConnectCommand = new RelayCommand<InstrumentConnection>(i => i.Connect().Report(), i => i != null);
+            ConnectCommand = new RelayCommand<InstrumentConnection>(i => Connect(i).Report(), i => i != null);
             DisconnectCommand = new RelayCommand<InstrumentConnection>(i => i.Disconnect(), i => i != null);
 
             Refresh().Report();
@@ -55,11 +55,30 @@ namespace Gardezo.UnifyShared.ViewModels
             }
         }
 
+        /// <summary>
+        /// Connects the instrument once the connection permission is granted; a refusal connects
+        /// nothing.
+        /// </summary>
+        private static async Task Connect(InstrumentConnection instrument)
+        {
+            if (await AppResources.Permitter.CheckAndRequestBluetoothConnectionPermission())
+            {
+                await instrument.Connect();
+            }
+        }
+
         private async Task RefreshInstruments()
         {
             IsRefreshing = true;
             try
             {
+                // A refusal lists nothing and offers the app's settings.
+                if (!await AppResources.Permitter.CheckAndRequestBluetoothDiscoveryPermission())
+                {
+                    await AppResources.Permitter.RequestBluetoothPermissionChange();
+                    return;
+                }
+
                 var found = await Task.Run(() => CaaManager.FindInstruments());
                 foreach (var instrument in found.Where(i => i.Model == null))
                 {

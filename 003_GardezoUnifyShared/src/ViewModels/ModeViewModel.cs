@@ -123,7 +123,8 @@ namespace Gardezo.UnifyShared.ViewModels
         /// </summary>
         public async Task AddToReport()
         {
-            var location = AppResources.Locator == null ? null : await AppResources.Locator.GetLastKnownLocation();
+            // Without the location permission the item has no location, as without a fix.
+            var location = await AppResources.Permitter.CheckAndRequestLocationPermission() ? await AppResources.Locator.GetLastKnownLocation() : null;
             var channel = SelectedChannel;
             var item = new ReportItemModel
             {

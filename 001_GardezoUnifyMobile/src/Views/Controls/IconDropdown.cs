@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using Gardezo.Platform;
 using Xamarin.Forms;
 
@@ -14,6 +15,15 @@ namespace Gardezo.UnifyMobile.Views.Controls
         public IconDropdown()
         {
             SelectedIndexChanged += (s, e) => Value = SelectedItem;
+
+            // A Value set before the items arrive is chosen once they are all there.
+            ((INotifyCollectionChanged)Items).CollectionChanged += (s, e) =>
+            {
+                if (SelectedItem == null && ItemsSource?.Count == Items.Count)
+                {
+                    SelectedItem = Value;
+                }
+            };
         }
 
         public object Value

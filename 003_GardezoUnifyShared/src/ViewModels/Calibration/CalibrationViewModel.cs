@@ -14,6 +14,7 @@ namespace Gardezo.UnifyShared.ViewModels.Calibration
     public class CalibrationViewModel : ViewModelBase
     {
         private int m_version;
+        private bool m_isRefreshing;
 
         public CalibrationViewModel()
         {
@@ -26,6 +27,15 @@ namespace Gardezo.UnifyShared.ViewModels.Calibration
 
         public ObservableCollection<CalCollection> Collections { get; } = new ObservableCollection<CalCollection>();
 
+        /// <summary>
+        /// True while the latest refresh runs.
+        /// </summary>
+        public bool IsRefreshing
+        {
+            get => m_isRefreshing;
+            private set => Set(ref m_isRefreshing, value);
+        }
+
         public RelayCommand RefreshCommand { get; }
 
         public RelayCommand<CalCollection> IdentifyCommand { get; }
@@ -37,31 +47,42 @@ namespace Gardezo.UnifyShared.ViewModels.Calibration
         public async Task Refresh()
         {
             int version = System.Threading.Interlocked.Increment(ref m_version);
-            var collections = new System.Collections.Generic.List<CalCollection>();
-            foreach (var instrument in CaaManager.ConnectedInstruments)
+            IsRefreshing = true;
+            try
             {
-                foreach (string name in await instrument.GetCalCollections())
+                var collections = new System.Collections.Generic.List<CalCollection>();
+                foreach (var instrument in CaaManager.ConnectedInstruments)
                 {
-                    collections.Add(new CalCollection(instrument, name, await instrument.GetCalStatus(name)));
+                    foreach (string name in await instrument.GetCalCollections())
+                    {
+                        collections.Add(new CalCollection(instrument, name, await instrument.GetCalStatus(name)));
+                    }
+                }
+
+                await UiTasks.OnMainThread(() =>
+                {
+                    lock (Collections)
+                    {
+                        if (version != m_version)
+                        {
+                            return;
+                        }
+
+                        Collections.Clear();
+                        foreach (var collection in collections)
+                        {
+                            Collections.Add(collection);
+                        }
+                    }
+                });
+            }
+            finally
+            {
+                if (version == m_version)
+                {
+                    IsRefreshing = false;
                 }
             }
-
-            await UiTasks.OnMainThread(() =>
-            {
-                lock (Collections)
-                {
-                    if (version != m_version)
-                    {
-                        return;
-                    }
-
-                    Collections.Clear();
-                    foreach (var collection in collections)
-                    {
-                        Collections.Add(collection);
-                    }
-                }
-            });
         }
 
         /// <summary>
