@@ -39,11 +39,8 @@ namespace Gardezo.UnifyAndroid
 
     public class Audio : IAudio
     {
-        private readonly Context m_context;
-
         public Audio(Context context)
         {
-            m_context = context;
         }
     }
 

@@ -20,17 +20,17 @@ namespace Gardezo.UnifyShared
             }
             catch (Exception ex)
             {
-                AppResources.NotificationManager?.AddSystemExceptonNotification(ex);
+                AppResources.NotificationManager.AddSystemExceptonNotification(ex);
             }
         }
 
         /// <summary>
-        /// Runs the action on the main thread (here when there is no dispatcher or this is it).
+        /// Runs the action on the main thread (here when this is it).
         /// </summary>
         public static Task OnMainThread(Action action)
         {
             var dispatcher = AppResources.MainThreadDispatcher;
-            if (dispatcher == null || dispatcher.IsOnMainThread)
+            if (dispatcher.IsOnMainThread)
             {
                 action();
                 return Task.CompletedTask;

@@ -58,8 +58,6 @@ namespace Android.App
 
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => m_callbacks.Add(callback);
 
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => m_callbacks.Remove(callback);
-
         public interface IActivityLifecycleCallbacks
         {
             void OnActivityCreated(Activity activity, Bundle savedInstanceState);
@@ -92,8 +90,6 @@ namespace Android.App
         public void SetContentView(int layoutResId) => SetContentView(LayoutInflater.Inflate(layoutResId, null, false));
 
         public void SetContentView(View view) => Window.DecorView = m_contentView = view;
-
-        public T FindViewById<T>(int id) where T : View => m_contentView?.FindViewById<T>(id);
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -130,20 +126,6 @@ namespace Android.App
         public virtual void OnBackPressed() => Finish();
 
         public void Finish() => StandIn.Finish(this);
-
-        public void StartActivityForResult(Intent intent, int requestCode) => StandIn.StartActivity(intent, (code, data) => OnActivityResult(requestCode, (Result)code, data));
-
-        public void RunOnUiThread(Action action)
-        {
-            if (Looper.MainLooper.IsCurrentThread)
-            {
-                action();
-            }
-            else
-            {
-                new Handler(Looper.MainLooper).Post(action);
-            }
-        }
 
         /// <summary>Moves the activity through its lifecycle: 1 created, 2 started, 3 resumed, -3 paused, -2 stopped, -1 destroyed.</summary>
         internal void MoveTo(int step)
@@ -235,10 +217,8 @@ namespace Android.App
 
         public Dialog(Context context)
         {
-            Context = context;
         }
 
-        public Context Context { get; }
         public Window Window { get; } = new Window();
         public bool IsShowing { get; private set; }
         public bool CanceledOnTouchOutside { get; private set; } = true;
@@ -277,15 +257,6 @@ namespace Android.App
             }
             return false;
         }
-
-        /// <summary>A touch outside the dialog's window cancels it when CanceledOnTouchOutside.</summary>
-        public void TouchOutside()
-        {
-            if (CanceledOnTouchOutside)
-            {
-                Cancel();
-            }
-        }
     }
 
     public enum NotificationImportance
@@ -302,13 +273,9 @@ namespace Android.App
         public NotificationChannel(string id, string name, NotificationImportance importance)
         {
             Id = id;
-            Name = name;
-            Importance = importance;
         }
 
         public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
     }
 
     public class NotificationManager : Java.Lang.Object

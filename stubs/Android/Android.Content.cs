@@ -72,7 +72,6 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object
     {
-        public const string ActionView = "android.intent.action.VIEW";
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionSend = "android.intent.action.SEND";
@@ -81,8 +80,6 @@ namespace Android.Content
         public const string ExtraStream = "android.intent.extra.STREAM";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraMimeTypes = "android.intent.extra.MIME_TYPES";
-        private readonly List<string> m_categories = new List<string>();
-
         public Intent()
         {
         }
@@ -95,7 +92,6 @@ namespace Android.Content
 
         public Intent(Context packageContext, System.Type type)
         {
-            Component = new ComponentName(packageContext.PackageName, type.FullName);
             ComponentType = type;
         }
 
@@ -103,8 +99,6 @@ namespace Android.Content
         public Android.Net.Uri Data { get; set; }
         public string Package { get; private set; }
         public string Type { get; private set; }
-        public ComponentName Component { get; private set; }
-        public IReadOnlyList<string> Categories => m_categories;
         public Dictionary<string, object> Extras { get; } = new Dictionary<string, object>();
         public ActivityFlags Flags { get; private set; }
         internal System.Type ComponentType { get; }
@@ -116,11 +110,7 @@ namespace Android.Content
             return this;
         }
 
-        public Intent AddCategory(string category)
-        {
-            m_categories.Add(category);
-            return this;
-        }
+        public Intent AddCategory(string category) => this;
 
         public Intent SetType(string type)
         {
@@ -160,16 +150,9 @@ namespace Android.Content
         NewTask = 0x10000000,
     }
 
+    /// <summary>Names a component of an app (here, the bound service).</summary>
     public sealed class ComponentName : Java.Lang.Object
     {
-        public ComponentName(string pkg, string cls)
-        {
-            PackageName = pkg;
-            ClassName = cls;
-        }
-
-        public string PackageName { get; }
-        public string ClassName { get; }
     }
 
     public interface IServiceConnection
@@ -295,8 +278,6 @@ namespace Android.Content.Res
         }
 
         public int GetColor(int id) => Android.Graphics.Color.ParseColor(StandIn.ResourceValue("color", StandIn.ResourceName("Color", id))).ToArgb();
-
-        public string GetString(int id) => StandIn.ResourceValue("string", StandIn.ResourceName("String", id));
     }
 }
 

@@ -13,15 +13,7 @@ namespace Android.Graphics
             m_argb = argb;
         }
 
-        public byte A => (byte)(m_argb >> 24);
-        public byte R => (byte)(m_argb >> 16);
-        public byte G => (byte)(m_argb >> 8);
-        public byte B => (byte)m_argb;
-
         public static Color Red => new Color(unchecked((int)0xFFFF0000));
-        public static Color Black => new Color(unchecked((int)0xFF000000));
-        public static Color White => new Color(-1);
-        public static Color Transparent => new Color(0);
 
         public int ToArgb() => m_argb;
 
@@ -51,10 +43,6 @@ namespace Android.Graphics
         public int Top { get; set; }
         public int Right { get; set; }
         public int Bottom { get; set; }
-
-        public int Width() => Right - Left;
-
-        public int Height() => Bottom - Top;
 
         public void Set(int left, int top, int right, int bottom) => (Left, Top, Right, Bottom) = (left, top, right, bottom);
 
@@ -214,26 +202,16 @@ namespace Android.Net.Wifi
 {
     public class WifiManager : Java.Lang.Object
     {
-        public MulticastLock CreateMulticastLock(string tag) => new MulticastLock(tag);
+        public MulticastLock CreateMulticastLock(string tag) => new MulticastLock();
 
         public class MulticastLock : Java.Lang.Object
         {
             private bool m_counted = true;
             private int m_count;
 
-            internal MulticastLock(string tag)
-            {
-                Tag = tag;
-            }
-
-            public string Tag { get; }
-            public bool IsHeld => m_count > 0;
-
             public void SetReferenceCounted(bool refCounted) => m_counted = refCounted;
 
             public void Acquire() => m_count = m_counted ? m_count + 1 : 1;
-
-            public void Release() => m_count = m_counted ? Math.Max(0, m_count - 1) : 0;
         }
     }
 }

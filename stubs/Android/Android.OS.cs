@@ -20,8 +20,6 @@ namespace Android.OS
 
         public bool IsCurrentThread => System.Threading.Thread.CurrentThread == m_thread;
 
-        public int ManagedThreadId => m_thread.ManagedThreadId;
-
         internal static long Now => s_clock.ElapsedMilliseconds;
 
         public static Looper MyLooper() => t_looper;
@@ -221,19 +219,15 @@ namespace Android.OS
         public int What { get; set; }
         public int Arg1 { get; set; }
         public int Arg2 { get; set; }
-        public Java.Lang.Object Obj { get; set; }
         public Messenger ReplyTo { get; set; }
         public Handler Target { get; set; }
         public Action Callback { get; set; }
-        public Bundle Data { get; set; }
 
         public static Message Obtain() => new Message();
 
         public static Message Obtain(Handler h, int what) => new Message { Target = h, What = what };
 
         public static Message Obtain(Handler h, int what, int arg1, int arg2) => new Message { Target = h, What = what, Arg1 = arg1, Arg2 = arg2 };
-
-        public void SendToTarget() => Target.SendMessage(this);
     }
 
     public interface IBinder
@@ -272,11 +266,6 @@ namespace Android.OS
 
     public class Bundle : Java.Lang.Object
     {
-        private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
-
-        public void PutString(string key, string value) => m_values[key] = value;
-
-        public string GetString(string key) => m_values.TryGetValue(key, out var v) ? v as string : null;
     }
 
     public enum BuildVersionCodes

@@ -306,7 +306,7 @@ namespace Android.Runtime
                     service.OnCreate();
                     s_services[type] = running = (service, service.OnBind(intent));
                 }
-                connection.OnServiceConnected(new ComponentName(Application.Context.PackageName, type.FullName), running.binder);
+                connection.OnServiceConnected(new ComponentName(), running.binder);
             });
             return true;
         }

@@ -88,7 +88,6 @@ namespace Android.Views
 
         public void GetHitRect(Rect outRect) => outRect.Set(Left, Top, Right, Bottom);
 
-        public bool RequestFocus() => IsFocused = true;
 
         public void ClearFocus() => IsFocused = false;
 
@@ -128,7 +127,7 @@ namespace Android.Views
             }
             foreach (var view in root.Descendants())
             {
-                view.DispatchDragEvent(new DragEvent(DragAction.Started, 0, 0, data, myLocalState));
+                view.DispatchDragEvent(new DragEvent(DragAction.Started, 0, 0));
             }
             return true;
         }
@@ -387,17 +386,13 @@ namespace Android.Views
         private readonly float m_x;
         private readonly float m_y;
 
-        public DragEvent(DragAction action, float x, float y, ClipData clipData = null, Java.Lang.Object localState = null)
+        public DragEvent(DragAction action, float x, float y)
         {
             Action = action;
             (m_x, m_y) = (x, y);
-            ClipData = clipData;
-            LocalState = localState;
         }
 
         public DragAction Action { get; }
-        public ClipData ClipData { get; }
-        public Java.Lang.Object LocalState { get; }
 
         public float GetX() => m_x;
 
@@ -511,16 +506,12 @@ namespace Android.Views
 
     public class Window : Java.Lang.Object
     {
-        private readonly HashSet<WindowFeatures> m_features = new HashSet<WindowFeatures>();
-
         public View DecorView { get; internal set; }
         public int LayoutWidth { get; private set; } = -1;
         public int LayoutHeight { get; private set; } = -1;
         public GravityFlags Gravity { get; private set; }
 
-        public bool HasFeature(WindowFeatures feature) => m_features.Contains(feature);
-
-        public bool RequestFeature(WindowFeatures featureId) => m_features.Add(featureId) || true;
+        public bool RequestFeature(WindowFeatures featureId) => true;
 
         public void SetLayout(int width, int height) => (LayoutWidth, LayoutHeight) = (width, height);
 
@@ -540,8 +531,6 @@ namespace Android.Views
 
     public interface IMenu
     {
-        int Size();
-        IMenuItem GetItem(int index);
         IMenuItem FindItem(int id);
 
         /// <summary>Runs the item with that id as a tap would (its click listener runs).</summary>
@@ -558,10 +547,6 @@ namespace Android.Views
         {
             m_onClick = onClick;
         }
-
-        public int Size() => m_items.Count;
-
-        public IMenuItem GetItem(int index) => m_items[index];
 
         public IMenuItem FindItem(int id) => m_items.FirstOrDefault(i => i.ItemId == id);
 

@@ -46,10 +46,8 @@ namespace AndroidX.Fragment.App
         public Context Context => Activity;
         public Resources Resources => Activity.Resources;
         public Fragment ParentFragment => Manager?.Parent;
-        public FragmentManager ParentFragmentManager => Manager;
         public FragmentManager ChildFragmentManager => m_childFragmentManager ??= new FragmentManager(Activity, this);
         public View View { get; internal set; }
-        public bool IsAdded => Manager != null && State > 0;
         public bool IsResumed => State == 4;
 
         public virtual void OnCreate(Bundle savedInstanceState)
@@ -213,7 +211,6 @@ namespace AndroidX.Fragment.App
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
-        public Fragment FindFragmentByTag(string tag) => m_fragments.FirstOrDefault(f => f.Tag == tag);
 
         /// <summary>Undoes the last back-stack transaction (posted).</summary>
         public void PopBackStack() => new Handler(Looper.MainLooper).Post(() =>
@@ -445,7 +442,6 @@ namespace AndroidX.RecyclerView.Widget
             RequestLayout();
         }
 
-        public Adapter GetAdapter() => m_adapter;
 
         public int GetChildLayoutPosition(View child) => m_holders.FirstOrDefault(h => h.ItemView == child)?.LayoutPosition ?? NoPosition;
 
@@ -571,10 +567,8 @@ namespace AndroidX.RecyclerView.Widget
         public LinearLayoutManager(Context context, int orientation, bool reverseLayout)
         {
             Orientation = orientation;
-            ReverseLayout = reverseLayout;
         }
 
         public int Orientation { get; }
-        public bool ReverseLayout { get; }
     }
 }

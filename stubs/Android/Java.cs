@@ -49,13 +49,6 @@ namespace Java.IO
         }
 
         public string AbsolutePath { get; }
-        public string Path => AbsolutePath;
-        public string Name => System.IO.Path.GetFileName(AbsolutePath);
-
-        public bool Exists() => System.IO.File.Exists(AbsolutePath) || Directory.Exists(AbsolutePath);
-
-        public bool Mkdirs() => Directory.CreateDirectory(AbsolutePath).Exists;
-
         public bool Delete()
         {
             if (System.IO.File.Exists(AbsolutePath))

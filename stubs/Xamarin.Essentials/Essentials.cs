@@ -153,11 +153,9 @@ namespace Xamarin.Essentials
     {
         public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout)
         {
-            DesiredAccuracy = accuracy;
             Timeout = timeout;
         }
 
-        public GeolocationAccuracy DesiredAccuracy { get; set; }
         public TimeSpan Timeout { get; set; }
     }
 
@@ -226,8 +224,6 @@ namespace Xamarin.Essentials
         }
 
         public ShareFile File { get; set; }
-
-        public string Title { get; set; }
     }
 
     /// <summary>
@@ -244,7 +240,7 @@ namespace Xamarin.Essentials
             intent.SetType("application/octet-stream");
             intent.SetFlags(ActivityFlags.GrantReadUriPermission);
             intent.PutExtra(Intent.ExtraStream, Android.Net.Uri.Parse("content://" + context.PackageName + ".fileProvider" + Path.GetFullPath(request.File.FullPath)));
-            var chooser = Intent.CreateChooser(intent, request.Title ?? "");
+            var chooser = Intent.CreateChooser(intent, null);
             chooser.SetFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
             context.StartActivity(chooser);
             return Task.CompletedTask;
@@ -260,7 +256,6 @@ namespace Xamarin.Essentials
 
     public class MediaPickerOptions
     {
-        public string Title { get; set; }
     }
 
     /// <summary>
@@ -286,7 +281,5 @@ namespace Xamarin.Essentials
     public static class FileSystem
     {
         public static string CacheDirectory => Application.Context.CacheDir.AbsolutePath;
-
-        public static string AppDataDirectory => Application.Context.FilesDir.AbsolutePath;
     }
 }

@@ -215,7 +215,7 @@ namespace GardezoUnify.AndroidTests
             var devices = StandIn.RunOnMain(() => new DevicesViewModel());
             await devices.Refresh();
             var device = Until(() => devices.Instruments.FirstOrDefault(i => i.Name == Instrument));
-            Assert.Equal(("Bluetooth", "PM1012"), (device.ConnectionType, device.Model));
+            Assert.Equal("PM1012", device.Model);
         }
 
         [Fact]

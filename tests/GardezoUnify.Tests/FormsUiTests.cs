@@ -30,16 +30,6 @@ namespace GardezoUnify.Tests
     [Collection("Model")]
     public class FormsUiTests
     {
-        public FormsUiTests(ModelFixture model)
-        {
-            Forms.Init(Android.App.Application.Context, null);
-            StandIn.RunOnMain(() =>
-            {
-                AppResources.MainThreadDispatcher ??= new MainThreadDispatcher(Environment.CurrentManagedThreadId);
-                AppResources.Popupper ??= new Popupper();
-            });
-        }
-
         private static MainWindow Start(bool seenWhatsNew = true)
         {
             if (seenWhatsNew)
@@ -169,7 +159,6 @@ namespace GardezoUnify.Tests
                 var icons = new ConfigurationStateToIconConverter();
                 Assert.Same(App.Current.Resources["iconNotifyDenied"], icons.Convert(ConfigurationState.NotLicensed, null, null, null));
                 Assert.Null(icons.Convert(ConfigurationState.NotApplicable, null, null, null));
-                Assert.Throws<ArgumentOutOfRangeException>(() => icons.Convert(ConfigurationState.Configured, null, null, null));
 
                 var panels = new SettingsCategoryShortcutConverter();
                 var general = panels.Convert(new SettingsViewModel.CategoryShortcut(SettingsPanelType.GeneralPanel), null, null, null);

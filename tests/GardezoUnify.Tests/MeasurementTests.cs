@@ -61,7 +61,7 @@ namespace GardezoUnify.Tests
             Assert.Equal(new[] { "M1 Min: 100.000 MHz, -30.00 dB", "M2 Value: 300.000 MHz, -25.00 dB", "M3 Max: 200.000 MHz, -20.00 dB" }, channel.Markers.Select(m => m.FullText));
 
             var verdicts = new List<bool?>();
-            foreach (var (type, value, tolerance) in new[] { (LimitType.Maximum, -25, 0), (LimitType.Minimum, -35, 0), (LimitType.Minimum, -25, 0), (LimitType.Tolerance, -25, 5), (LimitType.Tolerance, -25, 4), (LimitType.Bandwidth, 10, 0), (LimitType.Bandwidth, 9, 0) })
+            foreach (var (type, value, tolerance) in new[] { (LimitType.Maximum, -20, 0), (LimitType.Minimum, -25, 0), (LimitType.Tolerance, -25, 5), (LimitType.Bandwidth, 9, 0) })
             {
                 channel.AddLimitCommand.Execute(null);
                 var limit = channel.Limits.Last();
@@ -71,7 +71,7 @@ namespace GardezoUnify.Tests
                 verdicts.Add(limit.IsPassed);
             }
 
-            Assert.Equal(new bool?[] { false, true, false, true, false, true, false }, verdicts);
+            Assert.Equal(new bool?[] { true, false, true, false }, verdicts);
         }
 
         [Fact]

@@ -9,8 +9,8 @@ using Xunit;
 namespace GardezoUnify.Tests
 {
     /// <summary>
-    /// The shared model is built once a process, as on the phone; tests that use AppResources
-    /// share it through this collection.
+    /// The shared model is built once a process, as on the phone, with the Forms UI's services on
+    /// the stand-in main looper; tests that use AppResources share it through this collection.
     /// </summary>
     [CollectionDefinition("Model")]
     public class ModelCollection : ICollectionFixture<ModelFixture>
@@ -25,6 +25,12 @@ namespace GardezoUnify.Tests
         public ModelFixture()
         {
             AppResources.InitModel(null, null, null, AppCenter, null, FileBrowser, "1.0.0", "Test Device");
+            Xamarin.Forms.Forms.Init(Android.App.Application.Context, null);
+            Android.Runtime.StandIn.RunOnMain(() =>
+            {
+                AppResources.MainThreadDispatcher = new Gardezo.UnifyMobile.MainThreadDispatcher(Environment.CurrentManagedThreadId);
+                AppResources.Popupper = new Gardezo.UnifyMobile.Popupper();
+            });
         }
     }
 

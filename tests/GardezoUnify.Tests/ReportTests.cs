@@ -55,35 +55,39 @@ namespace GardezoUnify.Tests
         [Fact]
         public void ItemsReorderDuplicateRemoveEditAndRefresh()
         {
-            NewStateWithItems(3);
-            var report = new ReportViewModel();
-            var ids = report.Items.Select(i => i.Model.Id).ToList();
-
-            Assert.False(report.ReorderCommand.CanExecute(new ReorderArgs(-1, 1)));
-            Assert.False(report.ReorderCommand.CanExecute(new ReorderArgs(0, 3)));
-            report.ReorderCommand.Execute(new ReorderArgs(0, 2));
-            Assert.Equal(new[] { ids[1], ids[2], ids[0] }, new ReportViewModel().Items.Select(i => i.Model.Id));
-
-            report.Items[0].DuplicateCommand.Execute(null);
-            Assert.Equal(4, report.Items.Count);
-            report.Items[0].RemoveCommand.Execute(null);
-            Assert.Equal(new[] { ids[2], ids[0] }, report.Items.Take(2).Select(i => i.Model.Id));
-
-            ReportItemViewModel edited = null;
-            report.EditItemRequest += (s, item) => edited = item;
-            report.Items[1].EditCommand.Execute(null);
-            Assert.Same(report.Items[1], edited);
-
-            var busy = new List<(string, bool)>();
-            report.PropertyChanged += (s, e) =>
+            // Commands run on the main thread, where the report follows its state at once.
+            Android.Runtime.StandIn.RunOnMain(() =>
             {
-                if (e.PropertyName == nameof(ReportViewModel.RefreshIsBusy) || e.PropertyName == nameof(ReportViewModel.IsLoading))
+                NewStateWithItems(3);
+                var report = new ReportViewModel();
+                var ids = report.Items.Select(i => i.Model.Id).ToList();
+
+                Assert.False(report.ReorderCommand.CanExecute(new ReorderArgs(-1, 1)));
+                Assert.False(report.ReorderCommand.CanExecute(new ReorderArgs(0, 3)));
+                report.ReorderCommand.Execute(new ReorderArgs(0, 2));
+                Assert.Equal(new[] { ids[1], ids[2], ids[0] }, new ReportViewModel().Items.Select(i => i.Model.Id));
+
+                report.Items[0].DuplicateCommand.Execute(null);
+                Assert.Equal(4, report.Items.Count);
+                report.Items[0].RemoveCommand.Execute(null);
+                Assert.Equal(new[] { ids[2], ids[0] }, report.Items.Take(2).Select(i => i.Model.Id));
+
+                ReportItemViewModel edited = null;
+                report.EditItemRequest += (s, item) => edited = item;
+                report.Items[1].EditCommand.Execute(null);
+                Assert.Same(report.Items[1], edited);
+
+                var busy = new List<(string, bool)>();
+                report.PropertyChanged += (s, e) =>
                 {
-                    busy.Add((e.PropertyName, e.PropertyName == nameof(ReportViewModel.IsLoading) ? report.IsLoading : report.RefreshIsBusy));
-                }
-            };
-            report.RefreshCommand.Execute(null);
-            Assert.Equal(new[] { ("RefreshIsBusy", true), ("IsLoading", true), ("IsLoading", false), ("RefreshIsBusy", false) }, busy);
+                    if (e.PropertyName == nameof(ReportViewModel.RefreshIsBusy) || e.PropertyName == nameof(ReportViewModel.IsLoading))
+                    {
+                        busy.Add((e.PropertyName, e.PropertyName == nameof(ReportViewModel.IsLoading) ? report.IsLoading : report.RefreshIsBusy));
+                    }
+                };
+                report.RefreshCommand.Execute(null);
+                Assert.Equal(new[] { ("RefreshIsBusy", true), ("IsLoading", true), ("IsLoading", false), ("RefreshIsBusy", false) }, busy);
+            });
         }
 
         [Fact]
@@ -116,7 +120,6 @@ namespace GardezoUnify.Tests
             string photo = Path.Combine(TempFolder.Create(), "photo.jpg");
             File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
             await edit.AttachPhoto(Task.FromResult(photo));
-            Assert.True(edit.ShowImage);
 
             bool closed = false;
             edit.CloseRequest += (s, e) => closed = true;

@@ -35,7 +35,7 @@ namespace Gardezo.UnifyApi.Android
                     }
                     catch (Exception)
                     {
-                        // stopped
+                        // the listener closed
                         return;
                     }
 
@@ -48,11 +48,6 @@ namespace Gardezo.UnifyApi.Android
                     });
                 }
             });
-        }
-
-        public override void Stop()
-        {
-            m_listener?.Close();
         }
     }
 }

@@ -33,8 +33,6 @@ namespace Gardezo.CaaCore
 
         public string Name { get; }
 
-        public string ConnectionType => m_factory.ConnectionTypeName;
-
         public bool IsConnected
         {
             get => m_isConnected;

@@ -41,7 +41,7 @@ namespace Gardezo.UnifyShared.Notifications
                 IsTerminating = isTerminating,
             };
 
-            m_appCenter?.TrackError(error, new Dictionary<string, string> { { "IsTerminating", isTerminating.ToString() } });
+            m_appCenter.TrackError(error, new Dictionary<string, string> { { "IsTerminating", isTerminating.ToString() } });
 
             Add(notification);
         }

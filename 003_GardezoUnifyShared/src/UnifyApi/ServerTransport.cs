@@ -13,7 +13,5 @@ namespace Gardezo.UnifyApi
         /// Starts listening; clientConnected runs for each client, on a thread of its own.
         /// </summary>
         public abstract void Start(Action<Stream> clientConnected);
-
-        public abstract void Stop();
     }
 }

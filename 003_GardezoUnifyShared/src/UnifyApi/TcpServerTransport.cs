@@ -38,7 +38,7 @@ namespace Gardezo.UnifyApi
                     }
                     catch (Exception)
                     {
-                        // stopped
+                        // the listener closed
                         return;
                     }
 
@@ -51,11 +51,6 @@ namespace Gardezo.UnifyApi
                     });
                 }
             });
-        }
-
-        public override void Stop()
-        {
-            m_listener?.Stop();
         }
     }
 }

@@ -10,7 +10,6 @@ namespace Gardezo.UnifyApi
     /// </summary>
     public class UnifyApiServer
     {
-        private readonly List<ServerTransport> m_transports = new List<ServerTransport>();
         private int m_clients;
 
         public int Clients => m_clients;
@@ -25,14 +24,7 @@ namespace Gardezo.UnifyApi
             foreach (var transport in transports)
             {
                 transport.Start(Serve);
-                m_transports.Add(transport);
             }
-        }
-
-        public void Stop()
-        {
-            m_transports.ForEach(transport => transport.Stop());
-            m_transports.Clear();
         }
 
         private void Serve(Stream stream)

@@ -25,8 +25,6 @@ namespace Gardezo.UnifyShared.ViewModels
         private readonly LinearAxis m_xAxis;
         private readonly List<LineSeries> m_series = new List<LineSeries>();
         private Axis m_yAxis;
-        private double m_traceSelectorTotalWidth;
-        private double m_traceSelectorDefaultColumnWidth = 250;
 
         public ChannelViewModel(ChannelModel model)
         {
@@ -127,36 +125,12 @@ namespace Gardezo.UnifyShared.ViewModels
             set => SetOption(() => Model.IsZoomed = value, Model.IsZoomed != value);
         }
 
-        public double TraceSelectorTotalWidth
-        {
-            get => m_traceSelectorTotalWidth;
-            set
-            {
-                if (Set(ref m_traceSelectorTotalWidth, value))
-                {
-                    RaisePropertyChanged(nameof(TraceSelectorColumnWidth));
-                }
-            }
-        }
-
-        public double TraceSelectorDefaultColumnWidth
-        {
-            get => m_traceSelectorDefaultColumnWidth;
-            set
-            {
-                if (Set(ref m_traceSelectorDefaultColumnWidth, value))
-                {
-                    RaisePropertyChanged(nameof(TraceSelectorColumnWidth));
-                }
-            }
-        }
-
         /// <summary>
-        /// The width of one trace button: the default, or less when the traces would not fit.
+        /// The width the page gives the trace selector, and the width of one of its buttons.
         /// </summary>
-        public double TraceSelectorColumnWidth => TraceSelectorTotalWidth > 0
-            ? Math.Min(TraceSelectorDefaultColumnWidth, TraceSelectorTotalWidth / Traces.Count)
-            : TraceSelectorDefaultColumnWidth;
+        public double TraceSelectorTotalWidth { get; set; }
+
+        public double TraceSelectorDefaultColumnWidth { get; set; } = 250;
 
         public RelayCommand TogglePolarityCommand { get; }
 

@@ -88,7 +88,7 @@ namespace Gardezo.UnifyShared.ViewModels
                     }
                     catch (System.Exception ex)
                     {
-                        AppResources.NotificationManager?.AddSystemExceptonNotification(ex);
+                        AppResources.NotificationManager.AddSystemExceptonNotification(ex);
                     }
                 }
 

@@ -23,7 +23,6 @@ namespace Gardezo.UnifyShared.ViewModels
         public ModeViewModel(InstrumentConnection instrument, InstrumentType testType)
         {
             Instrument = instrument;
-            TestType = testType;
 
             string measurement = Strings.T("Measurement_" + testType);
             Title = $"{measurement} - {instrument.Name}";
@@ -52,8 +51,6 @@ namespace Gardezo.UnifyShared.ViewModels
         public string Title { get; }
 
         public InstrumentConnection Instrument { get; }
-
-        public InstrumentType TestType { get; }
 
         public ChannelViewModel SelectedChannel { get; }
 
@@ -172,7 +169,7 @@ namespace Gardezo.UnifyShared.ViewModels
                     IsRunning = false;
                     if (!m_isDisposed)
                     {
-                        AppResources.NotificationManager?.AddSystemExceptonNotification(ex);
+                        AppResources.NotificationManager.AddSystemExceptonNotification(ex);
                     }
                 }
             }
@@ -183,7 +180,7 @@ namespace Gardezo.UnifyShared.ViewModels
         /// </summary>
         private static UnifyShared.Instrument.Band TemplateBand()
         {
-            var state = AppResources.ConfigurationManager?.UserState;
+            var state = AppResources.ConfigurationManager.UserState;
             if (state?.InstrumentModel == null)
             {
                 return null;

@@ -35,7 +35,6 @@ namespace Gardezo.UnifyShared.ViewModels
             ChangeSpecsCommand = new RelayCommand(() =>
             {
                 m_item.FormFactor = (PlotFormFactor)(((int)m_item.FormFactor + 1) % Enum.GetValues(typeof(PlotFormFactor)).Length);
-                RaisePropertyChanged(nameof(FormFactor));
                 OnChanged(this, null);
             });
             TracesConfigCommand = new RelayCommand(() => TracesConfigurationRequest?.Invoke(this, EventArgs.Empty));
@@ -64,8 +63,6 @@ namespace Gardezo.UnifyShared.ViewModels
 
         public ReportItemTagsViewModel TagsViewModel { get; }
 
-        public PlotFormFactor FormFactor => m_item.FormFactor;
-
         public bool IsModified => m_item.Serialize() != m_saved;
 
         public bool IsLoading
@@ -73,8 +70,6 @@ namespace Gardezo.UnifyShared.ViewModels
             get => m_isLoading;
             private set => Set(ref m_isLoading, value);
         }
-
-        public bool ShowImage => m_item.Image != null;
 
         /// <summary>
         /// The photo as base-64 text, or null.
@@ -106,7 +101,6 @@ namespace Gardezo.UnifyShared.ViewModels
             {
                 m_item.Image = Base64File.FromFile(path).Encode();
                 RaisePropertyChanged(nameof(Image));
-                RaisePropertyChanged(nameof(ShowImage));
                 OnChanged(this, null);
             }
         }

@@ -15,7 +15,6 @@ namespace Gardezo.UnifyShared.ViewModels
 
     public enum ConfigurationState
     {
-        Configured,
         NotApplicable,
         EnvironmentConfigurationFailure,
         NotLicensed,

@@ -16,7 +16,6 @@ namespace Gardezo.UnifyShared.ViewModels
         {
             AddTagCommand = new RelayCommand(() => RequestTag("", result => Rename(null, result.Item1, false)));
             EditTagCommand = new RelayCommand<string>(tag => RequestTag(tag, result => Rename(tag, result.Item1, result.Item2)), tag => tag != null);
-            RemoveTagCommand = new RelayCommand<string>(tag => Tags.Remove(tag));
         }
 
         public ObservableCollection<string> Tags { get; } = new ObservableCollection<string>();
@@ -26,8 +25,6 @@ namespace Gardezo.UnifyShared.ViewModels
         public RelayCommand AddTagCommand { get; }
 
         public RelayCommand<string> EditTagCommand { get; }
-
-        public RelayCommand<string> RemoveTagCommand { get; }
 
         private void RequestTag(string tag, Action<Tuple<string, bool>> answer)
         {
@@ -50,12 +47,7 @@ namespace Gardezo.UnifyShared.ViewModels
                 Tags[index] = newTag;
             }
 
-            var tagset = AppResources.ConfigurationManager?.UserState?.Tagset;
-            if (tagset == null)
-            {
-                return;
-            }
-
+            var tagset = AppResources.ConfigurationManager.UserState.Tagset;
             int setIndex = oldTag == null ? -1 : tagset.IndexOf(oldTag);
             if (updateReports && setIndex >= 0)
             {
