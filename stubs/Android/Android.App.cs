@@ -6,6 +6,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
+using Android.Widget;
 
 namespace Android.App
 {
@@ -230,13 +231,21 @@ namespace Android.App
 
         public void SetContentView(View view) => Window.DecorView = view;
 
-        public void Show() => IsShowing = true;
+        public void Show()
+        {
+            if (!IsShowing)
+            {
+                IsShowing = true;
+                StandIn.s_dialogs.Add(this);
+            }
+        }
 
         public void Dismiss()
         {
             if (IsShowing)
             {
                 IsShowing = false;
+                StandIn.s_dialogs.Remove(this);
                 Dismissed?.Invoke();
             }
         }
@@ -256,6 +265,73 @@ namespace Android.App
                 return true;
             }
             return false;
+        }
+    }
+
+    /// <summary>A dialog with a title, a message and buttons: clicking a button runs its handler and dismisses the dialog.</summary>
+    public class AlertDialog : Dialog
+    {
+        private readonly Dictionary<int, Button> m_buttons = new Dictionary<int, Button>();
+
+        private AlertDialog(Context context) : base(context)
+        {
+        }
+
+        public string Title { get; private set; }
+        public string Message { get; private set; }
+
+        public Button GetButton(int whichButton) => m_buttons.GetValueOrDefault(whichButton);
+
+        public class Builder : Java.Lang.Object
+        {
+            private readonly Context m_context;
+            private readonly AlertDialog m_dialog;
+
+            public Builder(Context context)
+            {
+                m_context = context;
+                m_dialog = new AlertDialog(context);
+            }
+
+            public Builder SetTitle(string title) => Set(d => d.Title = title);
+
+            public Builder SetMessage(string message) => Set(d => d.Message = message);
+
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Positive, text, handler);
+
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Negative, text, handler);
+
+            public AlertDialog Show()
+            {
+                m_dialog.Show();
+                return m_dialog;
+            }
+
+            private Builder SetButton(DialogButtonType which, string text, EventHandler<DialogClickEventArgs> handler)
+            {
+                var button = new Button(m_context) { Text = text };
+                button.SetOnClickListener(new ButtonClick(() =>
+                {
+                    handler(m_dialog, new DialogClickEventArgs((int)which));
+                    m_dialog.Dismiss();
+                }));
+                return Set(d => d.m_buttons[(int)which] = button);
+            }
+
+            private Builder Set(Action<AlertDialog> set)
+            {
+                set(m_dialog);
+                return this;
+            }
+        }
+
+        private sealed class ButtonClick : Java.Lang.Object, View.IOnClickListener
+        {
+            private readonly Action m_click;
+
+            public ButtonClick(Action click) => m_click = click;
+
+            public void OnClick(View v) => m_click();
         }
     }
 

@@ -193,6 +193,19 @@ namespace Android.Content
         void Dismiss();
     }
 
+    public enum DialogButtonType
+    {
+        Negative = -2,
+        Positive = -1,
+    }
+
+    public class DialogClickEventArgs : EventArgs
+    {
+        public DialogClickEventArgs(int which) => Which = which;
+
+        public int Which { get; }
+    }
+
     public interface IDialogInterfaceOnKeyListener
     {
         bool OnKey(IDialogInterface dialog, Android.Views.Keycode keyCode, Android.Views.KeyEvent e);

@@ -163,6 +163,7 @@ namespace Android.Runtime
         }
 
         private static readonly List<Activity> s_activities = new List<Activity>();
+        internal static readonly List<Dialog> s_dialogs = new List<Dialog>();
         private static readonly Dictionary<Type, (Service service, IBinder binder)> s_services = new Dictionary<Type, (Service, IBinder)>();
         private static readonly Dictionary<(string, string), string> s_values = new Dictionary<(string, string), string>();
         private static readonly Dictionary<string, int> s_generatedIds = new Dictionary<string, int>();
@@ -178,6 +179,9 @@ namespace Android.Runtime
 
         /// <summary>The running services by type.</summary>
         public static IReadOnlyDictionary<Type, Service> Services => s_services.ToDictionary(p => p.Key, p => p.Value.service);
+
+        /// <summary>The dialogs showing now, the latest last.</summary>
+        public static IReadOnlyList<Dialog> Dialogs => s_dialogs;
 
         /// <summary>Intents that no component of the app answers (system screens, pickers): a test may answer them with SetResult.</summary>
         public static ConcurrentQueue<Intent> StartedIntents { get; } = new ConcurrentQueue<Intent>();

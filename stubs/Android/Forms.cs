@@ -2,6 +2,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -234,12 +235,39 @@ namespace Xamarin.Forms.Platform.Android
                     ShowMainPage();
                 }
             };
+            application.ModalPushed += (s, e) => Enable(e.Modal);
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, ShowAlert);
             ShowMainPage();
+        }
+
+        /// <summary>A shown page and the pages inside it are platform-enabled, as their renderers make them.</summary>
+        private static void Enable(Page page)
+        {
+            page.IsPlatformEnabled = true;
+            foreach (var child in ((IPageController)page).InternalChildren.OfType<Page>())
+            {
+                Enable(child);
+            }
+        }
+
+        /// <summary>A page's alert shows as an AlertDialog; its buttons answer Accept (true) or Cancel (false).</summary>
+        private void ShowAlert(Page page, AlertArguments alert)
+        {
+            new global::Android.App.AlertDialog.Builder(this)
+                .SetTitle(alert.Title)
+                .SetMessage(alert.Message)
+                .SetPositiveButton(alert.Accept, (s, e) => alert.SetResult(true))
+                .SetNegativeButton(alert.Cancel, (s, e) => alert.SetResult(false))
+                .Show();
         }
 
         private void ShowMainPage()
         {
             var page = m_application.MainPage;
+            if (page != null)
+            {
+                Enable(page);
+            }
             page?.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
             if (IsResumed)
             {
@@ -271,6 +299,10 @@ namespace Xamarin.Forms.Platform.Android
             {
                 m_application.MainPage?.SendDisappearing();
                 m_application.SendSleep();
+            }
+            else if (step == -1)
+            {
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             }
         }
     }

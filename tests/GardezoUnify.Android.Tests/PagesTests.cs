@@ -15,6 +15,8 @@ using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using AlertDialog = Android.App.AlertDialog;
+using DialogButtonType = Android.Content.DialogButtonType;
 using FDialog = Gardezo.UnifyMobile.Views.Dialogs.Dialog;
 using Strings = Gardezo.UnifyShared.Strings;
 
@@ -346,9 +348,41 @@ namespace GardezoUnify.AndroidTests
 
             var modals = Window.Detail.Navigation.ModalStack;
             int shown = modals.Count;
-            OnMain(() => list.NotifyRowTapped(1, null));
-            Until(() => modals.Count == shown + 1);
-            var page = StandIn.RunOnMain(() => Assert.IsType<ReportItemEditPage>(((NavigationPage)modals.Last()).CurrentPage));
+            ReportItemEditPage Open()
+            {
+                OnMain(() => list.NotifyRowTapped(1, null));
+                Until(() => modals.Count == shown + 1);
+                return StandIn.RunOnMain(() => Assert.IsType<ReportItemEditPage>(((NavigationPage)modals.Last()).CurrentPage));
+            }
+            void Click(ReportItemEditPage edited, string item) => OnMain(() => edited.ToolbarItems.Single(t => t.Text == item).Command.Execute(null));
+            AlertDialog Alert() => Until(() => StandIn.Dialogs.OfType<AlertDialog>().SingleOrDefault());
+
+            var page = Open();
+            string stored = vm.Items[1].Model.Serialize();
+            OnMain(() => All(page).OfType<DynamicButton>().Single(b => b.Text == Icons.SignalHorizontal).Command.Execute(null));
+            Click(page, "Close");
+            var alert = Alert();
+            OnMain(() =>
+            {
+                Assert.Equal(new[] { Strings.T("UnsavedChanges"), Strings.T("Reports_ItemUnsavedChanges_DiscardConfirmation"), Strings.T("Discard"), Strings.T("Cancel") },
+                    new[] { alert.Title, alert.Message, alert.GetButton((int)DialogButtonType.Positive).Text, alert.GetButton((int)DialogButtonType.Negative).Text });
+                alert.GetButton((int)DialogButtonType.Negative).PerformClick();
+                Assert.Empty(StandIn.Dialogs.OfType<AlertDialog>());
+            });
+            StandIn.Idle();
+            Assert.Equal(shown + 1, modals.Count);
+            Assert.True(((ReportItemEditViewModel)page.BindingContext).IsModified);
+            Click(page, "Close");
+            alert = Alert();
+            OnMain(() => alert.GetButton((int)DialogButtonType.Positive).PerformClick());
+            Until(() => modals.Count == shown);
+            Assert.Equal(stored, new ReportViewModel().Items[1].Model.Serialize());
+
+            Click(Open(), "Close");
+            Until(() => modals.Count == shown);
+            OnMain(() => Assert.Empty(StandIn.Dialogs.OfType<AlertDialog>()));
+
+            page = Open();
             var edit = (ReportItemEditViewModel)page.BindingContext;
             var dialogs = StandIn.RunOnMain(() => All(page).OfType<DialogLayout>().Single());
             StandIn.RunOnMain(() => All(page).OfType<DynamicButton>().Single(b => b.Text == Icons.TagPlus).Command.Execute(null));
@@ -366,26 +400,10 @@ namespace GardezoUnify.AndroidTests
             string photo = System.IO.Path.Combine(Directory.CreateTempSubdirectory().FullName, "photo.jpg");
             File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
             StandIn.Photos.Enqueue(photo);
-            OnMain(() => page.ToolbarItems.Single(t => t.Text == "Take photo").Command.Execute(null));
+            Click(page, "Take photo");
             Until(() => All(page).OfType<Image>().Single().Source != null);
 
-            var alerts = new List<string>();
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, alert) =>
-            {
-                alerts.Add(alert.Message);
-                alert.SetResult(false);
-            });
-            OnMain(() =>
-            {
-                page.IsPlatformEnabled = true;
-                page.ToolbarItems.Single(t => t.Text == "Close").Command.Execute(null);
-            });
-            Until(() => alerts.Count == 1);
-            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            Assert.Equal(Strings.T("Reports_ItemUnsavedChanges_DiscardConfirmation"), alerts[0]);
-            Assert.Equal(shown + 1, modals.Count);
-
-            OnMain(() => page.ToolbarItems.Single(t => t.Text == "Save").Command.Execute(null));
+            Click(page, "Save");
             Until(() => modals.Count == shown);
             CloseTest(mode);
             var saved = new ReportViewModel().Items[1];
