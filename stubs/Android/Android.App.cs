@@ -312,7 +312,7 @@ namespace Android.App
                 var button = new Button(m_context) { Text = text };
                 button.SetOnClickListener(new ButtonClick(() =>
                 {
-                    handler(m_dialog, new DialogClickEventArgs((int)which));
+                    handler(m_dialog, new DialogClickEventArgs());
                     m_dialog.Dismiss();
                 }));
                 return Set(d => d.m_buttons[(int)which] = button);
