@@ -94,6 +94,16 @@ namespace GardezoUnify.AndroidTests
             Click("Run");
             Until(() => !mode.IsRunning);
 
+            // A change of height alone (the keyboard showing) lays the axes out afresh.
+            OnMain(() =>
+            {
+                var axes = mode.SelectedChannel.Model.Plot.Axes;
+                view.Layout(new Rectangle(0, 0, 400, 800));
+                axes.ToList().ForEach(axis => axis.Zoom(1, 2));
+                view.Layout(new Rectangle(0, 0, 400, 600));
+                Assert.All(axes, axis => Assert.NotEqual(1, axis.ActualMinimum));
+            });
+
             foreach (var dialog in new FDialog[] { Open<TracesConfigurationDialog>("Traces"), Open<TraceHoldConfigurationDialog>("TraceHold"), Open<MarkersConfigurationDialog>("Markers"), Open<LimitsConfigurationDialog>("Limits"), Open<ExperimentalSettingsDialog>("Experimental") })
             {
                 OnMain(() => dialog.CancelButton.SendClicked());

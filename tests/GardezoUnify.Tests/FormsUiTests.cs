@@ -221,6 +221,16 @@ namespace GardezoUnify.Tests
                 Assert.True(padlock.IsChecked);
                 Assert.Equal(2, runs);
                 Assert.True(painted > 100);
+
+                // A bound padlock redraws and reports when its source changes.
+                var source = new Xamarin.Forms.Switch { IsToggled = true };
+                int changes = 0;
+                padlock.IsCheckedChanged += (s, e) => changes++;
+                padlock.SetBinding(Padlock.IsCheckedProperty, new Binding(nameof(Xamarin.Forms.Switch.IsToggled), source: source));
+                painted = 0;
+                source.IsToggled = false;
+                Assert.Equal(1, changes);
+                Assert.True(painted > 100);
             });
         }
 
@@ -273,6 +283,76 @@ namespace GardezoUnify.Tests
 
                 Assert.Equal(new[] { "b", "c" }, repeater.Children.Select(child => child.BindingContext));
                 Assert.Equal(2, ((Grid)grid.Content).Children.Count);
+            });
+        }
+
+        private class Selectable
+        {
+            public bool IsSelected { get; set; }
+        }
+
+        private class Choice : GalaSoft.MvvmLight.ObservableObject
+        {
+            private object m_item;
+
+            public object Item
+            {
+                get => m_item;
+                set => Set(ref m_item, value);
+            }
+        }
+
+        private class Selectables : ObservableCollection<Selectable>
+        {
+            public void RemovePair(int index)
+            {
+                var pair = new[] { this[index], this[index + 1] };
+                Items.RemoveAt(index);
+                Items.RemoveAt(index);
+                OnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Remove, pair, index));
+            }
+        }
+
+        [Fact]
+        public void RepeaterItemsTakeTheCommandAndSelectionSetAfterThemAndRemoveInRanges()
+        {
+            Start();
+            StandIn.RunOnMain(() =>
+            {
+                var items = new Selectables { new Selectable(), new Selectable(), new Selectable(), new Selectable() };
+                var repeater = new RepeaterView { ItemTemplate = new DataTemplate(() => new ContentView()), ItemsSource = items };
+                var grid = new GridRepeaterView { ItemTemplate = repeater.ItemTemplate, ItemsSource = items };
+                var views = new Func<System.Collections.Generic.IList<View>>[] { () => repeater.Children, () => ((Grid)grid.Content).Children };
+                var tapped = new System.Collections.Generic.List<object>();
+                var choice = new Choice();
+                repeater.IsSelectable = grid.IsSelectable = true;
+                repeater.IsSingleSelection = grid.IsSingleSelection = true;
+                repeater.SetBinding(RepeaterView.SelectedItemProperty, nameof(Choice.Item));
+                grid.SetBinding(GridRepeaterView.SelectedItemProperty, nameof(Choice.Item));
+                repeater.BindingContext = grid.BindingContext = choice;
+                void TapSecond(Func<System.Collections.Generic.IList<View>> children)
+                {
+                    var view = children()[1];
+                    foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    {
+                        tap.SendTapped(view);
+                    }
+                }
+
+                foreach (var children in views)
+                {
+                    TapSecond(children);
+                    Assert.Same(items[1], choice.Item);
+                    choice.Item = items[2];
+                    Assert.Equal(new[] { false, false, true, false }, items.Select(i => i.IsSelected));
+                    choice.Item = null;
+                }
+
+                repeater.ItemCommand = grid.ItemCommand = new RelayCommand<object>(tapped.Add);
+                views.ToList().ForEach(TapSecond);
+                Assert.Equal(new[] { items[1], items[1] }, tapped);
+                items.RemovePair(1);
+                Assert.Equal(new[] { items[0], items[1] }, repeater.Children.Select(child => child.BindingContext));
             });
         }
 

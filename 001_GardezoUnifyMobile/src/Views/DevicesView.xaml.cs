@@ -30,13 +30,13 @@ namespace Gardezo.UnifyMobile.Views
 
             // Create the SKPaint object
             var paintColor = ((Color)(Application.Current.Resources["PageWatermarkColor"])).ToSKColor();
-            SKPaint pathPaint = new SKPaint
+            using SKPaint pathPaint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 StrokeCap = SKStrokeCap.Butt,
                 Color = paintColor
             };
-            SKPath path = SKPath.ParseSvgPathData("M 185.85, 65.12505 l -65.46024, -64.12505 l -11.48425, 0 l 0, 85.50006 l -52.82756, -51.75004l -16.07795, 15.75001 l 64.31181, 63.00004 l -64.31181, 63.00004 l 16.07795, 15.75001 l 52.82756, -51.75004l 0, 85.50006 l 11.48425, 0 l 65.46024, -64.12505 l -49.38228, -48.37503 l 49.38228, -48.37503l 0, 0 z m -53.97599, -21.37502 l 21.82008, 21.37502 l -21.82008, 21.37502 l 0, -42.75003l 0, 0 z m 21.82008, 118.12508 l -21.82008, 21.37457 l 0, -42.74959 l 21.82008, 21.37502 z");
+            using SKPath path = SKPath.ParseSvgPathData("M 185.85, 65.12505 l -65.46024, -64.12505 l -11.48425, 0 l 0, 85.50006 l -52.82756, -51.75004l -16.07795, 15.75001 l 64.31181, 63.00004 l -64.31181, 63.00004 l 16.07795, 15.75001 l 52.82756, -51.75004l 0, 85.50006 l 11.48425, 0 l 65.46024, -64.12505 l -49.38228, -48.37503 l 49.38228, -48.37503l 0, 0 z m -53.97599, -21.37502 l 21.82008, 21.37502 l -21.82008, 21.37502 l 0, -42.75003l 0, 0 z m 21.82008, 118.12508 l -21.82008, 21.37457 l 0, -42.74959 l 21.82008, 21.37502 z");
 
             // Draw with a Scale transform 
             canvas.Scale(info.Width / 230f);

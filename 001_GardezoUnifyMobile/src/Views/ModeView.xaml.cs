@@ -94,10 +94,10 @@ namespace Gardezo.UnifyMobile.Views
         {
             base.OnSizeAllocated(width, height);
 
-            // Axes are refreshed only when width and height both differ from the last refreshed
-            // size. For example, going from 400x800 to 400x600 changes only the height and does
-            // not refresh. A null view model means the constructor has not finished.
-            if (m_vm != null && width != m_width && height != m_height)
+            // Axes are refreshed when the width or the height differs from the last refreshed
+            // size. For example, going from 400x800 to 400x600 changes only the height and
+            // refreshes. A null view model means the constructor has not finished.
+            if (m_vm != null && (width != m_width || height != m_height))
             {
                 m_vm.RefreshAxes();
                 // The size is stored only after a successful refresh, so an exception in

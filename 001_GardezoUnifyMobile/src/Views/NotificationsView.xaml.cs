@@ -38,10 +38,10 @@ namespace Gardezo.UnifyMobile.Views
             SKColor skColor = ((Color)Xamarin.Forms.Application.Current.Resources["PageWatermarkColor"]).ToSKColor();
             // The colour comes from the current application resources, so a theme change takes
             // effect on the next repaint.
-            SKPaint paint = new SKPaint() { Style = SKPaintStyle.Fill, StrokeCap = SKStrokeCap.Butt, Color = skColor };
+            using SKPaint paint = new SKPaint() { Style = SKPaintStyle.Fill, StrokeCap = SKStrokeCap.Butt, Color = skColor };
 
             // Get svg path data and parse into SKPath object
-            SKPath canvasPath = SKPath.ParseSvgPathData(
+            using SKPath canvasPath = SKPath.ParseSvgPathData(
 "m 195, 167.74218 l -16.7747, -21.16725 c -1.64458, -2.35191 -2.63133, -5.03982 -2.63133, -8.06372" +
 "l0, -43.67846c 0, -27.21504 -17.76145, -51.4062 -43.41687, -58.79793 l 0, -17.1354c" +
 "0, -9.40767-7.56506, -16.79941 -16.44578, -16.79941 s -16.44578, 7.72773 -16.44578, 16.79941" +

@@ -156,7 +156,7 @@ namespace Gardezo.UnifyMobile.Views
             {
                 ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
                 ViewModel.MarkersConfigurationRequest -= OnMarkersConfigurationRequest;
-                // LimitsConfigurationRequest is not unsubscribed here.
+                ViewModel.LimitsConfigurationRequest -= OnLimitsConfigurationRequest;
                 ViewModel.TracesConfigurationRequest -= OnTracesConfigurationRequest;
                 ViewModel.TagsViewModel.EditTagRequest -= OnEditTagRequest;
                 ViewModel.CloseRequest -= OnCloseRequest;

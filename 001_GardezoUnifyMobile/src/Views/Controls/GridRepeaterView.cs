@@ -38,7 +38,7 @@ namespace Gardezo.UnifyMobile.Views.Controls
             typeof(object),
             typeof(GridRepeaterView),
             null,
-            BindingMode.OneWay,
+            BindingMode.TwoWay,
             null,
             OnSelectedItemChanged);
 
@@ -72,7 +72,9 @@ namespace Gardezo.UnifyMobile.Views.Controls
             typeof(ICommand),
             typeof(GridRepeaterView),
             null,
-            BindingMode.OneWay);
+            BindingMode.OneWay,
+            null,
+            OnItemCommandChanged);
 
         /// <summary>
         /// Specifies number of columns in the grid.
@@ -347,6 +349,17 @@ namespace Gardezo.UnifyMobile.Views.Controls
             get { return (ICommand)GetValue(ItemCommandProperty); }
             set { SetValue(ItemCommandProperty, value); }
         }
+
+        /// <summary>
+        /// ItemCommand property changed event handler.
+        /// 
+        /// Regenerate grid controls so every item view taps the new command.
+        /// </summary>
+        private static void OnItemCommandChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var self = (bindable as GridRepeaterView);
+            self.OnItemsCollectionChanged(self, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
         #endregion
 
         #region ColumnCountProperty implementation
@@ -388,9 +401,20 @@ namespace Gardezo.UnifyMobile.Views.Controls
         #region Public properties
 
         /// <summary>
-        /// When set to false, item selection will be turned OFF.
+        /// When set to false, item selection will be turned OFF. Setting it regenerates the grid
+        /// controls.
         /// </summary>
-        public bool IsSelectable { get; set; }
+        public bool IsSelectable
+        {
+            get { return m_isSelectable; }
+            set
+            {
+                m_isSelectable = value;
+                OnItemsCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
+        }
+
+        private bool m_isSelectable;
 
         /// <summary>
         /// Spacing between the rows of the grid.
@@ -455,7 +479,7 @@ namespace Gardezo.UnifyMobile.Views.Controls
 
             // Walks down through single-content and multi-child containers so a tap on any nested
             // child reaches the same handler.
-            if (view is ContentView contentView)
+            if (view is ContentView contentView && contentView.Content != null)
             {
                 AddCascadingGesture(contentView.Content, gesture);
             }

@@ -20,7 +20,8 @@ namespace Gardezo.UnifyMobile.Views.Controls
                 returnType: typeof(bool),
                 declaringType: typeof(Padlock),
                 defaultValue: false,
-                defaultBindingMode: BindingMode.TwoWay);
+                defaultBindingMode: BindingMode.TwoWay,
+                propertyChanged: OnIsCheckedChanged);
 
         public static readonly BindableProperty CommandProperty = BindableProperty.Create
            (
@@ -40,20 +41,21 @@ namespace Gardezo.UnifyMobile.Views.Controls
             InitializeComponent();
         }
 
-        /// <summary>
-        /// Only a set through this CLR property redraws the icon and raises IsCheckedChanged. A
-        /// change arriving through the two-way binding calls SetValue directly and skips both.
-        /// </summary>
         public bool IsChecked
         {
             get => (bool)GetValue(IsCheckedProperty);
-            set
-            {
-                SetValue(IsCheckedProperty, value);
-                m_canvasView.InvalidateSurface();
-                OnPropertyChanged("IsChecked");
-                IsCheckedChanged?.Invoke(this,EventArgs.Empty);
-            }
+            set => SetValue(IsCheckedProperty, value);
+        }
+
+        /// <summary>
+        /// Every change, through this CLR property or through the binding, redraws the icon and
+        /// raises IsCheckedChanged.
+        /// </summary>
+        private static void OnIsCheckedChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var padlock = (Padlock)bindable;
+            padlock.m_canvasView.InvalidateSurface();
+            padlock.IsCheckedChanged?.Invoke(padlock, EventArgs.Empty);
         }
         public ICommand Command
         {
@@ -87,14 +89,14 @@ namespace Gardezo.UnifyMobile.Views.Controls
  
             canvas.Clear();
 
-            SKPaint fillPaint = new SKPaint
+            using SKPaint fillPaint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = ((Color)Application.Current.Resources["GardezoGreen"]).ToSKColor()
             };
 
-            SKPath pathLocked = SKPath.ParseSvgPathData("M 34 23 h -2 v -4 c 0 -3.9 -3.1 -7 -7 -7 s -7 3.1 -7 7 v 4 h -2 v -4 c 0 -5 4 -9 9 -9 s 9 4 9 9 v 4 z M 33 40 H 17 c -1.7 0 -3 -1.3 -3 -3 V 25 c 0 -1.7 1.3 -3 3 -3 h 16 c 1.7 0 3 1.3 3 3 v 12 c 0 1.7 -1.3 3 -3 3 z M 17 24 c -.6 0 -1 .4 -1 1 v 12 c 0 .6 .4 1 1 1 h 16 c .6 0 1 -.4 1 -1 V 25 c 0 -.6 -.4 -1 -1 -1 H 17 z M 25.5 28 h -1 l -1 6 h 3 z");
-            SKPath pathUnlocked = SKPath.ParseSvgPathData("M 34 17 h -2 c 0 -3.9 -3.1 -7 -7 -7 s -7 3.1 -7 7 v 4 h -2v -4 c 0 -5 4 -9 9 -9 s 9 4 9 7 z M 33 40 H 17 c -1.7 0 -3 -1.3 -3 -3 V 25 c0 -1.7 1.3 -3 3 -3 h 16 c 1.7 0 3 1.3 3 3 v 12 c 0 1.7 -1.3 3 -3 3 z M 17 24 c -.6 0 -1 .4 -1 1 v 12 c 0 .6.4 1 1 1 h 16 c .6 0 1 -.4 1 -1 V 25 c 0 -.6 -.4 -1 -1 -1 H 17 z M 25.5 28 h -1 l -1 6 h 3 z");
+            using SKPath pathLocked = SKPath.ParseSvgPathData("M 34 23 h -2 v -4 c 0 -3.9 -3.1 -7 -7 -7 s -7 3.1 -7 7 v 4 h -2 v -4 c 0 -5 4 -9 9 -9 s 9 4 9 9 v 4 z M 33 40 H 17 c -1.7 0 -3 -1.3 -3 -3 V 25 c 0 -1.7 1.3 -3 3 -3 h 16 c 1.7 0 3 1.3 3 3 v 12 c 0 1.7 -1.3 3 -3 3 z M 17 24 c -.6 0 -1 .4 -1 1 v 12 c 0 .6 .4 1 1 1 h 16 c .6 0 1 -.4 1 -1 V 25 c 0 -.6 -.4 -1 -1 -1 H 17 z M 25.5 28 h -1 l -1 6 h 3 z");
+            using SKPath pathUnlocked = SKPath.ParseSvgPathData("M 34 17 h -2 c 0 -3.9 -3.1 -7 -7 -7 s -7 3.1 -7 7 v 4 h -2v -4 c 0 -5 4 -9 9 -9 s 9 4 9 7 z M 33 40 H 17 c -1.7 0 -3 -1.3 -3 -3 V 25 c0 -1.7 1.3 -3 3 -3 h 16 c 1.7 0 3 1.3 3 3 v 12 c 0 1.7 -1.3 3 -3 3 z M 17 24 c -.6 0 -1 .4 -1 1 v 12 c 0 .6.4 1 1 1 h 16 c .6 0 1 -.4 1 -1 V 25 c 0 -.6 -.4 -1 -1 -1 H 17 z M 25.5 28 h -1 l -1 6 h 3 z");
 
             SKPath path = IsChecked ? pathLocked : pathUnlocked;
 

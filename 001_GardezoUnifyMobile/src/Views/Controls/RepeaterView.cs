@@ -16,10 +16,10 @@ namespace Gardezo.UnifyMobile.Views.Controls
 	public class RepeaterView : StackLayout
 	{
 		public static BindableProperty ItemsSourceProperty = BindableProperty.Create("ItemsSource", typeof(IList), typeof(RepeaterView), default(IList), BindingMode.OneWay, propertyChanged: OnItemsSourceChanged);
-		public static BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object), typeof(RepeaterView), default(object), BindingMode.OneWay, propertyChanged: OnSelectedItemChanged);
+		public static BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object), typeof(RepeaterView), default(object), BindingMode.TwoWay, propertyChanged: OnSelectedItemChanged);
 		public static BindableProperty IsSingleSelectionProperty = BindableProperty.Create("IsSingleSelection", typeof(bool), typeof(RepeaterView), false, BindingMode.OneWay);
 		public static BindableProperty ItemTemplateProperty = BindableProperty.Create("ItemTemplate", typeof(DataTemplate), typeof(RepeaterView), default(DataTemplate), BindingMode.OneWay, propertyChanged: OnItemTemplateChanged);
-		public static BindableProperty ItemCommandProperty = BindableProperty.Create("ItemCommand", typeof(ICommand), typeof(RepeaterView), default(ICommand), BindingMode.OneWay);
+		public static BindableProperty ItemCommandProperty = BindableProperty.Create("ItemCommand", typeof(ICommand), typeof(RepeaterView), default(ICommand), BindingMode.OneWay, propertyChanged: OnItemTemplateChanged);
 
 		public RepeaterView()
 		{
@@ -149,7 +149,9 @@ namespace Gardezo.UnifyMobile.Views.Controls
 					{
 						for (var i = e.OldStartingIndex; i < e.OldStartingIndex + e.OldItems.Count; i++)
 						{
-							Children.RemoveAt(i);
+							// The later views move down as each one is removed, so every removal
+							// takes the view at the starting index.
+							Children.RemoveAt(e.OldStartingIndex);
 						}
 					}
 					if (e.NewItems != null && e.NewItems.Count > 0)
@@ -212,8 +214,8 @@ namespace Gardezo.UnifyMobile.Views.Controls
 		static void OnItemTemplateChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			var view = bindable as RepeaterView;
-			// A new template must be applied to existing items, so all item views are rebuilt from
-			// the current source.
+			// A new template, or a new item command, must be applied to existing items, so all item
+			// views are rebuilt from the current source.
 			OnItemsSourceChanged(view, view.ItemsSource, view.ItemsSource);
 		}
 
@@ -227,7 +229,19 @@ namespace Gardezo.UnifyMobile.Views.Controls
 		}
 		#endregion
 
-		public bool IsSelectable { get; set; }
+		bool m_isSelectable;
+		/// <summary>
+		/// Setting it rebuilds the item views, so those already built take the new value too.
+		/// </summary>
+		public bool IsSelectable
+		{
+			get { return m_isSelectable; }
+			set
+			{
+				m_isSelectable = value;
+				OnItemsSourceChanged(this, ItemsSource, ItemsSource);
+			}
+		}
 
 		View CreateItemView(object item)
 		{
@@ -241,8 +255,6 @@ namespace Gardezo.UnifyMobile.Views.Controls
 				var item_view = ItemTemplate.CreateContent() as View;
 				item_view.BindingContext = item;
 
-				// IsSelectable is a plain property, so it only affects item views built after it
-				// is set.
 				if (IsSelectable)
 				{
 					AddCascadingGesture(item_view, ItemSelectionGestureRecognizer);
@@ -267,7 +279,7 @@ namespace Gardezo.UnifyMobile.Views.Controls
 			
 			view.GestureRecognizers.Add(gesture);
 
-			if (view is ContentView)
+			if (view is ContentView && (view as ContentView).Content != null)
 			{
 				var child = (view as ContentView);
 				AddCascadingGesture(child.Content, gesture);

@@ -141,13 +141,13 @@ namespace Gardezo.UnifyMobile.Views.Controls
 
 			// A disabled button is drawn at half opacity, 0x80 against 0xFF.
 			byte alpha = IsEnabled ? (byte)0xFF : (byte)0x80;
-			SkiaSharp.SKPaint strokePaint = new SkiaSharp.SKPaint
+			using SkiaSharp.SKPaint strokePaint = new SkiaSharp.SKPaint
 			{
 				Style = SkiaSharp.SKPaintStyle.Stroke,
 				StrokeWidth = strokeWidth,
 				Color = ((Color)Xamarin.Forms.Application.Current.Resources["GardezoGreen"]).ToSKColor().WithAlpha(alpha)
 			};
-			SkiaSharp.SKPaint fillPaint = new SkiaSharp.SKPaint
+			using SkiaSharp.SKPaint fillPaint = new SkiaSharp.SKPaint
 			{
 				Style = SkiaSharp.SKPaintStyle.Fill,
 				Color = ((Color)Xamarin.Forms.Application.Current.Resources["ThemeTextColor"]).ToSKColor().WithAlpha(alpha)
