@@ -170,14 +170,22 @@ namespace GardezoUnify.AndroidTests
         }
 
         /// <summary>
+        /// The messenger of the service, bound as a client app binds it.
+        /// </summary>
+        private static Messenger Bound()
+        {
+            var connection = new Connection();
+            Assert.True(AApplication.Context.BindService(new Intent("com.gardezo.api.ApiService").SetPackage("com.gardezo.IVAApp"), connection, Bind.AutoCreate));
+            return new Messenger(connection.Binder.Task.WaitAsync(TimeSpan.FromSeconds(10)).Result);
+        }
+
+        /// <summary>
         /// Asks the bound service's messenger for its TCP port, as a client app does.
         /// </summary>
         private static int Port()
         {
-            var connection = new Connection();
-            Assert.True(AApplication.Context.BindService(new Intent("com.gardezo.api.ApiService").SetPackage("com.gardezo.IVAApp"), connection, Bind.AutoCreate));
             var replies = new Replies();
-            new Messenger(connection.Binder.Task.WaitAsync(TimeSpan.FromSeconds(10)).Result).Send(new Message { What = 1, ReplyTo = new Messenger(replies) });
+            Bound().Send(new Message { What = 1, ReplyTo = new Messenger(replies) });
             return replies.Port.Task.WaitAsync(TimeSpan.FromSeconds(10)).Result;
         }
 
@@ -351,6 +359,10 @@ namespace GardezoUnify.AndroidTests
         {
             var service = (ApiService)StandIn.Services[typeof(ApiService)];
             var notifications = (Android.App.NotificationManager)service.GetSystemService(Context.NotificationService);
+            int uncaught = StandIn.UncaughtErrors.Count;
+            Bound().Send(new Message { What = 1 });
+            Assert.True(Port() > 0);
+            Assert.Equal(uncaught, StandIn.UncaughtErrors.Count);
             using (var client = new TcpClient())
             {
                 client.Connect(IPAddress.Loopback, Port());
@@ -455,14 +467,23 @@ namespace GardezoUnify.AndroidTests
             });
 
             var picker = new BasicPicker { ItemsSource = new List<string> { "a", "b", "c" }, SelectedItem = "b" };
+            Spinner spinner = null;
             OnMain(() =>
             {
-                var spinner = Render<BasicPickerRenderer>(picker).Control.FindViewById<Spinner>(Gardezo.UnifyAndroid.Resource.Id.SpinnerView);
+                spinner = Render<BasicPickerRenderer>(picker).Control.FindViewById<Spinner>(Gardezo.UnifyAndroid.Resource.Id.SpinnerView);
                 Assert.Equal(new[] { "a", "b", "c" }, spinner.DropDownViews().Select(v => v.FindViewById<TextView>(Gardezo.UnifyAndroid.Resource.Id.Text).Text));
                 spinner.SetSelection(2);
             });
             StandIn.Idle();
             Assert.Equal("c", picker.SelectedItem);
+            int RowColor() => StandIn.RunOnMain(() => spinner.SelectedView.FindViewById<TextView>(Gardezo.UnifyAndroid.Resource.Id.Text).CurrentTextColor);
+            int valid = RowColor();
+            OnMain(() => picker.IsValid = false);
+            StandIn.Idle();
+            Assert.Equal(Color.Red.ToArgb(), RowColor());
+            OnMain(() => picker.IsValid = true);
+            StandIn.Idle();
+            Assert.Equal(valid, RowColor());
 
             OnMain(() =>
             {

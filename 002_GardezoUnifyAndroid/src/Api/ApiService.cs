@@ -57,7 +57,7 @@ namespace Gardezo.UnifyAndroid.Api
                 if (msg.What == MSG_GET_TCP_SERVER_PORT)
                 {
                     Message reply = Message.Obtain(null, MSG_GET_TCP_SERVER_PORT, m_tcpServerPort, 0);
-                    msg.ReplyTo.Send(reply);
+                    msg.ReplyTo?.Send(reply);
                 }
             }
         }
@@ -128,11 +128,17 @@ namespace Gardezo.UnifyAndroid.Api
 
                 m_tcpServerPort = tcpTransport.BoundPort;
             }
+            else
+            {
+                // A service created again in the same process takes over the client changes.
+                AppResources.UnifyApiServer.ClientsChanged += OnUnifyApiServerClientsChanged;
+            }
         }
 
         public override void OnDestroy()
         {
             Console.WriteLine("[Unify API] Service destroyed.");
+            AppResources.UnifyApiServer.ClientsChanged -= OnUnifyApiServerClientsChanged;
             base.OnDestroy();
         }
 
@@ -152,7 +158,7 @@ namespace Gardezo.UnifyAndroid.Api
                         {
                             Console.WriteLine("[Unify API] Service running in the foreground.");
 
-                            Intent intent = new Intent(this, typeof(ApiService));
+                            Intent intent = new Intent(this, typeof(MainActivity));
                             PendingIntent pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Immutable);
 
                             // Before Android O the builder takes no channel.

@@ -86,7 +86,7 @@ namespace Gardezo.UnifyAndroid.Fragments {
                     // Moves the spinner only when the view model's choice differs from the one
                     // shown, so a change that came from the spinner itself doesn't set the
                     // selection again.
-                    if (this.ViewModel.SelectedIPAInstrument != this.ViewModel.IPAInstruments[this.m_deviceModelSpinner.SelectedItemPosition] &&
+                    if (this.ViewModel.SelectedIPAInstrument != this.ViewModel.IPAInstruments?.ElementAtOrDefault(this.m_deviceModelSpinner.SelectedItemPosition) &&
                         this.ViewModel.SelectedIPAInstrument != null
                     ) {
                         this.m_deviceModelSpinner.SetSelection(this.ViewModel.IPAInstruments.IndexOf(this.ViewModel.SelectedIPAInstrument));
@@ -95,7 +95,7 @@ namespace Gardezo.UnifyAndroid.Fragments {
                 case nameof(StateManagerViewModel.SelectedBandName):
                     // Same guard as for the instrument. When BandNames is null the comparison is
                     // against null and no selection is made.
-                    if (this.ViewModel.SelectedBandName != this.ViewModel.BandNames?[this.m_bandSpinner.SelectedItemPosition] &&
+                    if (this.ViewModel.SelectedBandName != this.ViewModel.BandNames?.ElementAtOrDefault(this.m_bandSpinner.SelectedItemPosition) &&
                         this.ViewModel.SelectedBandName != null &&
                         this.ViewModel.BandNames != null
                     ) {

@@ -57,9 +57,10 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
                     Control.Drag -= OnListViewDrag;
                     senderView.Drag -= OnDrag;
                     break;
-                // The list-wide drag listener is attached only once the dragged view reports
-                // Entered.
+                // The list-wide drag listener is attached once the dragged view reports Entered;
+                // removing it first keeps one subscription however often the drag re-enters.
                 case DragAction.Entered:
+                    Control.Drag -= OnListViewDrag;
                     Control.Drag += OnListViewDrag;
                     break;
             }
@@ -90,8 +91,9 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
 
         void OnScrollDownElapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // Scrolls to the last item in the source; this fails if ItemsSource is empty or null.
-            Element.ScrollTo(Element.ItemsSource.Cast<object>().Last(), ScrollToPosition.End, true);
+            // Scrolls to the last item in the source, on the main thread since the timer runs on a
+            // pool thread; this fails if ItemsSource is empty or null.
+            Device.BeginInvokeOnMainThread(() => Element.ScrollTo(Element.ItemsSource.Cast<object>().Last(), ScrollToPosition.End, true));
         }
 
         void OnItemLongClick(object sender, AdapterView.ItemLongClickEventArgs args)

@@ -271,6 +271,7 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
         {
             private BasicPicker m_parentPicker;
             private readonly Context m_context;
+            private int? m_defaultColor;
 
             public SpinnerAdapter(Context context, BasicPicker parentPicker)
             {
@@ -297,7 +298,7 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
 
                     if (m_parentPicker.ItemStringConverter != null)
                     {
-                        returnObject.Text = (String)m_parentPicker.ItemStringConverter.Convert(item, item.GetType(), null, CultureInfo.CurrentUICulture);
+                        returnObject.Text = (String)m_parentPicker.ItemStringConverter.Convert(item, typeof(String), null, CultureInfo.CurrentUICulture);
                     }
                     else
                     {
@@ -361,12 +362,10 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
 
                 SpinnerItem item = this[position];
                 TextView labelView = view.FindViewById<TextView>(Resource.Id.Text);
-                // A reused row view keeps the red text colour even after the picker becomes valid,
-                // since the colour is only ever set, never reset.
-                if (!m_parentPicker.IsValid)
-                {
-                    labelView.SetTextColor(Android.Graphics.Color.Red);
-                }
+                // The text colour of the first row built is kept, so a reused row goes back to it once
+                // the picker is valid again.
+                m_defaultColor = m_defaultColor ?? labelView.CurrentTextColor;
+                labelView.SetTextColor(m_parentPicker.IsValid ? new Android.Graphics.Color(m_defaultColor.Value) : Android.Graphics.Color.Red);
                 labelView.Text = item.Text;
 
                 return view;
