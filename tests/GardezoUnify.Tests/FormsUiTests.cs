@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -64,7 +66,7 @@ namespace GardezoUnify.Tests
             StandIn.RunOnMain(() => AppResources.NavigationViewModel.DisplayedPage = AppResources.NavigationViewModel.PageShortcuts.First(s => s.Type == type));
         }
 
-        private static System.Collections.Generic.IEnumerable<Element> All(Element element)
+        private static IEnumerable<Element> All(Element element)
         {
             return new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
         }
@@ -309,7 +311,7 @@ namespace GardezoUnify.Tests
                 var pair = new[] { this[index], this[index + 1] };
                 Items.RemoveAt(index);
                 Items.RemoveAt(index);
-                OnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Remove, pair, index));
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, pair, index));
             }
         }
 
@@ -322,15 +324,15 @@ namespace GardezoUnify.Tests
                 var items = new Selectables { new Selectable(), new Selectable(), new Selectable(), new Selectable() };
                 var repeater = new RepeaterView { ItemTemplate = new DataTemplate(() => new ContentView()), ItemsSource = items };
                 var grid = new GridRepeaterView { ItemTemplate = repeater.ItemTemplate, ItemsSource = items };
-                var views = new Func<System.Collections.Generic.IList<View>>[] { () => repeater.Children, () => ((Grid)grid.Content).Children };
-                var tapped = new System.Collections.Generic.List<object>();
+                var views = new Func<IList<View>>[] { () => repeater.Children, () => ((Grid)grid.Content).Children };
+                var tapped = new List<object>();
                 var choice = new Choice();
                 repeater.IsSelectable = grid.IsSelectable = true;
                 repeater.IsSingleSelection = grid.IsSingleSelection = true;
                 repeater.SetBinding(RepeaterView.SelectedItemProperty, nameof(Choice.Item));
                 grid.SetBinding(GridRepeaterView.SelectedItemProperty, nameof(Choice.Item));
                 repeater.BindingContext = grid.BindingContext = choice;
-                void TapSecond(Func<System.Collections.Generic.IList<View>> children)
+                void TapSecond(Func<IList<View>> children)
                 {
                     var view = children()[1];
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
