@@ -12,7 +12,7 @@ namespace Gardezo.UnifyShared
         /// <summary>
         /// Awaits the task; a failure becomes a notification.
         /// </summary>
-        public static async void Report(this Task task)
+        public static async void ReportFailure(this Task task)
         {
             try
             {

@@ -20,8 +20,8 @@ namespace Gardezo.UnifyShared.ViewModels
 
         public AddTestViewModel()
         {
-            RefreshCommand = new RelayCommand(() => Refresh().Report());
-            AddCommand = new RelayCommand(() => Add().Report(), () => SelectedInstrument != null);
+            RefreshCommand = new RelayCommand(() => Refresh().ReportFailure());
+            AddCommand = new RelayCommand(() => Add().ReportFailure(), () => SelectedInstrument != null);
         }
 
         public ObservableCollection<InstrumentConnection> Instruments { get; } = new ObservableCollection<InstrumentConnection>();

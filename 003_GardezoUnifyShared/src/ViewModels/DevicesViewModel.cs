@@ -17,11 +17,11 @@ namespace Gardezo.UnifyShared.ViewModels
 
         public DevicesViewModel()
         {
-            RefreshCommand = new RelayCommand(() => Refresh().Report());
-            ConnectCommand = new RelayCommand<InstrumentConnection>(i => Connect(i).Report(), i => i != null);
+            RefreshCommand = new RelayCommand(() => Refresh().ReportFailure());
+            ConnectCommand = new RelayCommand<InstrumentConnection>(i => Connect(i).ReportFailure(), i => i != null);
             DisconnectCommand = new RelayCommand<InstrumentConnection>(i => i.Disconnect(), i => i != null);
 
-            Refresh().Report();
+            Refresh().ReportFailure();
         }
 
         public ObservableCollection<InstrumentConnection> Instruments { get; } = new ObservableCollection<InstrumentConnection>();

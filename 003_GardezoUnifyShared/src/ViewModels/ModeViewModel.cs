@@ -45,7 +45,7 @@ namespace Gardezo.UnifyShared.ViewModels
             MarkersConfigurationCommand = new RelayCommand(() => MarkersConfigurationRequest?.Invoke(this, EventArgs.Empty));
             LimitsConfigurationCommand = new RelayCommand(() => LimitsConfigurationRequest?.Invoke(this, EventArgs.Empty));
             RunCommand = new RelayCommand(() => IsRunning = !IsRunning);
-            AddToReportCommand = new RelayCommand(() => AddToReport().Report());
+            AddToReportCommand = new RelayCommand(() => AddToReport().ReportFailure());
         }
 
         public string Title { get; }

@@ -40,8 +40,8 @@ namespace Gardezo.UnifyShared.ViewModels
             TracesConfigCommand = new RelayCommand(() => TracesConfigurationRequest?.Invoke(this, EventArgs.Empty));
             MarkersConfigCommand = new RelayCommand(() => MarkersConfigurationRequest?.Invoke(this, EventArgs.Empty));
             LimitsConfigCommand = new RelayCommand(() => LimitsConfigurationRequest?.Invoke(this, EventArgs.Empty));
-            TakePhotoCommand = new RelayCommand(() => AttachPhoto(AppResources.Camera.TakePhoto()).Report());
-            ChoosePhotoCommand = new RelayCommand(() => AttachPhoto(AppResources.Camera.ChoosePhoto()).Report());
+            TakePhotoCommand = new RelayCommand(() => AttachPhoto(AppResources.Camera.TakePhoto()).ReportFailure());
+            ChoosePhotoCommand = new RelayCommand(() => AttachPhoto(AppResources.Camera.ChoosePhoto()).ReportFailure());
 
             Watch(true);
         }

@@ -18,11 +18,11 @@ namespace Gardezo.UnifyShared.ViewModels.Calibration
 
         public CalibrationViewModel()
         {
-            RefreshCommand = new RelayCommand(() => Refresh().Report());
-            IdentifyCommand = new RelayCommand<CalCollection>(c => Identify(c).Report(), c => c != null);
-            CaaManager.ConnectionChanged += (s, e) => Refresh().Report();
+            RefreshCommand = new RelayCommand(() => Refresh().ReportFailure());
+            IdentifyCommand = new RelayCommand<CalCollection>(c => Identify(c).ReportFailure(), c => c != null);
+            CaaManager.ConnectionChanged += (s, e) => Refresh().ReportFailure();
 
-            Refresh().Report();
+            Refresh().ReportFailure();
         }
 
         public ObservableCollection<CalCollection> Collections { get; } = new ObservableCollection<CalCollection>();
