@@ -30,7 +30,7 @@ namespace Gardezo.UnifyAndroid
             //and we end up with, as the Android doc has advised, only using one permission for each scan.
             //Therefore, to use location permission for Android 11 and earlier, and to use bluetooth permission for Android 12 and later:
             //https://developer.android.com/guide/topics/connectivity/bluetooth/permissions
-            if ((int)Build.VERSION.SdkInt < (int)BuildVersionCodes.S)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.S)
             {
                 return CheckAndRequestLocationPermission(true);
             }
@@ -46,7 +46,7 @@ namespace Gardezo.UnifyAndroid
         {
             // Below Android 12 there is no runtime permission for connecting, so this always
             // returns true without prompting.
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.S)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.S)
             {
                 return CheckAndRequestBluetoothPermission();
             }
@@ -67,7 +67,7 @@ namespace Gardezo.UnifyAndroid
             {
                 // The message names whichever permission this Android version actually asks for,
                 // so it matches what the user refused.
-                var messageKey = (int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.S ? "BluetoothPermissionDenied_Message" : "LocationForBluetoothPermissionDenied_Message";
+                var messageKey = Build.VERSION.SdkInt >= BuildVersionCodes.S ? "BluetoothPermissionDenied_Message" : "LocationForBluetoothPermissionDenied_Message";
                 bool isOk = await AppResources.Popupper.Prompt("PermissionDenied_Title", messageKey, "OpenAppSettings", "Cancel");
                 if (isOk)
                 {

@@ -12,7 +12,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AView = Android.Views.View;
-using AWidget = Android.Widget.Toolbar;
 
 namespace Gardezo.UnifyAndroid.Fragments {
     /// <summary>

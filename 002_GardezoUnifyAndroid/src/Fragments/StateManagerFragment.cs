@@ -96,7 +96,7 @@ namespace Gardezo.UnifyAndroid.Fragments
 
                     return true;
                 case Resource.Id.create_state:
-                    CreateStateFragment createStateDialog = new CreateStateFragment()
+                    CreateStateFragment createStateFragment = new CreateStateFragment()
                     {
                         ViewModel = ViewModel
                     };
@@ -104,7 +104,7 @@ namespace Gardezo.UnifyAndroid.Fragments
                     // The create screen replaces this one inside the parent fragment's container
                     // and goes on the back stack, so Back returns to this list.
                     FragmentTransaction transaction = ParentFragment.ChildFragmentManager.BeginTransaction();
-                    transaction.Replace(Resource.Id.FragmentContainer, createStateDialog);
+                    transaction.Replace(Resource.Id.FragmentContainer, createStateFragment);
                     transaction.AddToBackStack(null);
                     transaction.Commit();
 

@@ -32,13 +32,13 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
             {
                 // Control belongs to the old element here, so the handler is removed before it is
                 // added again for the new one.
-                Control.ItemLongClick -= new EventHandler<AdapterView.ItemLongClickEventArgs>(OnItemLongClick);
+                Control.ItemLongClick -= OnItemLongClick;
             }
 
             // Attach new event handlers
             if (e.NewElement != null)
             {
-                Control.ItemLongClick += new EventHandler<AdapterView.ItemLongClickEventArgs>(OnItemLongClick);
+                Control.ItemLongClick += OnItemLongClick;
             }
         }
 
@@ -100,7 +100,7 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
         {
             // The drag payload carries the long-pressed row position as text.
             var dragData = ClipData.NewPlainText("Position", args.Position.ToString());
-            args.View.Drag += new System.EventHandler<View.DragEventArgs>(this.OnDrag);
+            args.View.Drag += OnDrag;
             args.View.StartDrag(dragData, new View.DragShadowBuilder(args.View), null, 0);
         }
     }

@@ -75,7 +75,7 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
                         // position before the bounds test.
                         if (rect.Contains(RootLayout.Left + (int)e.GetX(), v.Top + (int)e.GetY()))
                         {
-                            ExecuteCommand((Element as BasicButton).Command, (Element as BasicButton).CommandParameter);
+                            ExecuteCommand(Element.Command, Element.CommandParameter);
                         }
                     }
                     // Reset on every Up so a later Up without a Down never fires the command.
@@ -101,7 +101,7 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
 
         public void OnLongPress(MotionEvent e)
         {
-            ExecuteCommand((Element as BasicButton).LongPressCommand, (Element as BasicButton).LongPressCommandParameter);
+            ExecuteCommand(Element.LongPressCommand, Element.LongPressCommandParameter);
             // Clearing the flag keeps the following Up from also running the tap command.
             m_wasDown = false;
         }

@@ -354,7 +354,7 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
                     view = inflater.Inflate(Resource.Layout.basic_picker_item, parent, false);
 
                     // Below API 21 the inflated row's padding is cleared.
-                    if ((int)Build.VERSION.SdkInt < 21)
+                    if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                     {
                         view.SetPadding(0, 0, 0, 0);
                     }

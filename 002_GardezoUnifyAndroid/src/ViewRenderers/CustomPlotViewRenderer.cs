@@ -19,7 +19,7 @@ namespace Gardezo.UnifyAndroid.ViewRenderers
             if (Element != null && Control != null)
             {
                 // Gives the shared view direct access to the native plot view.
-                Element.IPlotView = Control as IPlotView;
+                Element.IPlotView = Control;
             }
         }
 
