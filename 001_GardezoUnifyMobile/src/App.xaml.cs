@@ -40,7 +40,7 @@ namespace Gardezo.UnifyMobile
             InitializeComponent();
             // Runs the theme handler once before MainPage is built, so MainWindow's constructor
             // can read ThemeBackgroundColor and ThemeTextColor from Resources; moving this after
-            // line 40 would make those lookups fail.
+            // the MainPage assignment would make those lookups fail.
             OnAppStatePropertyChanged(null, new PropertyChangedEventArgs(null));
             AppResources.ConfigurationManager.AppState.PropertyChanged += OnAppStatePropertyChanged;
             MainPage = new MainWindow();

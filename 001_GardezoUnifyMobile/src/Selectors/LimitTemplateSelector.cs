@@ -112,9 +112,7 @@ namespace Gardezo.UnifyMobile.Selectors
 		{
 			if (e.PropertyName == "Type")
 			{
-				var t = SelectTemplate();
-
-				TemplateChanged?.Invoke(this, t);
+				TemplateChanged?.Invoke(this, SelectTemplate());
 			}
 		}
 

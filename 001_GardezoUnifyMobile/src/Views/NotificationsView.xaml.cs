@@ -75,7 +75,7 @@ namespace Gardezo.UnifyMobile.Views
 "l -9.86747, 0c 0, 9.74365-7.56506, 17.47139-17.10362, 17.47139z");
 
             // Scale the SKPath so that it is contained by the canvas
-            canvas.Scale((float)info.Width / (float)230);
+            canvas.Scale(info.Width / 230f);
 
             // Draw path
             canvas.DrawPath(canvasPath, paint);

@@ -85,7 +85,7 @@ namespace Gardezo.UnifyMobile.Views.Controls
         public static BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object), typeof(BasicPicker), null, BindingMode.TwoWay);
         public object SelectedItem
         {
-            get { return (object)GetValue(SelectedItemProperty); }
+            get { return GetValue(SelectedItemProperty); }
             set { SetValue(SelectedItemProperty, value); }
         }
 

@@ -90,10 +90,10 @@ namespace Gardezo.UnifyMobile.Views.Controls
                 old.CollectionChanged -= picker.OnCollectionChanged;
             }
 
-            var newC = newValue as INotifyCollectionChanged;
-            if (newC != null)
+            var newCollection = newValue as INotifyCollectionChanged;
+            if (newCollection != null)
             {
-                newC.CollectionChanged += picker.OnCollectionChanged;
+                newCollection.CollectionChanged += picker.OnCollectionChanged;
             }
 
             // Call function directly; otherwise, newly added
@@ -145,7 +145,7 @@ namespace Gardezo.UnifyMobile.Views.Controls
             // New texts are appended before the old ones are removed from the front, so Items
             // never goes empty in between; the count taken first marks how many old entries to
             // drop.
-            var nextNumberOfItems = Items.Count;
+            var oldItemCount = Items.Count;
             if (ItemsSource != null)
             {
                 foreach (var item in ItemsSource)
@@ -153,9 +153,9 @@ namespace Gardezo.UnifyMobile.Views.Controls
                     Items.Add(GetText(item));
                 }
             }
-            for (var num = nextNumberOfItems - 1; num >= 0; num--)
+            for (var index = oldItemCount - 1; index >= 0; index--)
             {
-                Items.RemoveAt(num);
+                Items.RemoveAt(index);
             }
 
             // Reselects the current SelectedItem by its position in the rebuilt list, since index

@@ -66,7 +66,7 @@ namespace Gardezo.UnifyMobile.Views.Controls
 
                 while (image.IsFlashing)
                 {
-                    await image.FadeTo(0.0, (uint)500);
+                    await image.FadeTo(0.0, 500);
 
                     // Checked between the two halves so a stop request ends the cycle at the
                     // faded-out point instead of fading back in first.
@@ -76,7 +76,7 @@ namespace Gardezo.UnifyMobile.Views.Controls
                     }
 
                     // Each full cycle takes about 1000 ms: 500 ms out and 500 ms in.
-                    await image.FadeTo(1.0, (uint)500);
+                    await image.FadeTo(1.0, 500);
                 }
 
                 image.Opacity = originalOpacity;

@@ -149,7 +149,7 @@ namespace Gardezo.UnifyMobile.Views.Controls
                 else
                 {
                     // Toggle item selection.
-                    var result = TrySetValue(view.BindingContext, "IsSelected", !selected);
+                    TrySetValue(view.BindingContext, "IsSelected", !selected);
                 }
             }
         }

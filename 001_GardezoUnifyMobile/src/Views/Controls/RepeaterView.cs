@@ -281,13 +281,13 @@ namespace Gardezo.UnifyMobile.Views.Controls
 
 			if (view is ContentView && (view as ContentView).Content != null)
 			{
-				var child = (view as ContentView);
-				AddCascadingGesture(child.Content, gesture);
+				var contentView = (view as ContentView);
+				AddCascadingGesture(contentView.Content, gesture);
 			}
 			if (view is IViewContainer<View>)
 			{
-				var children = (view as IViewContainer<View>);
-				foreach (var child in children.Children)
+				var container = (view as IViewContainer<View>);
+				foreach (var child in container.Children)
 				{
 					AddCascadingGesture(child, gesture);
 				}

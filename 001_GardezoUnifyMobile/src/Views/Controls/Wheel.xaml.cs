@@ -49,15 +49,15 @@ namespace Gardezo.UnifyMobile.Views.Controls
 				// Distance is expressed as a percentage of the control height, positive when the
 				// finger moves up. Example: 40 px up on a 200 px control over 25 ms gives 20,
 				// speed 0.8, step 20 * 0.8 / 0.3 ≈ 53.3.
-				var ussed = (m_distance / Height) * 100.0d;
-				var speed = ussed / time;
+				var distancePercent = (m_distance / Height) * 100.0d;
+				var speed = distancePercent / time;
 
 				m_distance = 0.0d;
 				m_time = now;
 
 				// Multiplying by the absolute speed makes fast swipes produce larger steps while
 				// keeping the sign of the movement.
-				ExecuteCommand(ussed * Math.Abs(speed) / 0.3d);
+				ExecuteCommand(distancePercent * Math.Abs(speed) / 0.3d);
 			}
 		}
 
@@ -72,13 +72,13 @@ namespace Gardezo.UnifyMobile.Views.Controls
 
 		private void ExecuteCommand(double step)
 		{
-			var th = Command;
+			var command = Command;
 
-			if(th != null)
+			if(command != null)
 			{
-				if(th.CanExecute(step))
+				if(command.CanExecute(step))
 				{
-					th.Execute(step);
+					command.Execute(step);
 				}
 			}
 		}
