@@ -66,7 +66,7 @@ namespace Android.Runtime
             {
                 for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
-                    var candidate = Path.Combine(dir.FullName, "002_GardezoUnifyAndroid", "src");
+                    var candidate = Path.Combine(dir.FullName, "GardezoUnifyAndroid", "src");
                     if (Directory.Exists(Path.Combine(candidate, "Resources")))
                     {
                         return candidate;
@@ -347,7 +347,7 @@ namespace Android.Runtime
         /// <summary>Loads Resources/folder/name.xml of the app (the name's case may differ).</summary>
         public static XDocument ResourceXml(string folder, string name)
         {
-            var dir = Path.Combine(AppSourceDir ?? throw new InvalidOperationException("The app's sources (002_GardezoUnifyAndroid/src) were not found; set StandIn.AppSourceDir."), "Resources", folder);
+            var dir = Path.Combine(AppSourceDir ?? throw new InvalidOperationException("The app's sources (GardezoUnifyAndroid/src) were not found; set StandIn.AppSourceDir."), "Resources", folder);
             var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml").FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) : null;
             return XDocument.Load(file ?? throw new FileNotFoundException($"No resource file {folder}/{name}.xml in {dir}."));
         }
